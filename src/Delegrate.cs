@@ -1,0 +1,7 @@
+namespace Super_Sequencer_Designer
+{
+    /// <summary>
+    /// Raised while a row is being moved; e carries the data about the move.
+    /// </summary>
+    public delegate void RowMovingHandler(object sender, RowMovivgEventArgs e);
+}
