@@ -1,4 +1,3 @@
-using Aardvark.AardvarkApi;
 using Super_Sequencer_Designer.Properties;
 
 using System;

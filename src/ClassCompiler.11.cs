@@ -77,9 +77,6 @@ namespace Super_Sequencer_Designer
 			}
 		}
 
-		private static Adm1266FanType[] FanTypes = { Adm1266FanType.TwoWire, Adm1266FanType.ThreeWire, Adm1266FanType.FourWire };
-		private static Adm1266FanSpeedMode[] FanSpeedModes = { Adm1266FanSpeedMode.OnOff, Adm1266FanSpeedMode.Fixed, Adm1266FanSpeedMode.MultiStep };
-
 		private static void GenerateAdm1266MacFiles(byte[,] seq)
 		{
 			DataSetPrj dsprj = ClassStatic.DbWrapper.DsPrj;

@@ -1,5 +1,3 @@
-using ADIGUI;
-using ADIGUILib;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -5,7 +5,7 @@ namespace Super_Sequencer_Designer
 	using System.Data;
 	using System.Linq;
 
-	using DataSetPrj;
+	using static DataSetPrj;
     
 	public partial class ClassCompiler
 	{

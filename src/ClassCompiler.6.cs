@@ -9,7 +9,7 @@ using System.Threading;
 
 namespace Super_Sequencer_Designer
 {
-    public class ClassCompiler
+    public partial class ClassCompiler
     {
         /// <summary>
         /// Builds the 4-byte timer entry: a type byte, an optional rule index, and a 16-bit word

@@ -7,7 +7,7 @@ using System.Xml;
 
 namespace Super_Sequencer_Designer
 {
-    public class ClassCompiler
+    public partial class ClassCompiler
     {
         public static byte[] Serialize1266SystemConfig()
         {

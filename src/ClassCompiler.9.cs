@@ -7,7 +7,7 @@ namespace Super_Sequencer_Designer
     using System.Text;
     using System.Xml;
 
-    public class ClassCompiler
+    public partial class ClassCompiler
     {
         /// <summary>
         /// The array position is the value encoded in the data block, so this order must match

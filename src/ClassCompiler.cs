@@ -118,7 +118,7 @@ namespace Super_Sequencer_Designer
                 ClassStatic.SetProgressValue(iProgress++);
 
                 if (
-                    (generateHexFiles != GenerateHexFiles.No)
+                    (generateHexFiles != GenerateHexFiles.NotGenerate)
                     && ClassStatic.DbWrapper.ProjectChangedAfterLastSave
                     && !forceCompile
                     )
@@ -135,7 +135,7 @@ namespace Super_Sequencer_Designer
 
                 if (GenerateAdm1260HexData(devicesWithoutSequence, fwData, out debugData, out cfgData, generateDebugData))
                 {
-                    if (generateHexFiles != GenerateHexFiles.No)
+                    if (generateHexFiles != GenerateHexFiles.NotGenerate)
                     {
                         GenerateAdm1260HexFiles(ds.Device.Select(r => (byte)r.I2C_ADDRESS).ToArray(), fwData, debugData, cfgData, generateHexFiles, false);
                     }

@@ -8,7 +8,7 @@ using System.Runtime.InteropServices;
 using WeifenLuo.WinFormsUI.Docking;
 using System.Windows.Forms;
 using Super_Sequencer_Designer.Properties;
-using DataSetPrj = Super_Sequencer_Designer.DataSets.DataSetPrj;
+using DataSetPrj = Super_Sequencer_Designer.DataSetPrj;
 using System.Globalization;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;

@@ -9,8 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Super_Sequencer_Designer.Properties;
-using DataSetPrj;
-using sdpApi;
+using static Super_Sequencer_Designer.DataSetPrj;
 using System.Windows.Controls;
 
 namespace Super_Sequencer_Designer

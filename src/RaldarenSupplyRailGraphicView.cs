@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.ComponentModel;
 using System.Linq.Expressions;
-using DataSetPrj;
+using static Super_Sequencer_Designer.DataSetPrj;
 
 namespace Super_Sequencer_Designer
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Dt.Core.UI;
 
 namespace Super_Sequencer_Designer
 {

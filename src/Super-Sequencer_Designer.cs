@@ -281,6 +281,8 @@ namespace Super_Sequencer_Designer {
         ThreeWire,
 
         FourWire,
+
+        VariableThreeWire,
     }
 
     public enum Adm1266GpioDirection {

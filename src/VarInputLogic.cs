@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Dt.Core;
-using Dt.Core.UI;
 
 namespace Super_Sequencer_Designer
 {
