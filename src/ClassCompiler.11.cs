@@ -382,7 +382,7 @@ namespace Super_Sequencer_Designer
 				string actionGroupName = string.Empty;
 				StringBuilder sb = new StringBuilder();
 				Adm1266ActionGroupType actionGroupType = (Adm1266ActionGroupType)actionRow.GroupStatus;
-				if (actionGroupType == Adm1266ActionGroupType.Condition)
+				if (actionGroupType == Adm1266ActionGroupType.Enter)
 				{
 					actionGroupName = "Enter";
 				}

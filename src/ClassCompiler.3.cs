@@ -396,7 +396,7 @@ namespace Super_Sequencer_Designer
 
                 ClassStatic.SetProgressValue(2);
 
-                if (generateHexFiles != GenerateHexFiles.None)
+                if (generateHexFiles != GenerateHexFiles.NotGenerate)
                 {
                     // Unsaved changes require saving before hex files are made, unless the compile
                     // is forced. Declining ends the compile with the data gathered so far.
@@ -412,13 +412,13 @@ namespace Super_Sequencer_Designer
                 }
 
 
-                if (generateHexFiles != GenerateHexFiles.None)
+                if (generateHexFiles != GenerateHexFiles.NotGenerate)
                 {
                     string exportDir = GetOutputDir();
 
                     if (exportDir != null)
                     {
-                        if (generateHexFiles != GenerateHexFiles.None)
+                        if (generateHexFiles != GenerateHexFiles.NotGenerate)
                         {
                             if (!Directory.Exists(exportDir))
                             {
@@ -466,7 +466,7 @@ namespace Super_Sequencer_Designer
 
                 ClassStatic.SetProgressValue(3);
 
-                if (generateHexFiles != GenerateHexFiles.None)
+                if (generateHexFiles != GenerateHexFiles.NotGenerate)
                 {
                     Dump1266SequenceHtml();
                 }

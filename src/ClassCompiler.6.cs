@@ -645,7 +645,7 @@ namespace Super_Sequencer_Designer
 
                 var padRow = prjDevRow.GetPadRow("Timer");
 
-                var templScheme = hasRuleSfd ? Adm1266RuleUIType.TimeoutAndRule : Adm1266RuleUIType.Timeout;
+                var templScheme = hasRuleSfd ? Adm1266RuleUIType.ForTimer : Adm1266RuleUIType.Timer;
                 var ruleRow = prjDs.Adm1266Rule.NewAdm1266RuleRow();
                 var ruleNode = node.AddChild(ruleRow);
                 ruleRow.RuleUIType = templScheme;
@@ -740,8 +740,8 @@ namespace Super_Sequencer_Designer
                         bool exit = (exitArray & (1 << i)) > 0;
 
                         var status = (Adm1266SfdRuleStatus)((entry ? 1 : 0) | (exit ? 1<<2 : 0));
-                        // Entry and exit both clear is stored as Nv instead of NoTransition.
-                        if(status== Adm1266SfdRuleStatus.NoTransition)
+                        // Entry and exit both clear (no transition) is stored as Nv.
+                        if(status== 0)
                         {
                             status = Adm1266SfdRuleStatus.Nv;
                         }

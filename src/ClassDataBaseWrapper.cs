@@ -941,7 +941,7 @@ namespace Super_Sequencer_Designer
         /// Closes the current project first; a cancelled save prompt or file dialog stops without
         /// change. Any later failure closes the half-opened project without prompting and rethrows.
         /// </summary>
-        public void OpenProject(string fileName, bool forceOpen = false)
+        public void OpenProject(string fileName = null, bool forceOpen = false)
         {
             if (!CloseProject(false)) { return; }
 
@@ -1097,7 +1097,7 @@ namespace Super_Sequencer_Designer
                         }
                         else
                         {
-                            ClassAdmChip.ReadRegRam(null);
+                            ClassAdmChip.ReadRegRam();
                         }
                     }
                 }
@@ -2680,7 +2680,7 @@ namespace Super_Sequencer_Designer
         /// Writes DsPrj to its project file. It asks for a path when the file no longer exists or
         /// saveAs is set. Cancelling the dialog returns without saving, and errors are only shown.
         /// </summary>
-        public void SaveProjectDataSet(bool saveAs)
+        public void SaveProjectDataSet(bool saveAs = false)
         {
             try
             {

@@ -338,7 +338,7 @@ namespace Super_Sequencer_Designer
                                     // Called twice: once on its own and once for the type test, so
                                     // the chip info is read from hardware two times.
                                     newDev.GetAdmChipInfoFromHw(false);
-                                    if (newDev.GetAdmChipInfoFromHw(false).DeviceType != ClassAdmChip.AdmDeviceTypes.Unknown)
+                                    if (newDev.GetAdmChipInfoFromHw(false).DeviceType != DeviceType.Unknown)
                                     {
                                         i2cDevices.Add(newDev);
 
@@ -370,7 +370,7 @@ namespace Super_Sequencer_Designer
                                             newDev.address = address;
                                             newDev.i2cDongle = i2cDongles[i];
                                             newDev.GetAdmChipInfoFromHw(false);
-                                            if (newDev.GetAdmChipInfoFromHw(false).DeviceType != ClassAdmChip.AdmDeviceTypes.Unknown)
+                                            if (newDev.GetAdmChipInfoFromHw(false).DeviceType != DeviceType.Unknown)
                                             {
                                                 i2cDevices.Add(newDev);
 

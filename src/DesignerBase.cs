@@ -1103,7 +1103,7 @@ namespace Super_Sequencer_Designer
                                 drawResult.X += DrawText(drawingContext, Brushes.Black, value, drawResult.Line, drawResult.X, DesignerBase.NumberBoxWidthTimeout, dataRow, () =>
                                 {
                                     var binding = ClassStatic.CreateBinding(actionRow, ClassObjectProperty.Adm1266Action_TimerValue.Name);
-                                    binding.Converter = new TimerValueConverter();
+                                    binding.Converter = new TimerValueConverter.ValueConverter();
                                     numberBox.IntOnly = false;
                                     numberBox.MinValue = TimerValueConverter.MinValue;
                                     numberBox.MaxValue = TimerValueConverter.MaxValue;
@@ -1307,7 +1307,7 @@ namespace Super_Sequencer_Designer
                     drawResult.X += DrawText(drawingContext, Brushes.Black, timeStr, drawResult.Line, drawResult.X, DesignerBase.NumberBoxWidthTimeout, dataRow, () =>
                     {
                         var binding = ClassStatic.CreateBinding(ruleRow, ClassObjectProperty.Adm1266Rule_TimeoutValue.Name);
-                        binding.Converter = new TimerValueConverter();
+                        binding.Converter = new TimerValueConverter.ValueConverter();
                         numberBox.IntOnly = false;
                         numberBox.MinValue = TimerValueConverter.MinValue;
                         numberBox.MaxValue = TimerValueConverter.MaxValue;
@@ -1380,7 +1380,7 @@ namespace Super_Sequencer_Designer
                         drawResult.X += DrawText(drawingContext, Brushes.Black, timeStr, drawResult.Line, drawResult.X, DesignerBase.NumberBoxWidthTimeout, dataRow, () =>
                         {
                             var binding = ClassStatic.CreateBinding(ruleRow, ClassObjectProperty.Adm1266Rule_TimeoutValue.Name);
-                            binding.Converter = new TimerValueConverter();
+                            binding.Converter = new TimerValueConverter.ValueConverter();
                             numberBox.IntOnly = false;
                             numberBox.MinValue = TimerValueConverter.MinValue;
                             numberBox.MaxValue = TimerValueConverter.MaxValue;

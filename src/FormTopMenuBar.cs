@@ -615,7 +615,7 @@ namespace Super_Sequencer_Designer
             try
             {
                 AppMessage.Clean();
-                ClassStatic.DbWrapper.CreateProject();
+                ClassStatic.DbWrapper.CreateProject(false, ClassStatic.GenerateDebugData);
                 AppMessage.ShowMessages();
             }
             catch (Exception ex)

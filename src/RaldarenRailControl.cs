@@ -181,7 +181,7 @@ namespace Super_Sequencer_Designer
             }
         }
 
-        protected void RaisePropertyChanged<T>(object sender, Expression<Func<T>> selectorExpression)
+        protected void RaisePropertyChanged<T>(Expression<Func<T>> selectorExpression)
         {
             if (PropertyChanged != null)
             {

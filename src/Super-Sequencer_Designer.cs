@@ -40,6 +40,8 @@ namespace Super_Sequencer_Designer {
         IfOrElse = 16384,
         
         IfOkFor = 32768,
+        
+        All = 65535,
     }
     
     /// <summary>
@@ -271,6 +273,8 @@ namespace Super_Sequencer_Designer {
         Internal = 1,
         
         FwdRev,
+        
+        External,
     }
 
     public enum Adm1266FanType

@@ -15,7 +15,7 @@ namespace Super_Sequencer_Designer
         /// Yields ancestors only, nearest first. The starting object is not included. Returns
         /// nothing when it has no parent.
         /// </summary>
-        public static IEnumerable<DependencyObject> GetUpTree(DependencyObject dependencyObject)
+        public static IEnumerable<DependencyObject> GetUpTree(this DependencyObject dependencyObject)
         {
             while(dependencyObject != null)
             {
@@ -41,7 +41,7 @@ namespace Super_Sequencer_Designer
         /// <summary>
         /// Breadth-first walk that yields the start object itself first.
         /// </summary>
-        public static IEnumerable<DependencyObject> GetSubTreeFlat(DependencyObject dependencyObject)
+        public static IEnumerable<DependencyObject> GetSubTreeFlat(this DependencyObject dependencyObject)
         {
             var que = new Queue<DependencyObject>();
             que.Enqueue(dependencyObject);

@@ -1,0 +1,194 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+
+using WeifenLuo.WinFormsUI.Docking;
+
+namespace Super_Sequencer_Designer
+{
+    /// <summary>
+    /// Dockable panel for open-loop margining: the DAC codes of the margin DACs, one table row per
+    /// DAC. Online, an edited row is written to its device at once, and the codes can be read back
+    /// from the devices.
+    /// </summary>
+    public partial class FormAdm1266DacCodeSettings : DockContent
+    {
+        /// <summary>
+        /// The pad type of a margin DAC; the hex file carries DAC codes for the pads of this type.
+        /// </summary>
+        public const string MarginPadType = "Margin";
+
+        public FormAdm1266DacCodeSettings()
+        {
+            InitializeComponent();
+            HideOnClose = true;
+
+            dgv.AutoGenerateColumns = false;
+            dgv.ColumnHeadersHeight = (int)(40 * ClassStatic.DpiScaler);
+            dgv.MultiSelect = false;
+
+            clmDac = new DataGridViewComboBoxColumn();
+            clmDac.ReadOnly = true;
+            clmDac.HeaderText = "DAC";
+            clmDac.DataPropertyName = "PadId";
+            clmDac.ValueMember = "ID";
+            clmDac.DisplayMember = "USERNAME";
+            clmDac.DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing;
+            dgv.Columns.Add(clmDac);
+
+            DataGridViewCheckBoxColumn enableColumn = new DataGridViewCheckBoxColumn();
+            enableColumn.HeaderText = "Enable";
+            enableColumn.DataPropertyName = "Enable";
+            dgv.Columns.Add(enableColumn);
+
+            AddTextColumn("Range", "Range");
+
+            // The code index is 1-based, 1 to 16.
+            DataGridViewComboBoxColumn indexColumn = new DataGridViewComboBoxColumn();
+            indexColumn.HeaderText = "Selected Code";
+            indexColumn.DataPropertyName = "SelectedCodeIndex";
+            indexColumn.FlatStyle = FlatStyle.Flat;
+            indexColumn.ValueType = typeof(int);
+            for (int i = 1; i <= 16; i++)
+            {
+                indexColumn.Items.Add(i);
+            }
+            dgv.Columns.Add(indexColumn);
+
+            for (int i = 1; i <= 16; i++)
+            {
+                AddTextColumn("Code" + i, "Code " + i);
+            }
+
+            dgv.CurrentCellDirtyStateChanged += (s, e) =>
+            {
+                if (dgv.IsCurrentCellDirty && !(dgv.CurrentCell is DataGridViewTextBoxCell))
+                {
+                    dgv.CommitEdit(DataGridViewDataErrorContexts.Commit);
+                }
+            };
+
+            llAdd.LinkClicked += (s, e) =>
+            {
+                DataSetPrj.PadRow dacPad = cbDacPad.SelectedItem as DataSetPrj.PadRow;
+                if (dacPad != null)
+                {
+                    AddDacCode(ClassStatic.DbWrapper.DsPrj, dacPad);
+                    UpdateDacPadChoices();
+                }
+            };
+            llRemove.LinkClicked += (s, e) =>
+            {
+                if (dgv.CurrentRow != null && dgv.CurrentRow.DataBoundItem is DataRowView)
+                {
+                    RemoveDacCode((DataSetPrj.Adm1266DacCodeRow)((DataRowView)dgv.CurrentRow.DataBoundItem).Row);
+                    UpdateDacPadChoices();
+                }
+            };
+            llRead.LinkClicked += (s, e) =>
+            {
+                try
+                {
+                    AppMessage.Clean();
+                    foreach (DataSetPrj.Adm1266DacCodeRow row in ClassStatic.GetValidRows(ClassStatic.DbWrapper.DsPrj.Adm1266DacCode))
+                    {
+                        ClassAdmChip.Read1266DacCode(row);
+                    }
+                    AppMessage.ShowMessages();
+                }
+                catch (Exception ex)
+                {
+                    ClassStatic.ShowException(ex);
+                }
+            };
+            llRead.Enabled = ClassDongle.IsOnlineMode;
+            ClassDongle.OnlineModeChanged += (isOnline) => { llRead.Enabled = isOnline; };
+
+            ClassStatic.DbWrapper.projectOpened += () =>
+            {
+                ClassStatic.DbWrapper.DsPrj.Adm1266DacCode.Adm1266DacCodeRowChanged += DacCode_RowChanged;
+                Bind();
+            };
+            ClassStatic.DbWrapper.projectClosing += () =>
+            {
+                ClassStatic.DbWrapper.DsPrj.Adm1266DacCode.Adm1266DacCodeRowChanged -= DacCode_RowChanged;
+                Unbind();
+            };
+            ClassStatic.DbWrapper.deviceDeleting += Unbind;
+            ClassStatic.DbWrapper.deviceDeleted += Bind;
+            ClassStatic.DbWrapper.deviceAdded += (devRow) => { Bind(); };
+        }
+
+        private DataGridViewComboBoxColumn clmDac;
+
+        private void AddTextColumn(string dataPropertyName, string headerText)
+        {
+            DataGridViewColumn column = new DataGridViewTextBoxColumn();
+            column.HeaderText = headerText;
+            column.DataPropertyName = dataPropertyName;
+            dgv.Columns.Add(column);
+        }
+
+        private void Bind()
+        {
+            DataSetPrj prj = ClassStatic.DbWrapper.DsPrj;
+            clmDac.DataSource = prj.Pad.Where(p => p.IsDeviceDacPad).ToArray();
+            dgv.DataSource = new DataView(prj.Adm1266DacCode, string.Empty, "DAC_NUM", DataViewRowState.CurrentRows);
+            UpdateDacPadChoices();
+        }
+
+        private void Unbind()
+        {
+            dgv.DataSource = null;
+            cbDacPad.DataSource = null;
+        }
+
+        /// <summary>
+        /// The DAC pads that have no codes yet.
+        /// </summary>
+        private void UpdateDacPadChoices()
+        {
+            DataSetPrj prj = ClassStatic.DbWrapper.DsPrj;
+            var used = ClassStatic.GetValidRows(prj.Adm1266DacCode).Select(r => r.PadId).ToArray();
+            cbDacPad.DataSource = prj.Pad.Where(p => p.IsDeviceDacPad && !used.Contains(p.ID)).ToArray();
+            cbDacPad.DisplayMember = "USERNAME";
+        }
+
+        /// <summary>
+        /// Codes edited online go to the device at once; codes just read from it do not go back.
+        /// </summary>
+        private void DacCode_RowChanged(object sender, DataSetPrj.Adm1266DacCodeRowChangeEvent e)
+        {
+            if (ClassDongle.IsOnlineMode && !e.Row.IsLoadingValueFromHw
+                && (e.Action == DataRowAction.Change || e.Action == DataRowAction.Add))
+            {
+                ClassAdmChip.Write1266DacCode(e.Row);
+            }
+        }
+
+        /// <summary>
+        /// Gives the DAC pad its codes, all 0 and disabled with code 1 selected, and makes it a
+        /// margin DAC. The row carries the pad's DAC number, by which the hex file finds it.
+        /// </summary>
+        public static DataSetPrj.Adm1266DacCodeRow AddDacCode(DataSetPrj prj, DataSetPrj.PadRow dacPad)
+        {
+            DataSetPrj.Adm1266DacCodeRow row = prj.Adm1266DacCode.NewAdm1266DacCodeRow();
+            row.PadRow = dacPad;
+            row.DAC_NUM = dacPad.GetDacIndex();
+            row.SelectedCodeIndex = 1;
+            dacPad.PAD_TYPE = MarginPadType;
+            prj.Adm1266DacCode.AddAdm1266DacCodeRow(row);
+            return row;
+        }
+
+        /// <summary>
+        /// Drops the DAC pad's codes; the pad is no longer a margin DAC.
+        /// </summary>
+        public static void RemoveDacCode(DataSetPrj.Adm1266DacCodeRow row)
+        {
+            row.PadRow.PAD_TYPE = string.Empty;
+            row.Delete();
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using System.Linq;
+using Xunit;
+
+namespace Super_Sequencer_Designer.Tests
+{
+    /// <summary>
+    /// The device definitions' equations (ClassEquationParser over the AleProjects parser), as
+    /// ClassBitField uses them, on a project device of the test definitions.
+    /// </summary>
+    [Collection("Simulated bus")]
+    public class EquationParserTests
+    {
+        private const string MarginRampStep = "PMBUS:MARGIN_RAMP_STEP:MARGIN_RAMP_STEP";
+
+        private static DataSetPrj.DeviceRow NewAdm1266()
+        {
+            var wrapper = ClassStatic.DbWrapper;
+            wrapper.ProjectChangedAfterLastSave = false;
+            wrapper.CloseProject(true);
+            wrapper.CreateProject(false, false);
+            return wrapper.AddDevice(TestDevices.Adm1266, 0x4A);
+        }
+
+        // VH1's OV limit: BinaryToEU "x * __VOUT_LSB", EUToBinary "x / __VOUT_LSB".
+        [Fact]
+        public void BinaryToEuAndEuToBinaryRoundTripAValue()
+        {
+            var dev = NewAdm1266();
+            var bitField = ClassBitField.GetOrCreate(dev.GetPadRow("VH1"), ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_FAULT_LIMIT);
+
+            string eu = bitField.GetBitFieldEuValue(12345);
+
+            Assert.Equal(12345 * 0.000244140625, double.Parse(eu));
+            Assert.Equal(12345, bitField.GetBitFieldBinaryValue(eu));
+        }
+
+        // The ramp interval's Enabled is "PMBUS:MARGIN_RAMP_STEP:MARGIN_RAMP_STEP != 0".
+        [Fact]
+        public void EnabledConditionOverAnotherBitFieldTurnsTheFieldOnAndOff()
+        {
+            var dev = NewAdm1266();
+            var prj = ClassStatic.DbWrapper.DsPrj;
+            var interval = ClassBitField.GetOrCreate(TestDevices.Adm1266.UIViewMap.First(m => m.ObjectProperty == "MARGIN_RAMP_INTERVAL"), dev);
+
+            Assert.True(interval.IsUiViewMapEnable);
+            prj.BitFieldSetting[dev.ID, MarginRampStep].VALUE = "0";
+            Assert.False(interval.IsUiViewMapEnable);
+        }
+
+        [Fact]
+        public void SyntaxErrorGivesNoValue()
+        {
+            var dev = NewAdm1266();
+
+            Assert.Null(ClassEquationParser.Evaluate(dev, "(" + MarginRampStep + " + 1"));
+            Assert.Null(ClassEquationParser.Evaluate(dev, MarginRampStep + " 2"));
+        }
+
+        // BinaryToEu and EuToBinary append ".0" to the value so that division is not integral.
+        [Fact]
+        public void IntegersStayIntegralUntilADoubleJoins()
+        {
+            var dev = NewAdm1266();
+
+            Assert.Equal(3, ClassEquationParser.Evaluate(dev, "7 / 2"));
+            Assert.Equal(3.5, ClassEquationParser.Evaluate(dev, "7.0 / 2"));
+            Assert.Equal(-5.5, ClassEquationParser.Evaluate(dev, "-7.0 / 2 - " + MarginRampStep + " * 2"));
+        }
+
+        // A name ending in EUValue gives the enum entry's EU list; [ ] picks one value of it.
+        [Fact]
+        public void EnumEuValueListIsIndexed()
+        {
+            var dev = NewAdm1266();
+            ClassStatic.DbWrapper.DsPrj.BitFieldSetting[dev.ID, "PMBUS:PDIO_CONFIG_PDIO1:PULL_UP"].VALUE = "1";
+
+            Assert.Equal(2.0, ClassEquationParser.Evaluate(dev, "PMBUS:PDIO_CONFIG_PDIO1:PULL_UP.EUValue[0] * 2"));
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using Xunit;
+
+namespace Super_Sequencer_Designer.Tests
+{
+    /// <summary>
+    /// The Project menu's jobs (FormTopMenuBar: New, Save, Close, Open) through the shared
+    /// ClassDataBaseWrapper, offline, with the test device definitions. A project holds devices of
+    /// one model (FormDeviceSettings adds no other), so each model gets its own project.
+    /// </summary>
+    [Collection("Simulated bus")]
+    public class ProjectFileTests
+    {
+        [Theory]
+        [InlineData("ADM1266", 0x40)]
+        [InlineData("ADM1260", 0x34)]
+        public void SavedProjectOpensAgainWithTheSameDevicesPadsAndRails(string model, byte address)
+        {
+            var wrapper = ClassStatic.DbWrapper;
+            var dsDev = model == "ADM1266" ? TestDevices.Adm1266 : TestDevices.Adm1260;
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "board.ssp");
+
+            RunWithSettingsRestored(() =>
+            {
+                wrapper.CreateProject(false, ClassStatic.GenerateDebugData);
+                var dev = wrapper.AddDevice(dsDev, address);
+                var rail = wrapper.DsPrj.SupplyRail.NewRailRow();
+                rail.NAME = "VCORE";
+                rail.PadRowByMONITOR_PAD = dev.GetPadRows().First(p => p.IsDeviceSupplyPad);
+                rail.PadRowByENABLE_PAD = dev.GetPadRows().First(p => p.IsPdoPad);
+                rail.DISPLAY_ORDER = 1;
+                wrapper.DsPrj.SupplyRail.AddSupplyRailRow(rail);
+
+                // Save Project As: the file dialog creates the chosen file and names it in the
+                // project row, then the menu's Save writes it.
+                File.Create(file).Close();
+                wrapper.DsPrj.Project.First().ProjectFile = file;
+                wrapper.SaveProjectDataSet();
+                string[] devices = Devices(wrapper.DsPrj), pads = Pads(wrapper.DsPrj), rails = Rails(wrapper.DsPrj);
+
+                // Nothing is left to save, so closing asks nothing.
+                Assert.True(wrapper.CloseProject(false));
+                Assert.Null(wrapper.DsPrj);
+
+                wrapper.OpenProject(file);
+
+                Assert.Equal(file, wrapper.DsPrj.Project.First().ProjectFile);
+                Assert.False(wrapper.ProjectChangedAfterLastSave);
+                Assert.Equal(devices, Devices(wrapper.DsPrj));
+                Assert.Same(dsDev, wrapper.DsPrj.Device.Single().DataSetDevice);
+                Assert.Equal(pads, Pads(wrapper.DsPrj));
+                Assert.Equal(rails, Rails(wrapper.DsPrj));
+                Assert.Equal(file, wrapper.DsAppSettings.AppSettings.First()[0]);
+            });
+        }
+
+        // A hex file without the project written into it is no project: OpenProject reports it
+        // (the menu shows it under "Failed to open project.") and leaves no project open.
+        [Fact]
+        public void OpeningAFileThatIsNotAProjectReportsInvalidProjectFile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".hex");
+            File.WriteAllText(file, ":020000040000FA\r\n:00000001FF\r\n");
+            RunWithSettingsRestored(() =>
+            {
+                var ex = Assert.Throws<Exception>(() => ClassStatic.DbWrapper.OpenProject(file));
+
+                var resources = new ResourceManager("Super_Sequencer_Designer.Properties.Resources", typeof(ClassStatic).Assembly);
+                Assert.Equal(resources.GetString("ErrMsgInvalidProjectFile"), ex.Message);
+                Assert.Null(ClassStatic.DbWrapper.DsPrj);
+            });
+        }
+
+        private static string[] Devices(DataSetPrj prj)
+        {
+            return prj.Device.Select(d => d.MODEL + "@" + d.I2C_ADDRESS.ToString("X2") + " " + d.PACKAGE).ToArray();
+        }
+
+        private static string[] Pads(DataSetPrj prj)
+        {
+            return prj.Pad.OrderBy(p => p.ID).Select(p => string.Join("|", p.ID, p.IsDEVICE_IDNull() ? "" : p.DEVICE_ID.ToString(),
+                p.HWNAME, p.USERNAME, p.NAMEWITHDEVNAMEADDR, p.OBJECT_MAPS, p.IsCOLORNull() ? "" : p.COLOR.ToString())).ToArray();
+        }
+
+        private static string[] Rails(DataSetPrj prj)
+        {
+            return prj.SupplyRail.OrderBy(r => r.ID).Select(r => string.Join("|", r.ID, r.NAME, r.IsPARENT_IDNull() ? "" : r.PARENT_ID.ToString(), r.ENABLE_PAD, r.MONITOR_PAD,
+                r.MARGIN_DAC_PAD, r.IsSignal, r.DISPLAY_ORDER)).ToArray();
+        }
+
+        // Starts with no project, and puts back the shared settings row (the recent files) and
+        // the user's settings file, which saving and opening write.
+        private static void RunWithSettingsRestored(Action test)
+        {
+            var wrapper = ClassStatic.DbWrapper;
+            var settings = wrapper.DsAppSettings;
+            var row = settings.AppSettings.First();
+            object[] before = row.ItemArray;
+            wrapper.ProjectChangedAfterLastSave = false;
+            wrapper.CloseProject(true);
+            try
+            {
+                test();
+            }
+            finally
+            {
+                wrapper.ProjectChangedAfterLastSave = false;
+                wrapper.CloseProject(true);
+                row.ItemArray = before;
+                settings.WriteXml(ClassStatic.APP_DATA_PATH + "\\Settings\\" + ClassStatic.APP_SETTING_FILE);
+            }
+        }
+    }
+}
