@@ -71,11 +71,36 @@ namespace Super_Sequencer_Designer
                     UpdateSeqValueCell(row);
                 }
             };
+            // Exits name their state, so a renamed state takes its exits along. The predefined
+            // "System Fault" keeps its name.
+            string nameBeforeEdit = null;
+            dgvStates.CellBeginEdit += (s, e) =>
+            {
+                if (dgvStates.Columns[e.ColumnIndex].Name == ClassObjectProperty.VS_NAME.Name)
+                {
+                    var stateRow = StateRowAt(e.RowIndex);
+                    e.Cancel = stateRow.IsAdm1260PredefinedState;
+                    nameBeforeEdit = stateRow.IsNAMENull() ? null : stateRow.NAME;
+                }
+            };
             dgvStates.CellValueChanged += (s, e) =>
             {
                 if (e.RowIndex >= 0 && dgvStates.Columns[e.ColumnIndex].Name == ClassObjectProperty.VS_SEQ_COND.Name)
                 {
                     UpdateSeqValueCell(dgvStates.Rows[e.RowIndex]);
+                }
+                else if (e.RowIndex >= 0 && dgvStates.Columns[e.ColumnIndex].Name == ClassObjectProperty.VS_NAME.Name)
+                {
+                    var stateRow = StateRowAt(e.RowIndex);
+                    var prj = ClassStatic.DbWrapper.DsPrj;
+                    foreach (DataTable exitTable in new DataTable[] { prj.SequenceExit, prj.TimeOutExit, prj.MonitorExit })
+                    {
+                        foreach (DataRow exitRow in exitTable.Rows.Cast<DataRow>().Where(r => nameBeforeEdit != null && r["EXIT_VS_NAME"] as string == nameBeforeEdit).ToArray())
+                        {
+                            exitRow["EXIT_VS_NAME"] = stateRow.IsNAMENull() ? string.Empty : stateRow.NAME;
+                        }
+                    }
+                    LoadExitOptions();
                 }
             };
             dgvMonitor.DataBindingComplete += (s, e) =>
@@ -203,7 +228,7 @@ namespace Super_Sequencer_Designer
             }
             var padRow = ClassStatic.DbWrapper.DsPrj.Pad.FindByUSERNAME(stateRow.SEQ_COND);
             SetOptions(row.Cells[ClassObjectProperty.VS_SEQ_VALUE.Name] as DataGridViewComboBoxCell,
-                padRow != null && !padRow.IsDeviceSupplyPad ? ClassAdmChip.Adm1260_SeqDigitalOptions : ClassAdmChip.Adm1260_SeqSupplyOptions);
+                padRow != null && padRow.IsDevicePad && !padRow.IsDeviceSupplyPad ? ClassAdmChip.Adm1260_SeqDigitalOptions : ClassAdmChip.Adm1260_SeqSupplyOptions);
         }
 
         private DataSetPrj.VirtualStateRow SelectedStateRow

@@ -97,10 +97,8 @@ namespace Super_Sequencer_Designer.Tests
         {
             Scan();
             var wrapper = ClassStatic.DbWrapper;
-            wrapper.ProjectChangedAfterLastSave = false;
-            wrapper.CloseProject(true);
             // Created offline: the adapter also holds an ADM1260, which a new project refuses.
-            wrapper.CreateProject(false, false);
+            TestDevices.NewProject();
             ClassDongle.SelectedDongle = Device(0x40).i2cDongle;
             try
             {
@@ -138,8 +136,7 @@ namespace Super_Sequencer_Designer.Tests
             finally
             {
                 ClassDongle.SelectedDongle = null;
-                wrapper.ProjectChangedAfterLastSave = false;
-                wrapper.CloseProject(true);
+                TestDevices.CloseProject();
             }
         }
 

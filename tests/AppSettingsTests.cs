@@ -13,7 +13,7 @@ namespace Super_Sequencer_Designer.Tests
         public void SettingsSavedOnOpeningAProjectAreReadAtNextStart()
         {
             string project = WriteEmptyProject();
-            RunWithSettingsRestored(row =>
+            TestDevices.RunWithSettingsRestored(row =>
             {
                 row.SetScanAddresses(new[] { 0x40, 0x4F });
                 ClassStatic.DbWrapper.OpenProject(project);
@@ -31,7 +31,7 @@ namespace Super_Sequencer_Designer.Tests
         public void ScanAddressesInAnOlderFormAreResetAtNextStart()
         {
             string project = WriteEmptyProject();
-            RunWithSettingsRestored(row =>
+            TestDevices.RunWithSettingsRestored(row =>
             {
                 row.ScanAddresses = "64;65";
                 ClassStatic.DbWrapper.OpenProject(project);
@@ -50,25 +50,6 @@ namespace Super_Sequencer_Designer.Tests
             File.WriteAllText(project, "<DataSetPrj xmlns=\"http://tempuri.org/DataSetPrj.xsd\"><Project><ProjectFile>" + project +
                 "</ProjectFile><SchemaVersion>30</SchemaVersion></Project></DataSetPrj>");
             return project;
-        }
-
-        // The settings file is the user's own, and the shared wrapper's row is read by other
-        // jobs: both are put back as they were.
-        private static void RunWithSettingsRestored(Action<DataSetAppSettings.AppSettingsRow> test)
-        {
-            var settings = ClassStatic.DbWrapper.DsAppSettings;
-            var row = settings.AppSettings.First();
-            object[] before = row.ItemArray;
-            try
-            {
-                test(row);
-            }
-            finally
-            {
-                ClassStatic.DbWrapper.CloseProject(true);
-                row.ItemArray = before;
-                settings.WriteXml(ClassStatic.APP_DATA_PATH + "\\Settings\\" + ClassStatic.APP_SETTING_FILE);
-            }
         }
     }
 }

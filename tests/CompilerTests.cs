@@ -20,9 +20,7 @@ namespace Super_Sequencer_Designer.Tests
         private static DataSetPrj NewProject(string name, DataSetDev dsDev, params byte[] addresses)
         {
             var wrapper = ClassStatic.DbWrapper;
-            wrapper.ProjectChangedAfterLastSave = false;
-            wrapper.CloseProject(true);
-            wrapper.CreateProject(false, false);
+            TestDevices.NewProject();
             foreach (byte address in addresses)
             {
                 wrapper.AddDevice(dsDev, address);
@@ -33,12 +31,6 @@ namespace Super_Sequencer_Designer.Tests
             wrapper.DsPrj.Project[0].ProjectFile = Path.Combine(folder, name + ".ssp");
             File.WriteAllText(wrapper.DsPrj.Project[0].ProjectFile, string.Empty);
             return wrapper.DsPrj;
-        }
-
-        private static void CloseProject()
-        {
-            ClassStatic.DbWrapper.ProjectChangedAfterLastSave = false;
-            ClassStatic.DbWrapper.CloseProject(true);
         }
 
         private static DataSetPrj.PadRow Pad(DataSetPrj prj, string userName)
@@ -307,7 +299,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                CloseProject();
+                TestDevices.CloseProject();
             }
         }
 
@@ -369,7 +361,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                CloseProject();
+                TestDevices.CloseProject();
             }
         }
 
@@ -401,7 +393,7 @@ namespace Super_Sequencer_Designer.Tests
             finally
             {
                 ClassCompiler.Adm1266SequenceCompileError -= onError;
-                CloseProject();
+                TestDevices.CloseProject();
             }
         }
 
@@ -470,7 +462,7 @@ namespace Super_Sequencer_Designer.Tests
             finally
             {
                 ClassCompiler.EndAdm1260SequenceCompile -= onEnd;
-                CloseProject();
+                TestDevices.CloseProject();
             }
         }
     }

@@ -18,11 +18,8 @@ namespace Super_Sequencer_Designer.Tests
     {
         private static DataSetPrj.DeviceRow NewProject()
         {
-            var wrapper = ClassStatic.DbWrapper;
-            wrapper.ProjectChangedAfterLastSave = false;
-            wrapper.CloseProject(true);
-            wrapper.CreateProject(false, false);
-            return wrapper.AddDevice(TestDevices.Adm1266, 0x40);
+            TestDevices.NewProject();
+            return ClassStatic.DbWrapper.AddDevice(TestDevices.Adm1266, 0x40);
         }
 
         [Fact]

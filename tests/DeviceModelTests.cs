@@ -11,16 +11,20 @@ namespace Super_Sequencer_Designer.Tests
     /// with the test device definitions.
     /// </summary>
     [Collection("Simulated bus")]
-    public class DeviceModelTests
+    public class DeviceModelTests : IDisposable
     {
-        private static DataSetPrj.DeviceRow NewProjectWith(DataSetDev dsDev, byte address)
+        // Each test leaves no project open, so no later job is asked to save it.
+        public void Dispose()
         {
-            var wrapper = ClassStatic.DbWrapper;
-            // Nothing to save: closing asks no question.
-            wrapper.ProjectChangedAfterLastSave = false;
-            wrapper.CloseProject(true);
-            wrapper.CreateProject(false, false);
-            return wrapper.AddDevice(dsDev, address);
+            TestDevices.CloseProject();
+        }
+
+        // The devices a new project looks at are those of the selected adapter: none unless given.
+        private static DataSetPrj.DeviceRow NewProjectWith(DataSetDev dsDev, byte address, ClassI2cDongle dongle = null)
+        {
+            ClassDongle.SelectedDongle = dongle;
+            TestDevices.NewProject();
+            return ClassStatic.DbWrapper.AddDevice(dsDev, address);
         }
 
         private static string[] Sorted(params string[] names)
@@ -70,7 +74,7 @@ namespace Super_Sequencer_Designer.Tests
                 {
                     // The System Fault state and a nameless one come with the first ADM1260; each
                     // state watches every input and supply pad.
-                    Assert.Single(prj.VirtualState.Where(s => s.IsAdm1260PredefinedState));
+                    Assert.Single(prj.VirtualState, s => s.IsAdm1260PredefinedState);
                     Assert.Equal(3, prj.VirtualState.Count);
                     var watchedPads = dev.GetPadRows().Where(p => p.isDeviceDigitalInputPad || p.IsDeviceSupplyPad).ToArray();
                     Assert.Equal(dsDev.Pad.Count(p => p.ObjectMaps.Contains("SUPPLY_MONITOR")), watchedPads.Length);
@@ -144,7 +148,7 @@ namespace Super_Sequencer_Designer.Tests
             Assert.Equal("ADM1266@4B.VH1", dev.GetPadRow("VH1").NAMEWITHDEVNAMEADDR);
             Assert.Equal("PDIO1@4B", rail.ENABLE_PAD);
             Assert.Equal("Main", rail.MONITOR_PAD);
-            Assert.Empty(prj.Pad.Where(p => p.USERNAME.EndsWith("@4A")));
+            Assert.DoesNotContain(prj.Pad, p => p.USERNAME.EndsWith("@4A"));
         }
 
         // The status poll (ClassDataBaseWrapper.ReadPadStatus) over the simulated bus of
@@ -161,8 +165,7 @@ namespace Super_Sequencer_Designer.Tests
             {
                 settings.SetScanAddresses(new[] { 0x40 });
                 ClassDongle.RefreshI2cDongles();
-                ClassDongle.SelectedDongle = ClassDongle.i2cDevices.Single(d => d.address == 0x40).i2cDongle;
-                var dev = NewProjectWith(TestDevices.Adm1266, 0x40);
+                var dev = NewProjectWith(TestDevices.Adm1266, 0x40, ClassDongle.i2cDongles.Single(d => d.id == "2237000011"));
                 var prj = ClassStatic.DbWrapper.DsPrj;
 
                 ClassStatic.DbWrapper.ReadPadStatus();

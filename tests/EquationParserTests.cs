@@ -14,11 +14,8 @@ namespace Super_Sequencer_Designer.Tests
 
         private static DataSetPrj.DeviceRow NewAdm1266()
         {
-            var wrapper = ClassStatic.DbWrapper;
-            wrapper.ProjectChangedAfterLastSave = false;
-            wrapper.CloseProject(true);
-            wrapper.CreateProject(false, false);
-            return wrapper.AddDevice(TestDevices.Adm1266, 0x4A);
+            TestDevices.NewProject();
+            return ClassStatic.DbWrapper.AddDevice(TestDevices.Adm1266, 0x4A);
         }
 
         // VH1's OV limit: BinaryToEU "x * __VOUT_LSB", EUToBinary "x / __VOUT_LSB".

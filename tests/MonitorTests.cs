@@ -28,11 +28,8 @@ namespace Super_Sequencer_Designer.Tests
                 settings.SetScanAddresses(new[] { 0x40 });
                 ClassDongle.RefreshI2cDongles();
                 ClassDongle.SelectedDongle = ClassDongle.i2cDevices.Single(d => d.address == 0x40).i2cDongle;
-                var wrapper = ClassStatic.DbWrapper;
-                wrapper.ProjectChangedAfterLastSave = false;
-                wrapper.CloseProject(true);
-                wrapper.CreateProject(false, false);
-                var dev = wrapper.AddDevice(TestDevices.Adm1266, 0x40);
+                TestDevices.NewProject();
+                var dev = ClassStatic.DbWrapper.AddDevice(TestDevices.Adm1266, 0x40);
                 if (online)
                 {
                     ClassDongle.IsOnlineMode = true;

@@ -25,7 +25,7 @@ namespace Super_Sequencer_Designer.Tests
             Directory.CreateDirectory(folder);
             string file = Path.Combine(folder, "board.ssp");
 
-            RunWithSettingsRestored(() =>
+            TestDevices.RunWithSettingsRestored(row =>
             {
                 wrapper.CreateProject(false, ClassStatic.GenerateDebugData);
                 var dev = wrapper.AddDevice(dsDev, address);
@@ -66,7 +66,7 @@ namespace Super_Sequencer_Designer.Tests
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".hex");
             File.WriteAllText(file, ":020000040000FA\r\n:00000001FF\r\n");
-            RunWithSettingsRestored(() =>
+            TestDevices.RunWithSettingsRestored(row =>
             {
                 var ex = Assert.Throws<Exception>(() => ClassStatic.DbWrapper.OpenProject(file));
 
@@ -91,29 +91,6 @@ namespace Super_Sequencer_Designer.Tests
         {
             return prj.SupplyRail.OrderBy(r => r.ID).Select(r => string.Join("|", r.ID, r.NAME, r.IsPARENT_IDNull() ? "" : r.PARENT_ID.ToString(), r.ENABLE_PAD, r.MONITOR_PAD,
                 r.MARGIN_DAC_PAD, r.IsSignal, r.DISPLAY_ORDER)).ToArray();
-        }
-
-        // Starts with no project, and puts back the shared settings row (the recent files) and
-        // the user's settings file, which saving and opening write.
-        private static void RunWithSettingsRestored(Action test)
-        {
-            var wrapper = ClassStatic.DbWrapper;
-            var settings = wrapper.DsAppSettings;
-            var row = settings.AppSettings.First();
-            object[] before = row.ItemArray;
-            wrapper.ProjectChangedAfterLastSave = false;
-            wrapper.CloseProject(true);
-            try
-            {
-                test();
-            }
-            finally
-            {
-                wrapper.ProjectChangedAfterLastSave = false;
-                wrapper.CloseProject(true);
-                row.ItemArray = before;
-                settings.WriteXml(ClassStatic.APP_DATA_PATH + "\\Settings\\" + ClassStatic.APP_SETTING_FILE);
-            }
         }
     }
 }

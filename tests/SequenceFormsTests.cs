@@ -18,21 +18,13 @@ namespace Super_Sequencer_Designer.Tests
         private static DataSetPrj NewProject(DataSetDev dsDev, byte address, string folder)
         {
             var wrapper = ClassStatic.DbWrapper;
-            wrapper.ProjectChangedAfterLastSave = false;
-            wrapper.CloseProject(true);
-            wrapper.CreateProject(false, false);
+            TestDevices.NewProject();
             wrapper.AddDevice(dsDev, address);
             // A saved project: the hex files go beside it.
             Directory.CreateDirectory(folder);
             wrapper.DsPrj.Project[0].ProjectFile = Path.Combine(folder, "board.ssp");
             File.WriteAllText(wrapper.DsPrj.Project[0].ProjectFile, string.Empty);
             return wrapper.DsPrj;
-        }
-
-        private static void CloseProject()
-        {
-            ClassStatic.DbWrapper.ProjectChangedAfterLastSave = false;
-            ClassStatic.DbWrapper.CloseProject(true);
         }
 
         private static void AddRail(DataSetPrj prj, string name, int order, string enablePad, string monitorPad)
@@ -152,7 +144,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                CloseProject();
+                TestDevices.CloseProject();
             }
         }
 
@@ -185,7 +177,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                CloseProject();
+                TestDevices.CloseProject();
             }
         }
 
@@ -221,7 +213,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                CloseProject();
+                TestDevices.CloseProject();
             }
             Assert.Null(panel.devSeqTables);
         }

@@ -13,9 +13,7 @@ namespace Super_Sequencer_Designer.Tests
     {
         private static DataSetPrj NewProject()
         {
-            ClassStatic.DbWrapper.CloseProject(true);
-            ClassStatic.DbWrapper.CreateProject(false, false);
-            return ClassStatic.DbWrapper.DsPrj;
+            return TestDevices.NewProject();
         }
 
         private static DataSetPrj.Adm1266ActionRow Group(DataSetPrj.Adm1266StepRow step, Adm1266ActionGroupType type)
@@ -97,7 +95,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                ClassStatic.DbWrapper.CloseProject(true);
+                TestDevices.CloseProject();
             }
         }
 
@@ -139,7 +137,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                ClassStatic.DbWrapper.CloseProject(true);
+                TestDevices.CloseProject();
             }
         }
 
@@ -169,7 +167,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                ClassStatic.DbWrapper.CloseProject(true);
+                TestDevices.CloseProject();
             }
         }
 
@@ -198,7 +196,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                ClassStatic.DbWrapper.CloseProject(true);
+                TestDevices.CloseProject();
             }
         }
 
@@ -238,7 +236,7 @@ namespace Super_Sequencer_Designer.Tests
             }
             finally
             {
-                ClassStatic.DbWrapper.CloseProject(true);
+                TestDevices.CloseProject();
             }
         }
     }

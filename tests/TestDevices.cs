@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 // The tests share ClassStatic.DbWrapper, its project and the simulated bus: run them one at a time.
@@ -30,6 +32,51 @@ namespace Super_Sequencer_Designer.Tests
                 s_adm1260 = Read("ADM1260.xml");
                 ClassStatic.DbWrapper.DsDevList.Add(s_adm1266);
                 ClassStatic.DbWrapper.DsDevList.Add(s_adm1260);
+            }
+        }
+
+        /// <summary>
+        /// Closes the shared wrapper's project without the save question, which nobody could
+        /// answer here.
+        /// </summary>
+        public static void CloseProject()
+        {
+            ClassStatic.DbWrapper.ProjectChangedAfterLastSave = false;
+            ClassStatic.DbWrapper.CloseProject(true);
+        }
+
+        /// <summary>
+        /// A new offline project of the shared wrapper, as the Project menu makes it.
+        /// </summary>
+        public static DataSetPrj NewProject()
+        {
+            Load();
+            CloseProject();
+            ClassStatic.DbWrapper.CreateProject(false, false);
+            return ClassStatic.DbWrapper.DsPrj;
+        }
+
+        /// <summary>
+        /// Runs a test offline, with no adapter selected and no project, and puts back the shared
+        /// settings row (recent files, scan addresses) and the user's settings file, which saving
+        /// and opening write.
+        /// </summary>
+        public static void RunWithSettingsRestored(Action<DataSetAppSettings.AppSettingsRow> test)
+        {
+            var settings = ClassStatic.DbWrapper.DsAppSettings;
+            var row = settings.AppSettings.First();
+            object[] before = row.ItemArray;
+            ClassDongle.SelectedDongle = null;
+            CloseProject();
+            try
+            {
+                test(row);
+            }
+            finally
+            {
+                CloseProject();
+                row.ItemArray = before;
+                settings.WriteXml(ClassStatic.APP_DATA_PATH + "\\Settings\\" + ClassStatic.APP_SETTING_FILE);
             }
         }
 
