@@ -171,7 +171,7 @@ namespace Super_Sequencer_Designer
                         var tachPdioGpioIdx = (fanSettingData[1] >> 4);
                         var temperatureSensorSource = (fanSettingData[2] == 0x00)
                             ? Adm1266FanTemperatureSensorSource.Internal
-                            : Adm1266FanTemperatureSensorSource.External;
+                            : Adm1266FanTemperatureSensorSource.FwdRev;
                         var pwmFrequency = (int)fanSettingData[4];
                         pwmFrequency |= (int)fanSettingData[5] << 8;
                         pwmFrequency |= (int)fanSettingData[6] << 16;

@@ -273,8 +273,6 @@ namespace Super_Sequencer_Designer {
         Internal = 1,
         
         FwdRev,
-        
-        External,
     }
 
     public enum Adm1266FanType

@@ -33,7 +33,7 @@ namespace Super_Sequencer_Designer.Tests
             multiStep.FanType = (int)Adm1266FanType.FourWire;
             multiStep.TachPadId = dev.GetPadRow("PDIO2").ID;
             multiStep.SpeedMode = (int)Adm1266FanSpeedMode.MultiStep;
-            multiStep.TemperatureSensorSource = (int)Adm1266FanTemperatureSensorSource.External;
+            multiStep.TemperatureSensorSource = (int)Adm1266FanTemperatureSensorSource.FwdRev;
             multiStep.PwmFrequency = 25000;
             // Enabled steps out of temperature order, disabled ones between them.
             int[,] steps = { { 1, 60, 4000 }, { 0, 90, 9000 }, { 1, 40, 2000 }, { 1, 50, 3000 }, { 0, 80, 8000 } };
