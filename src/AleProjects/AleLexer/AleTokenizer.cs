@@ -15,8 +15,6 @@ namespace AleProjects.AleLexer {
         public string Text;
         
         public object Value;
-        
-        public int Position;
     }
     
     /// <summary>
@@ -47,7 +45,7 @@ namespace AleProjects.AleLexer {
             int i = 0;
             while (true) {
                 while (i < s.Length && char.IsWhiteSpace(s[i])) i++;
-                var token = new AleToken { Position = i };
+                var token = new AleToken();
                 tokens.Add(token);
                 if (i >= s.Length) {
                     token.TokenType = AleTokenType.NullToken;

@@ -89,9 +89,10 @@ namespace AleProjects.AleLexer.AleParser {
                 Op("+", 12, 1, (a, b) => Arithmetic(0, a, (x, y) => x + y, (x, y) => x + y)),
                 Op("!", 12, 1, (a, b) => Not(Truth(a))),
                 Op("~", 12, 1, (a, b) => Bitwise(a, -1, (x, y) => x ^ y, null)),
-                new AleOperation { Text = "[", EndText = "]", Precedence = 13, OperationType = AleOperationType.ElementAccess, Evaluator = ElementAccess },
+                new AleOperation { Text = "[", EndText = "]", Precedence = 13, Lazy = true, OperationType = AleOperationType.ElementAccess, Evaluator = ElementAccess },
             };
-            this.OperatorSymbols = this.operations.Select(o => o.Text).Concat(new[] { ":", "," }).Distinct().ToList();
+            // '[' is read as a bracket, not an operator symbol.
+            this.OperatorSymbols = this.operations.Where(o => o.OperationType != AleOperationType.ElementAccess).Select(o => o.Text).Concat(new[] { ":", "," }).Distinct().ToList();
         }
         
         /// <summary>
@@ -303,11 +304,19 @@ namespace AleProjects.AleLexer.AleParser {
         }
         
         /// <summary>
-        /// x[i, ...]: handed to userEvaluate with the value of x and the indexes.
+        /// x[i, ...]: x and the indexes are evaluated in order, then handed to userEvaluate.
         /// </summary>
         private static bool ElementAccess(AleTerm term, ref OperationEvalParameters parameters, ref AleTermResult result) {
+            object instance;
+            if (!term.EvaluateOperand(0, ref parameters, out instance)) return false;
+            var indexes = new List<object>();
+            for (int i = 1; i < term.Operands.Count; i++) {
+                object value;
+                if (!term.EvaluateOperand(i, ref parameters, out value)) return false;
+                indexes.Add(value);
+            }
             if (parameters.userEvaluate == null) return false;
-            var e = new AleTermEvaluateArgs { Instance = parameters.FirstParam, Indexes = parameters.Parameters };
+            var e = new AleTermEvaluateArgs { Instance = instance, Indexes = indexes };
             parameters.userEvaluate(term, e);
             result.Value = e.Result;
             return result.Value != null;

@@ -77,21 +77,15 @@ namespace AleProjects.AleLexer.AleParser {
                 
                 case AleTermType.Operation:
                     var parameters = new OperationEvalParameters { userEvaluate = userEvaluate, userAssign = userAssign };
-                    // A lazy operation (&&, ||, ?:) evaluates its operands itself, through
-                    // EvaluateOperand; the others get them evaluated: the first three in
-                    // FirstParam..ThirdParam, an element access its indexes in Parameters.
+                    // A lazy operation (&&, ||, ?:, [ ]) evaluates its operands itself, through
+                    // EvaluateOperand; the others (unary and binary) get them evaluated in
+                    // FirstParam and SecondParam.
                     if (!this.Operation.Lazy) {
                         for (int i = 0; i < this.Operands.Count; i++) {
                             object value;
                             if (!this.EvaluateOperand(i, ref parameters, out value)) return false;
-                            if (this.Operation.OperationType == AleOperationType.ElementAccess && i > 0) {
-                                if (parameters.Parameters == null) parameters.Parameters = new List<object>();
-                                parameters.Parameters.Add(value);
-                            }
-                            else if (i == 0) parameters.FirstParam = value;
-                            else if (i == 1) parameters.SecondParam = value;
-                            else parameters.ThirdParam = value;
-                            parameters.ActualParamsCount++;
+                            if (i == 0) parameters.FirstParam = value;
+                            else parameters.SecondParam = value;
                         }
                     }
                     if (!this.Operation.Evaluator(this, ref parameters, ref result)) result.Value = null;
