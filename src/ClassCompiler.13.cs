@@ -40,18 +40,24 @@ namespace Super_Sequencer_Designer
                 string[] monitorPadNames = { "VH", "VP1", "VP2", "VP3", "VP4", "VX1", "VX2", "VX3", "VX4", "VX5" };
                 string[] outputPadNames = { "PDO1", "PDO2", "PDO3", "PDO4", "PDO5", "PDO6", "PDO7", "PDO8", "PDO9", "PDO10" };
 
-                var tables = new List<DataSetPrj.DeviceSequenceDataTable>();
-                foreach (DataSetPrj.DeviceRow devRow in ds.Device)
+                var tables = ds.Device.Select(r => new DataSetPrj.DeviceSequenceDataTable()).ToList();
+                foreach (DataSetPrj.VirtualStateRow state in states)
                 {
-                    var table = new DataSetPrj.DeviceSequenceDataTable();
-                    foreach (DataSetPrj.VirtualStateRow state in states)
-                    {
-                        DataSetPrj.PadRow seqCondPad = ds.Pad.FindByUSERNAME(state.SEQ_COND);
-                        DataSetPrj.DeviceRow tokenDevRow = (seqCondPad != null && seqCondPad.DeviceRow != null) ? seqCondPad.DeviceRow : ds.Device[0];
-                        bool isToken = devRow == tokenDevRow;
-                        bool broadcast = state.SEQ_ENABLE && ds.Device.Count > 1;
+                    DataSetPrj.PadRow seqCondPad = ds.Pad.FindByUSERNAME(state.SEQ_COND);
+                    DataSetPrj.DeviceRow tokenDevRow = (seqCondPad != null && seqCondPad.DeviceRow != null) ? seqCondPad.DeviceRow : ds.Device.FirstOrDefault();
+                    bool broadcast = state.SEQ_ENABLE && ds.Device.Count > 1;
+                    string seqExit = state.GetExitName(ds.SequenceExit);
+                    string toExit = state.GetExitName(ds.TimeOutExit);
+                    string moExit = state.GetExitName(ds.MonitorExit);
+                    DataSetPrj.MonitorConditionRow[] monitorRows = state.GetMonitorConditionRows();
+                    DataSetPrj.OutputSettingsRow[] outputRows = state.GetOutputSettingsRows();
 
-                        DataSetPrj.DeviceSequenceRow row = table.NewDeviceSequenceRow();
+                    for (int d = 0; d < ds.Device.Count; d++)
+                    {
+                        DataSetPrj.DeviceRow devRow = ds.Device[d];
+                        bool isToken = devRow == tokenDevRow;
+
+                        DataSetPrj.DeviceSequenceRow row = tables[d].NewDeviceSequenceRow();
                         row.VS_NAME = state.IsNAMENull() ? string.Empty : state.NAME;
                         row.TOKEN = tokenDevRow.I2C_ADDRESS;
                         row.DUPLICATED = false;
@@ -69,15 +75,15 @@ namespace Super_Sequencer_Designer
                         row.SEQ_COND = row.SEQ_ENABLE ? state.SEQ_COND : string.Empty;
                         row.SEQ_VALUE = state.SEQ_VALUE;
                         row.SEQ_DELAY = state.SEQ_DELAY;
-                        row.SEQ_EXIT = ds.SequenceExit.Where(r => r.VS_ID == state.ID && !r.IsEXIT_VS_NAMENull()).Select(r => r.EXIT_VS_NAME).FirstOrDefault() ?? string.Empty;
+                        row.SEQ_EXIT = seqExit;
 
                         row.TO_ENABLE = state.TIMEOUT_ENABLE;
                         row.TO_DELAY = state.TO_DELAY;
-                        row.TO_EXIT = ds.TimeOutExit.Where(r => r.VS_ID == state.ID && !r.IsEXIT_VS_NAMENull()).Select(r => r.EXIT_VS_NAME).FirstOrDefault() ?? string.Empty;
+                        row.TO_EXIT = toExit;
 
                         row.MO_ENABLE = state.MONITOR_ENABLE;
                         row.MO_ADC_WARNING = state.ADC_WARNING;
-                        row.MO_EXIT = ds.MonitorExit.Where(r => r.VS_ID == state.ID && !r.IsEXIT_VS_NAMENull()).Select(r => r.EXIT_VS_NAME).FirstOrDefault() ?? string.Empty;
+                        row.MO_EXIT = moExit;
                         // '0' OK (or LOW), '1' FAULT (or HIGH), '2' DON'T CARE; a pad without a
                         // condition is not cared for. With monitoring off the string stays empty,
                         // which the hex data reads as nothing monitored.
@@ -87,7 +93,7 @@ namespace Super_Sequencer_Designer
                             foreach (string padName in monitorPadNames)
                             {
                                 DataSetPrj.PadRow padRow = devRow.GetPadRow(padName);
-                                DataSetPrj.MonitorConditionRow monRow = padRow == null ? null : ds.MonitorCondition.FirstOrDefault(r => r.VS_ID == state.ID && r.MON_PAD_USERNAME == padRow.USERNAME);
+                                DataSetPrj.MonitorConditionRow monRow = padRow == null ? null : monitorRows.FirstOrDefault(r => r.MON_PAD_USERNAME == padRow.USERNAME);
                                 row.MO_CONDITION += monRow == null ? "2" : monRow.MON_PAD_VALUE.ToString();
                             }
                         }
@@ -96,13 +102,12 @@ namespace Super_Sequencer_Designer
                         foreach (string padName in outputPadNames)
                         {
                             DataSetPrj.PadRow padRow = devRow.GetPadRow(padName);
-                            DataSetPrj.OutputSettingsRow outRow = padRow == null ? null : ds.OutputSettings.FirstOrDefault(r => r.VS_ID == state.ID && r.PDO_PAD_USERNAME == padRow.USERNAME);
+                            DataSetPrj.OutputSettingsRow outRow = padRow == null ? null : outputRows.FirstOrDefault(r => r.PDO_PAD_USERNAME == padRow.USERNAME);
                             row.OUTPUT += (outRow != null && outRow.PDO_PAD_VALUE == 1) ? "1" : "0";
                         }
 
-                        table.AddDeviceSequenceRow(row);
+                        tables[d].AddDeviceSequenceRow(row);
                     }
-                    tables.Add(table);
                 }
 
                 devSeqTables = tables;
@@ -188,20 +193,9 @@ namespace Super_Sequencer_Designer
         /// </summary>
         private static byte[] GetAdm1266SequenceData(TreeNode<DataRow> sequenceNode, bool isTokenDevice)
         {
-            var sequenceNodes = new List<TreeNode<DataRow>> { sequenceNode };
-            sequenceNodes.AddRange(sequenceNode.Children.Where(n => n.Value is DataSetPrj.Adm1266SequenceRow));
-
-            // Step numbers in the step table, which Goto actions jump to.
-            var stepNumbers = new Dictionary<DataSetPrj.Adm1266StepRow, int>();
-            int stepNumber = 0;
-            foreach (var seqNode in sequenceNodes)
-            {
-                stepNumber++;
-                foreach (var stepNode in seqNode.Children.Where(n => n.Value is DataSetPrj.Adm1266StepRow))
-                {
-                    stepNumbers[(DataSetPrj.Adm1266StepRow)stepNode.Value] = stepNumber++;
-                }
-            }
+            var sequenceNodes = GetAdm1266SequenceNodes(sequenceNode);
+            // Goto actions jump to a step by its number in the step table.
+            var tableSteps = GetAdm1266TableSteps(sequenceNode);
 
             byte permanentStep = (byte)(isTokenDevice ? 0 : 1 << 2);
             var sequenceData = new List<byte>();
@@ -234,7 +228,7 @@ namespace Super_Sequencer_Designer
                     actions.AddRange(new byte[groupNodes.Length][]);
                     for (int i = 0; i < groupNodes.Length; i++)
                     {
-                        AddAdm1266ActionData(actions, rules, i, groupNodes[i], stepNumbers, ref forTimerIndex);
+                        AddAdm1266ActionData(actions, rules, i, groupNodes[i], tableSteps, ref forTimerIndex);
                     }
 
                     stepData.AddRange(new byte[] { (byte)(permanentStep | (groupNodes.Length << 3)), 0, (byte)actionData.Count, (byte)(actionData.Count >> 8), (byte)ruleData.Count, (byte)(ruleData.Count >> 8) });
@@ -246,7 +240,7 @@ namespace Super_Sequencer_Designer
             int stepCount = stepData.Count / 6;
             var data = new List<byte>
             {
-                (byte)sequenceNodes.Count, (byte)(sequenceNodes.Count - 1),
+                (byte)sequenceNodes.Length, (byte)(sequenceNodes.Length - 1),
                 (byte)stepCount, (byte)(stepCount >> 8),
                 (byte)actionData.Count, (byte)(actionData.Count >> 8),
                 (byte)ruleData.Count, (byte)(ruleData.Count >> 8)
@@ -263,14 +257,14 @@ namespace Super_Sequencer_Designer
         /// and the branches of an IF get slots of their own at the end, each block in a row.
         /// </summary>
         private static void AddAdm1266ActionData(List<byte[]> actions, List<byte[]> rules, int slot, TreeNode<DataRow> node,
-                                                 Dictionary<DataSetPrj.Adm1266StepRow, int> stepNumbers, ref int forTimerIndex)
+                                                 List<DataSetPrj.Adm1266StepRow> tableSteps, ref int forTimerIndex)
         {
             var actionRow = (DataSetPrj.Adm1266ActionRow)node.Value;
             var subActionNodes = node.Children.Where(n => n.Value is DataSetPrj.Adm1266ActionRow).ToArray();
 
             if (actionRow.ActionUIType == Adm1266ActionUIType.Group)
             {
-                AddAdm1266GroupActionData(actions, rules, slot, actionRow.GroupStatus, subActionNodes, stepNumbers, ref forTimerIndex);
+                AddAdm1266GroupActionData(actions, rules, slot, actionRow.GroupStatus, subActionNodes, tableSteps, ref forTimerIndex);
             }
             else if (actionRow.IsRuleAction)
             {
@@ -304,7 +298,7 @@ namespace Super_Sequencer_Designer
                 actions.AddRange(new byte[usedBranches.Length][]);
                 for (int i = 0; i < usedBranches.Length; i++)
                 {
-                    AddAdm1266GroupActionData(actions, rules, branchSlot + i, (int)Adm1266ActionGroupType.Common, usedBranches[i], stepNumbers, ref forTimerIndex);
+                    AddAdm1266GroupActionData(actions, rules, branchSlot + i, (int)Adm1266ActionGroupType.Common, usedBranches[i], tableSteps, ref forTimerIndex);
                 }
             }
             else if (actionRow.ActionUIType == Adm1266ActionUIType.MultiplePdioGpio)
@@ -331,14 +325,16 @@ namespace Super_Sequencer_Designer
                      actionRow.ActionUIType == Adm1266ActionUIType.SetTimer)
             {
                 // The high nibble is the operation: 0 stop, 1 start, 2 set. A set carries the scale
-                // index in its low 4 bits and the count above, the timer word of a rule shifted
-                // down by its 6 flag and index bits.
+                // index in its low 4 bits and the count above, as in the timer word of a rule.
                 int timerAct = actionRow.ActionUIType == Adm1266ActionUIType.StopTimer ? 0 : actionRow.ActionUIType == Adm1266ActionUIType.StartTimer ? 1 : 2;
                 int countAndFreq = 0;
                 if (actionRow.ActionUIType == Adm1266ActionUIType.SetTimer)
                 {
-                    byte[] timerData = CreateRuleTimerData(null, 0, actionRow.TimerValue);
-                    countAndFreq = (timerData[2] | (timerData[3] << 8)) >> 6;
+                    int freq;
+                    double freqFactor;
+                    int freqPow;
+                    TimerValueConverter.GetScaleValue(actionRow.TimerValue, out freq, out freqFactor, out freqPow);
+                    countAndFreq = (freqPow << 4) | freq;
                 }
                 actions[slot] = new byte[] { (byte)Adm1266ActionType.Timer, (byte)(timerAct << 4), (byte)countAndFreq, (byte)(countAndFreq >> 8) };
             }
@@ -348,11 +344,8 @@ namespace Super_Sequencer_Designer
             }
             else if (actionRow.ActionUIType == Adm1266ActionUIType.Goto)
             {
-                int targetStep;
-                if (actionRow.SeqStepRow == null || !stepNumbers.TryGetValue(actionRow.SeqStepRow, out targetStep))
-                {
-                    targetStep = 0;
-                }
+                // A missing step (or none) jumps to step 0.
+                int targetStep = Math.Max(0, tableSteps.IndexOf(actionRow.SeqStepRow));
                 actions[slot] = new byte[] { (byte)Adm1266ActionType.Jump, (byte)actionRow.GetGotoActionIndex(), (byte)targetStep, (byte)(targetStep >> 8) };
             }
             else
@@ -362,14 +355,14 @@ namespace Super_Sequencer_Designer
         }
 
         private static void AddAdm1266GroupActionData(List<byte[]> actions, List<byte[]> rules, int slot, int groupStatus, TreeNode<DataRow>[] subActionNodes,
-                                                      Dictionary<DataSetPrj.Adm1266StepRow, int> stepNumbers, ref int forTimerIndex)
+                                                      List<DataSetPrj.Adm1266StepRow> tableSteps, ref int forTimerIndex)
         {
             int offset = actions.Count;
             actions[slot] = new byte[] { (byte)Adm1266ActionType.Group, (byte)groupStatus, (byte)subActionNodes.Length, (byte)offset };
             actions.AddRange(new byte[subActionNodes.Length][]);
             for (int i = 0; i < subActionNodes.Length; i++)
             {
-                AddAdm1266ActionData(actions, rules, offset + i, subActionNodes[i], stepNumbers, ref forTimerIndex);
+                AddAdm1266ActionData(actions, rules, offset + i, subActionNodes[i], tableSteps, ref forTimerIndex);
             }
         }
 
@@ -389,11 +382,9 @@ namespace Super_Sequencer_Designer
                     break;
 
                 case Adm1266RuleUIType.GpioPdio:
-                case Adm1266RuleUIType.Signal:
-                    {
-                        DataSetPrj.PadRow padRow = ruleRow.RuleUIType == Adm1266RuleUIType.Signal ? ruleRow.SupplyRailRow.PadRowByENABLE_PAD : ruleRow.PadRow;
-                        rules[slot] = new byte[] { (byte)(padRow.IsGpioPad ? Adm1266RuleType.Gpio : Adm1266RuleType.Pdio), padRow.GetPdioGpioIndex(), (byte)ruleRow.DigitalStatus, 0 };
-                    }
+                    // Signal rules are GpioPdio rules on their control pad by now
+                    // (TransformAdm1266CompileTree).
+                    rules[slot] = new byte[] { (byte)(ruleRow.PadRow.IsGpioPad ? Adm1266RuleType.Gpio : Adm1266RuleType.Pdio), ruleRow.PadRow.GetPdioGpioIndex(), (byte)ruleRow.DigitalStatus, 0 };
                     break;
 
                 case Adm1266RuleUIType.Var:
@@ -487,13 +478,7 @@ namespace Super_Sequencer_Designer
                 }
             }
 
-            // The steps in step table order, with the step 0 of each sequence as null.
-            var tableSteps = new List<DataSetPrj.Adm1266StepRow>();
-            foreach (var sequenceNode in rootSequenceNodes)
-            {
-                tableSteps.Add(null);
-                tableSteps.AddRange(sequenceNode.Children.Select(n => n.Value).OfType<DataSetPrj.Adm1266StepRow>());
-            }
+            var tableSteps = GetAdm1266TableSteps(root);
             foreach (var actionRow in root.GetBfsFlattenNodes(n => n.Value as DataSetPrj.Adm1266ActionRow).Where(r => r != null && r.ActionUIType == Adm1266ActionUIType.Goto))
             {
                 if (actionRow.SequenceJumpIndex < tableSteps.Count && tableSteps[actionRow.SequenceJumpIndex] != null)
@@ -518,6 +503,21 @@ namespace Super_Sequencer_Designer
             var sequenceNodes = new List<TreeNode<DataRow>> { tree };
             sequenceNodes.AddRange(tree.Children.Where(n => n.Value is DataSetPrj.Adm1266SequenceRow));
             return sequenceNodes.ToArray();
+        }
+
+        /// <summary>
+        /// The steps of a tree in step table order, with the step 0 of each sequence as null; a
+        /// step's index is its step number.
+        /// </summary>
+        private static List<DataSetPrj.Adm1266StepRow> GetAdm1266TableSteps(TreeNode<DataRow> tree)
+        {
+            var tableSteps = new List<DataSetPrj.Adm1266StepRow>();
+            foreach (var sequenceNode in GetAdm1266SequenceNodes(tree))
+            {
+                tableSteps.Add(null);
+                tableSteps.AddRange(sequenceNode.Children.Select(n => n.Value).OfType<DataSetPrj.Adm1266StepRow>());
+            }
+            return tableSteps;
         }
 
         /// <summary>

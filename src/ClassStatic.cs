@@ -17,7 +17,8 @@ namespace Super_Sequencer_Designer
 {
     /// <summary>
     /// The program's shared settings, instances and helpers. Several helpers are extension
-    /// methods (EnqueueRange, ToDisplayString, ToTruncatedString, ApplyUnifiedStyle).
+    /// methods (EnqueueRange, ToDisplayString, ToTruncatedString, ApplyUnifiedStyle and the other
+    /// grid helpers).
     /// </summary>
     public static class ClassStatic
     {
@@ -535,6 +536,24 @@ namespace Super_Sequencer_Designer
             System.Windows.Forms.MessageBox.Show(ex.GetSimpleExceptionText(), APP_NAME, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
+        /// <summary>
+        /// Runs a job between clearing and showing the application messages. An exception is
+        /// shown wrapped in failure, or as it is without one.
+        /// </summary>
+        public static void RunWithMessages(string failure, Action job)
+        {
+            try
+            {
+                AppMessage.Clean();
+                job();
+                AppMessage.ShowMessages();
+            }
+            catch (Exception ex)
+            {
+                ShowException(failure == null ? ex : new Exception(failure, ex));
+            }
+        }
+
         public static DialogResult MessageBox(string text, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             return System.Windows.Forms.MessageBox.Show(MainWindow, text, APP_NAME, buttons, icon);
@@ -558,6 +577,65 @@ namespace Super_Sequencer_Designer
             // A fixed header height, so the callers' ColumnHeadersHeight holds.
             dgv.ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
             dgv.RowHeadersVisible = false;
+        }
+
+        /// <summary>
+        /// Adds a column of type T bound to the data property, with its header text; with named
+        /// the column is named after the property, so it can be found by it. The caller sets the
+        /// rest.
+        /// </summary>
+        public static T AddBoundColumn<T>(this DataGridView dgv, string headerText, string dataPropertyName, bool named = false) where T : DataGridViewColumn, new()
+        {
+            T column = new T();
+            column.HeaderText = headerText;
+            column.DataPropertyName = dataPropertyName;
+            if (named)
+            {
+                column.Name = dataPropertyName;
+            }
+            dgv.Columns.Add(column);
+            return column;
+        }
+
+        /// <summary>
+        /// The data row of the grid's current row, or null when there is none or it is not a T.
+        /// </summary>
+        public static T CurrentBoundRow<T>(this DataGridView dgv) where T : DataRow
+        {
+            DataRowView view = dgv.CurrentRow == null ? null : dgv.CurrentRow.DataBoundItem as DataRowView;
+            return view == null ? null : view.Row as T;
+        }
+
+        /// <summary>
+        /// Choices and check boxes take effect when picked, not when the cell is left; text cells
+        /// are committed as usual.
+        /// </summary>
+        public static void CommitNonTextEdits(this DataGridView dgv)
+        {
+            dgv.CurrentCellDirtyStateChanged += (s, e) =>
+            {
+                if (dgv.IsCurrentCellDirty && !(dgv.CurrentCell is DataGridViewTextBoxCell))
+                {
+                    dgv.CommitEdit(DataGridViewDataErrorContexts.Commit);
+                }
+            };
+        }
+
+        /// <summary>
+        /// The property grids' common line colour. With refreshOnChange a changed value refreshes
+        /// the grid and expands it again, so settings that show or hide with it follow.
+        /// </summary>
+        public static void ApplyUnifiedStyle(this PropertyGrid grid, bool refreshOnChange)
+        {
+            grid.LineColor = PROPERTYGRID_LINE_COLOR;
+            if (refreshOnChange)
+            {
+                grid.PropertyValueChanged += (s, e) =>
+                {
+                    grid.Refresh();
+                    grid.ExpandAllGridItems();
+                };
+            }
         }
 
         #endregion
@@ -592,6 +670,14 @@ namespace Super_Sequencer_Designer
         public static T[] GetValidRows<T>(IEnumerable<T> rows) where T : DataRow
         {
             return rows.Where(r => r.RowState != DataRowState.Deleted && r.RowState != DataRowState.Detached).ToArray();
+        }
+
+        /// <summary>
+        /// The last part of a bit field's full name, without its register path.
+        /// </summary>
+        public static string GetBitFieldShortName(string fullName)
+        {
+            return fullName.Substring(fullName.LastIndexOf(':') + 1);
         }
 
         /// <summary>
@@ -669,20 +755,75 @@ namespace Super_Sequencer_Designer
                 {
                     continue;
                 }
-                target.Add(new CustomPropertyDescriptor(bitField.ObjectMap + "." + bitField.ObjectProperty)
-                {
-                    CategoryExpression = category == null ? bitField.CategoryExpression : ValueExpression.Create(category),
-                    DescriptionExpression = bitField.DescriptionExpression,
-                    DisplayNameExpression = bitField.DisplayNameExpression,
-                    IsReadOnlyExpression = bitField.IsReadOnlyExpression,
-                    EditorTypeExpression = bitField.EditorTypeExpression,
-                    EditorParametersExpression = bitField.EditorParametersExpression,
-                    ValueExpression = bitField.ValueExpression,
-                    ValueFormatterExpression = bitField.ValueFormatterExpression,
-                    OrderExpression = bitField.OrderExpression,
-                    VisibleExpression = singleSelection ? visible : null
-                });
+                target.Add(CreateBitFieldProperty(bitField, bitField.ObjectMap + "." + bitField.ObjectProperty,
+                    category == null ? bitField.CategoryExpression : ValueExpression.Create(category),
+                    bitField.DisplayNameExpression, singleSelection ? visible : null));
             }
+        }
+
+        /// <summary>
+        /// Adds a property for each named bit field of the device that its definition maps to the
+        /// view (bit fields without a view map are left out). The property edits the bit field's
+        /// setting, and shows while the view map is enabled and visible. A bit field whose view
+        /// map names a property ClassObjectProperty does not know is shown by the last part of its
+        /// name.
+        /// </summary>
+        public static void AddBitFieldProperties(ClassCustom target, DataSetPrj.DeviceRow devRow, string category, params string[] bitFieldFullNames)
+        {
+            foreach (string fullName in bitFieldFullNames)
+            {
+                DataSetDev.UIViewMapRow mapRow = devRow.DataSetDevice.UIViewMap.FirstOrDefault(m => m.BitFieldFullName == fullName);
+                if (mapRow == null)
+                {
+                    continue;
+                }
+
+                ClassBitField bitField = ClassBitField.GetOrCreate(mapRow, devRow);
+                ValueExpression displayName = bitField.DisplayNameExpression;
+                if (ClassObjectProperty.Get(bitField.ObjectProperty) == ClassObjectProperty.NOT_FOUND)
+                {
+                    displayName = ValueExpression.Create(GetBitFieldShortName(fullName));
+                }
+
+                // The name holds the device, so the same bit field of two devices gives two
+                // properties.
+                target.Add(CreateBitFieldProperty(bitField, devRow.ID + "." + fullName, ValueExpression.Create(category),
+                    displayName, ValueExpression.Create(() => bitField.IsUiViewMapEnable && bitField.IsUiViewMapVisible)));
+            }
+        }
+
+        /// <summary>
+        /// The named bit fields of every ADM1266 device, each device under its own category.
+        /// </summary>
+        public static ClassCustom CreateAdm1266DeviceProperties(DataSetPrj prj, params string[] bitFieldFullNames)
+        {
+            ClassCustom prop = new ClassCustom();
+            foreach (DataSetPrj.DeviceRow devRow in prj.Device.Where(d => d.isAdm1266Compatible()))
+            {
+                AddBitFieldProperties(prop, devRow, devRow.DisplayText, bitFieldFullNames);
+            }
+            return prop;
+        }
+
+        /// <summary>
+        /// A property that shows and edits a bit field, under the given name, category, display
+        /// name and visibility; the rest comes from the bit field.
+        /// </summary>
+        private static CustomPropertyDescriptor CreateBitFieldProperty(ClassBitField bitField, string name, ValueExpression category, ValueExpression displayName, ValueExpression visible)
+        {
+            return new CustomPropertyDescriptor(name)
+            {
+                CategoryExpression = category,
+                DescriptionExpression = bitField.DescriptionExpression,
+                DisplayNameExpression = displayName,
+                IsReadOnlyExpression = bitField.IsReadOnlyExpression,
+                EditorTypeExpression = bitField.EditorTypeExpression,
+                EditorParametersExpression = bitField.EditorParametersExpression,
+                ValueExpression = bitField.ValueExpression,
+                ValueFormatterExpression = bitField.ValueFormatterExpression,
+                OrderExpression = bitField.OrderExpression,
+                VisibleExpression = visible
+            };
         }
 
         /// <summary>

@@ -22,9 +22,6 @@ namespace Super_Sequencer_Designer
         /// </summary>
         public List<DataSetPrj.DeviceSequenceDataTable> devSeqTables;
 
-        private List<string> seqCondOptions = new List<string>();
-        private List<string> exitOptions = new List<string>();
-
         public FormAdm1260Sequence()
         {
             InitializeComponent();
@@ -45,12 +42,7 @@ namespace Super_Sequencer_Designer
             AddCheckBoxColumn(dgvStates, ClassObjectProperty.VS_BBWRITE_ENABLE);
             AddCheckBoxColumn(dgvStates, ClassObjectProperty.VS_ADCRR_ENABLE);
             AddCheckBoxColumn(dgvStates, ClassObjectProperty.VS_SEQ_ENABLE);
-            DataGridViewComboBoxColumn seqCondColumn = new DataGridViewComboBoxColumn();
-            seqCondColumn.HeaderText = ClassObjectProperty.VS_SEQ_COND.DisplayName;
-            seqCondColumn.DataPropertyName = ClassObjectProperty.VS_SEQ_COND.Name;
-            seqCondColumn.Name = seqCondColumn.DataPropertyName;
-            seqCondColumn.FlatStyle = FlatStyle.Flat;
-            dgvStates.Columns.Add(seqCondColumn);
+            dgvStates.AddBoundColumn<DataGridViewComboBoxColumn>(ClassObjectProperty.VS_SEQ_COND.DisplayName, ClassObjectProperty.VS_SEQ_COND.Name, true).FlatStyle = FlatStyle.Flat;
             AddOptionsColumn(dgvStates, ClassObjectProperty.VS_SEQ_VALUE, ClassAdmChip.Adm1260_SeqSupplyOptions);
             AddOptionsColumn(dgvStates, ClassObjectProperty.VS_SEQ_DELAY, ClassAdmChip.Adm1260_SeqDelayOptions);
             AddCheckBoxColumn(dgvStates, ClassObjectProperty.VS_TO_ENABLE);
@@ -92,14 +84,7 @@ namespace Super_Sequencer_Designer
                 else if (e.RowIndex >= 0 && dgvStates.Columns[e.ColumnIndex].Name == ClassObjectProperty.VS_NAME.Name)
                 {
                     var stateRow = StateRowAt(e.RowIndex);
-                    var prj = ClassStatic.DbWrapper.DsPrj;
-                    foreach (DataTable exitTable in new DataTable[] { prj.SequenceExit, prj.TimeOutExit, prj.MonitorExit })
-                    {
-                        foreach (DataRow exitRow in exitTable.Rows.Cast<DataRow>().Where(r => nameBeforeEdit != null && r["EXIT_VS_NAME"] as string == nameBeforeEdit).ToArray())
-                        {
-                            exitRow["EXIT_VS_NAME"] = stateRow.IsNAMENull() ? string.Empty : stateRow.NAME;
-                        }
-                    }
+                    ClassStatic.DbWrapper.DsPrj.VirtualState.RenameExits(nameBeforeEdit, stateRow.IsNAMENull() ? string.Empty : stateRow.NAME);
                     LoadExitOptions();
                 }
             };
@@ -151,7 +136,7 @@ namespace Super_Sequencer_Designer
                 {
                     return;
                 }
-                RemoveStateRow(stateRow);
+                ClassStatic.DbWrapper.DsPrj.VirtualState.RemoveStateRow(stateRow);
                 LoadExitOptions();
             };
 
@@ -182,34 +167,21 @@ namespace Super_Sequencer_Designer
 
         private static void AddTextColumn(DataGridView dgv, ClassObjectProperty property, bool readOnly)
         {
-            DataGridViewColumn column = new DataGridViewTextBoxColumn();
-            column.HeaderText = property.DisplayName;
-            column.DataPropertyName = property.Name;
-            column.Name = column.DataPropertyName;
-            column.ReadOnly = readOnly;
-            dgv.Columns.Add(column);
+            dgv.AddBoundColumn<DataGridViewTextBoxColumn>(property.DisplayName, property.Name, true).ReadOnly = readOnly;
         }
 
         private static void AddCheckBoxColumn(DataGridView dgv, ClassObjectProperty property)
         {
-            DataGridViewColumn column = new DataGridViewCheckBoxColumn();
-            column.HeaderText = property.DisplayName;
-            column.DataPropertyName = property.Name;
-            column.Name = column.DataPropertyName;
-            dgv.Columns.Add(column);
+            dgv.AddBoundColumn<DataGridViewCheckBoxColumn>(property.DisplayName, property.Name, true);
         }
 
         private static void AddOptionsColumn(DataGridView dgv, ClassObjectProperty property, Dictionary<int, string> options)
         {
-            DataGridViewComboBoxColumn column = new DataGridViewComboBoxColumn();
-            column.HeaderText = property.DisplayName;
-            column.DataPropertyName = property.Name;
-            column.Name = column.DataPropertyName;
+            DataGridViewComboBoxColumn column = dgv.AddBoundColumn<DataGridViewComboBoxColumn>(property.DisplayName, property.Name, true);
             column.FlatStyle = FlatStyle.Flat;
             column.DataSource = options.ToList();
             column.DisplayMember = "Value";
             column.ValueMember = "Key";
-            dgv.Columns.Add(column);
         }
 
         private static void SetOptions(DataGridViewComboBoxCell cell, Dictionary<int, string> options)
@@ -233,7 +205,7 @@ namespace Super_Sequencer_Designer
 
         private DataSetPrj.VirtualStateRow SelectedStateRow
         {
-            get { return dgvStates.CurrentRow == null ? null : StateRowAt(dgvStates.CurrentRow.Index); }
+            get { return dgvStates.CurrentBoundRow<DataSetPrj.VirtualStateRow>(); }
         }
 
         private DataSetPrj.VirtualStateRow StateRowAt(int rowIndex)
@@ -256,7 +228,7 @@ namespace Super_Sequencer_Designer
             }
 
             // The sequence condition is a supply or digital input pin, or SMBus Jump; empty is none.
-            seqCondOptions.Clear();
+            var seqCondOptions = new List<string>();
             seqCondOptions.Add(string.Empty);
             seqCondOptions.AddRange(prj.Pad.Where(p => p.IsDeviceSupplyPad || p.isDeviceDigitalInputPad).Select(p => p.USERNAME));
             seqCondOptions.Add(ClassAdmChip.Adm1260_SmbusJump);
@@ -272,7 +244,7 @@ namespace Super_Sequencer_Designer
 
         private void LoadExitOptions()
         {
-            exitOptions.Clear();
+            var exitOptions = new List<string>();
             exitOptions.Add(string.Empty);
             exitOptions.AddRange(ClassStatic.DbWrapper.DsPrj.VirtualState.Where(r => !r.IsNAMENull() && r.NAME != string.Empty).Select(r => r.NAME));
             foreach (ComboBox cb in new[] { cbSeqExit, cbTimeoutExit, cbMonitorExit })
@@ -296,20 +268,9 @@ namespace Super_Sequencer_Designer
             var prj = ClassStatic.DbWrapper.DsPrj;
             dgvMonitor.DataSource = new DataView(prj.MonitorCondition, "VS_ID = " + stateRow.ID, string.Empty, DataViewRowState.CurrentRows);
             dgvOutputs.DataSource = new DataView(prj.OutputSettings, "VS_ID = " + stateRow.ID, string.Empty, DataViewRowState.CurrentRows);
-            cbSeqExit.SelectedItem = GetExit(prj.SequenceExit, stateRow);
-            cbTimeoutExit.SelectedItem = GetExit(prj.TimeOutExit, stateRow);
-            cbMonitorExit.SelectedItem = GetExit(prj.MonitorExit, stateRow);
-        }
-
-        /// <summary>
-        /// The exit state name of stateRow in an exit table (SequenceExit, TimeOutExit or
-        /// MonitorExit), empty for none.
-        /// </summary>
-        private static string GetExit(DataTable exitTable, DataSetPrj.VirtualStateRow stateRow)
-        {
-            var exitRow = exitTable.Rows.Cast<DataRow>()
-                .FirstOrDefault(r => r["VS_ID"] is int && (int)r["VS_ID"] == stateRow.ID);
-            return exitRow == null || exitRow["EXIT_VS_NAME"] is DBNull ? string.Empty : (string)exitRow["EXIT_VS_NAME"];
+            cbSeqExit.SelectedItem = stateRow.GetExitName(prj.SequenceExit);
+            cbTimeoutExit.SelectedItem = stateRow.GetExitName(prj.TimeOutExit);
+            cbMonitorExit.SelectedItem = stateRow.GetExitName(prj.MonitorExit);
         }
 
         private void SetExit(DataTable exitTable, ComboBox cb)
@@ -317,50 +278,8 @@ namespace Super_Sequencer_Designer
             var stateRow = SelectedStateRow;
             if (stateRow != null)
             {
-                SetExit(exitTable, stateRow, (string)cb.SelectedItem ?? string.Empty);
+                ClassStatic.DbWrapper.DsPrj.VirtualState.SetExit(exitTable, stateRow, (string)cb.SelectedItem ?? string.Empty);
             }
-        }
-
-        /// <summary>
-        /// Sets the exit of stateRow in an exit table, adding its row on first use.
-        /// </summary>
-        public static void SetExit(DataTable exitTable, DataSetPrj.VirtualStateRow stateRow, string exitStateName)
-        {
-            var exitRow = exitTable.Rows.Cast<DataRow>()
-                .FirstOrDefault(r => r["VS_ID"] is int && (int)r["VS_ID"] == stateRow.ID);
-            if (exitRow == null)
-            {
-                exitRow = exitTable.NewRow();
-                exitRow["VS_ID"] = stateRow.ID;
-                exitRow["EXIT_VS_NAME"] = exitStateName;
-                exitTable.Rows.Add(exitRow);
-            }
-            else
-            {
-                exitRow["EXIT_VS_NAME"] = exitStateName;
-            }
-        }
-
-        /// <summary>
-        /// Removes a state; its monitor conditions, outputs and exits go with it through the
-        /// relations. Exits of other states that led to it lead nowhere afterwards.
-        /// </summary>
-        public static void RemoveStateRow(DataSetPrj.VirtualStateRow stateRow)
-        {
-            var prj = (DataSetPrj)stateRow.Table.DataSet;
-            DataTable[] exitTables = { prj.SequenceExit, prj.TimeOutExit, prj.MonitorExit };
-            if (!stateRow.IsNAMENull())
-            {
-                foreach (DataTable exitTable in exitTables)
-                {
-                    foreach (DataRow exitRow in exitTable.Rows.Cast<DataRow>()
-                        .Where(r => r["EXIT_VS_NAME"] as string == stateRow.NAME).ToArray())
-                    {
-                        exitRow["EXIT_VS_NAME"] = string.Empty;
-                    }
-                }
-            }
-            prj.VirtualState.RemoveVirtualStateRow(stateRow);
         }
     }
 }

@@ -82,26 +82,21 @@ namespace Super_Sequencer_Designer
         /// </summary>
         public static bool GenerateStates(DataSetPrj prj, int seqDelay, bool timeoutEnable, int timeoutDelay, bool monitorRails)
         {
-            var rails = prj.SupplyRail
-                .Where(r => !r.IsSignal && !r.IsEmptyRail && !r.EnablePadIsEmpty && !r.MonitorPadIsEmpty)
-                .OrderBy(r => r.DISPLAY_ORDER).ThenBy(r => r.ID)
-                .ToArray();
+            var rails = prj.SupplyRail.GetSequencableRails();
             if (rails.Length == 0)
             {
-                AppMessage.Raise(AppMessageType.InstantError, "There is no supply rail with a control pin and a monitor pin to sequence.");      //LNG
                 return false;
             }
 
             foreach (var stateRow in prj.VirtualState.Where(r => r.IsNAMENull() || (r.NAME != string.Empty && !r.IsAdm1260PredefinedState)).ToArray())
             {
-                FormAdm1260Sequence.RemoveStateRow(stateRow);
+                prj.VirtualState.RemoveStateRow(stateRow);
             }
 
             var names = rails.Select(r => "Power Up " + r.NAME).Concat(new[] { "Power Good" }).ToArray();
             for (int i = 0; i <= rails.Length; i++)
             {
-                prj.VirtualState.addState(names[i]);
-                var stateRow = prj.VirtualState.First(r => !r.IsNAMENull() && r.NAME == names[i]);
+                var stateRow = prj.VirtualState.addState(names[i]);
                 bool isPowerGood = i == rails.Length;
 
                 SetOutputs(prj, stateRow, rails, rails.Take(i + 1));
@@ -112,11 +107,11 @@ namespace Super_Sequencer_Designer
                     stateRow.SEQ_COND = rails[i].MONITOR_PAD;
                     stateRow.SEQ_VALUE = 0;
                     stateRow.SEQ_DELAY = seqDelay;
-                    FormAdm1260Sequence.SetExit(prj.SequenceExit, stateRow, names[i + 1]);
+                    prj.VirtualState.SetExit(prj.SequenceExit, stateRow, names[i + 1]);
 
                     stateRow.TIMEOUT_ENABLE = timeoutEnable;
                     stateRow.TO_DELAY = timeoutDelay;
-                    FormAdm1260Sequence.SetExit(prj.TimeOutExit, stateRow, timeoutEnable ? ClassAdmChip.Adm1260_SystemFault : string.Empty);
+                    prj.VirtualState.SetExit(prj.TimeOutExit, stateRow, timeoutEnable ? ClassAdmChip.Adm1260_SystemFault : string.Empty);
                 }
 
                 // OK (0) for the monitor pins of the rails already up, don't care (2) for the rest.
@@ -126,7 +121,7 @@ namespace Super_Sequencer_Designer
                 {
                     monRow.MON_PAD_VALUE = stateRow.MONITOR_ENABLE && watched.Contains(monRow.MON_PAD_USERNAME) ? 0 : 2;
                 }
-                FormAdm1260Sequence.SetExit(prj.MonitorExit, stateRow, stateRow.MONITOR_ENABLE ? ClassAdmChip.Adm1260_SystemFault : string.Empty);
+                prj.VirtualState.SetExit(prj.MonitorExit, stateRow, stateRow.MONITOR_ENABLE ? ClassAdmChip.Adm1260_SystemFault : string.Empty);
             }
 
             var faultRow = prj.VirtualState.FirstOrDefault(r => r.IsAdm1260PredefinedState);

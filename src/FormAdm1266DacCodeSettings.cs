@@ -28,46 +28,30 @@ namespace Super_Sequencer_Designer
             dgv.ColumnHeadersHeight = (int)(40 * ClassStatic.DpiScaler);
             dgv.MultiSelect = false;
 
-            clmDac = new DataGridViewComboBoxColumn();
+            clmDac = dgv.AddBoundColumn<DataGridViewComboBoxColumn>("DAC", "PadId");
             clmDac.ReadOnly = true;
-            clmDac.HeaderText = "DAC";
-            clmDac.DataPropertyName = "PadId";
             clmDac.ValueMember = "ID";
             clmDac.DisplayMember = "USERNAME";
             clmDac.DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing;
-            dgv.Columns.Add(clmDac);
 
-            DataGridViewCheckBoxColumn enableColumn = new DataGridViewCheckBoxColumn();
-            enableColumn.HeaderText = "Enable";
-            enableColumn.DataPropertyName = "Enable";
-            dgv.Columns.Add(enableColumn);
-
-            AddTextColumn("Range", "Range");
+            dgv.AddBoundColumn<DataGridViewCheckBoxColumn>("Enable", "Enable");
+            dgv.AddBoundColumn<DataGridViewTextBoxColumn>("Range", "Range");
 
             // The code index is 1-based, 1 to 16.
-            DataGridViewComboBoxColumn indexColumn = new DataGridViewComboBoxColumn();
-            indexColumn.HeaderText = "Selected Code";
-            indexColumn.DataPropertyName = "SelectedCodeIndex";
+            DataGridViewComboBoxColumn indexColumn = dgv.AddBoundColumn<DataGridViewComboBoxColumn>("Selected Code", "SelectedCodeIndex");
             indexColumn.FlatStyle = FlatStyle.Flat;
             indexColumn.ValueType = typeof(int);
             for (int i = 1; i <= 16; i++)
             {
                 indexColumn.Items.Add(i);
             }
-            dgv.Columns.Add(indexColumn);
 
             for (int i = 1; i <= 16; i++)
             {
-                AddTextColumn("Code" + i, "Code " + i);
+                dgv.AddBoundColumn<DataGridViewTextBoxColumn>("Code " + i, "Code" + i);
             }
 
-            dgv.CurrentCellDirtyStateChanged += (s, e) =>
-            {
-                if (dgv.IsCurrentCellDirty && !(dgv.CurrentCell is DataGridViewTextBoxCell))
-                {
-                    dgv.CommitEdit(DataGridViewDataErrorContexts.Commit);
-                }
-            };
+            dgv.CommitNonTextEdits();
 
             llAdd.LinkClicked += (s, e) =>
             {
@@ -80,27 +64,22 @@ namespace Super_Sequencer_Designer
             };
             llRemove.LinkClicked += (s, e) =>
             {
-                if (dgv.CurrentRow != null && dgv.CurrentRow.DataBoundItem is DataRowView)
+                DataSetPrj.Adm1266DacCodeRow row = dgv.CurrentBoundRow<DataSetPrj.Adm1266DacCodeRow>();
+                if (row != null)
                 {
-                    RemoveDacCode((DataSetPrj.Adm1266DacCodeRow)((DataRowView)dgv.CurrentRow.DataBoundItem).Row);
+                    RemoveDacCode(row);
                     UpdateDacPadChoices();
                 }
             };
             llRead.LinkClicked += (s, e) =>
             {
-                try
+                ClassStatic.RunWithMessages(null, () =>
                 {
-                    AppMessage.Clean();
                     foreach (DataSetPrj.Adm1266DacCodeRow row in ClassStatic.GetValidRows(ClassStatic.DbWrapper.DsPrj.Adm1266DacCode))
                     {
                         ClassAdmChip.Read1266DacCode(row);
                     }
-                    AppMessage.ShowMessages();
-                }
-                catch (Exception ex)
-                {
-                    ClassStatic.ShowException(ex);
-                }
+                });
             };
             llRead.Enabled = ClassDongle.IsOnlineMode;
             ClassDongle.OnlineModeChanged += (isOnline) => { llRead.Enabled = isOnline; };
@@ -121,14 +100,6 @@ namespace Super_Sequencer_Designer
         }
 
         private DataGridViewComboBoxColumn clmDac;
-
-        private void AddTextColumn(string dataPropertyName, string headerText)
-        {
-            DataGridViewColumn column = new DataGridViewTextBoxColumn();
-            column.HeaderText = headerText;
-            column.DataPropertyName = dataPropertyName;
-            dgv.Columns.Add(column);
-        }
 
         private void Bind()
         {

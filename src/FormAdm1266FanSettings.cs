@@ -34,31 +34,20 @@ namespace Super_Sequencer_Designer
             AddEnumColumn(typeof(Adm1266FanType), "FanType", "Fan Type");
             AddEnumColumn(typeof(Adm1266FanSpeedMode), "SpeedMode", "Speed Mode");
             AddEnumColumn(typeof(Adm1266FanTemperatureSensorSource), "TemperatureSensorSource", "Temperature Sensor");
-            AddTextColumn(dgvFans, "PwmFrequency", "PWM Frequency (Hz)");
-            AddTextColumn(dgvFans, "FixedSpeed", "Fixed Speed");
-            AddTextColumn(dgvFans, "OnTemperature", "On Temperature");
-            AddTextColumn(dgvFans, "OffTemperature", "Off Temperature");
+            dgvFans.AddBoundColumn<DataGridViewTextBoxColumn>("PWM Frequency (Hz)", "PwmFrequency");
+            dgvFans.AddBoundColumn<DataGridViewTextBoxColumn>("Fixed Speed", "FixedSpeed");
+            dgvFans.AddBoundColumn<DataGridViewTextBoxColumn>("On Temperature", "OnTemperature");
+            dgvFans.AddBoundColumn<DataGridViewTextBoxColumn>("Off Temperature", "OffTemperature");
 
             dgvSteps.AutoGenerateColumns = false;
             dgvSteps.ColumnHeadersHeight = (int)(40 * ClassStatic.DpiScaler);
-            DataGridViewCheckBoxColumn enabledColumn = new DataGridViewCheckBoxColumn();
-            enabledColumn.HeaderText = "Enabled";
-            enabledColumn.DataPropertyName = "IsEnabled";
-            dgvSteps.Columns.Add(enabledColumn);
-            AddTextColumn(dgvSteps, "Temperature", "Temperature");
-            AddTextColumn(dgvSteps, "Rpm", "RPM");
+            dgvSteps.AddBoundColumn<DataGridViewCheckBoxColumn>("Enabled", "IsEnabled");
+            dgvSteps.AddBoundColumn<DataGridViewTextBoxColumn>("Temperature", "Temperature");
+            dgvSteps.AddBoundColumn<DataGridViewTextBoxColumn>("RPM", "Rpm");
 
             // Choices and check boxes take effect when picked, not when the cell is left.
-            EventHandler commitDirtyCell = (s, e) =>
-            {
-                DataGridView grid = (DataGridView)s;
-                if (grid.IsCurrentCellDirty && !(grid.CurrentCell is DataGridViewTextBoxCell))
-                {
-                    grid.CommitEdit(DataGridViewDataErrorContexts.Commit);
-                }
-            };
-            dgvFans.CurrentCellDirtyStateChanged += commitDirtyCell;
-            dgvSteps.CurrentCellDirtyStateChanged += commitDirtyCell;
+            dgvFans.CommitNonTextEdits();
+            dgvSteps.CommitNonTextEdits();
 
             dgvFans.SelectionChanged += (s, e) => { BindSteps(); };
 
@@ -96,13 +85,10 @@ namespace Super_Sequencer_Designer
 
         private DataGridViewComboBoxColumn AddPadColumn(string dataPropertyName, string headerText)
         {
-            DataGridViewComboBoxColumn column = new DataGridViewComboBoxColumn();
-            column.HeaderText = headerText;
-            column.DataPropertyName = dataPropertyName;
+            DataGridViewComboBoxColumn column = dgvFans.AddBoundColumn<DataGridViewComboBoxColumn>(headerText, dataPropertyName);
             column.ValueMember = "ID";
             column.DisplayMember = "USERNAME";
             column.FlatStyle = FlatStyle.Flat;
-            dgvFans.Columns.Add(column);
             return column;
         }
 
@@ -111,35 +97,17 @@ namespace Super_Sequencer_Designer
         /// </summary>
         private void AddEnumColumn(Type enumType, string dataPropertyName, string headerText)
         {
-            DataGridViewComboBoxColumn column = new DataGridViewComboBoxColumn();
-            column.HeaderText = headerText;
-            column.DataPropertyName = dataPropertyName;
+            DataGridViewComboBoxColumn column = dgvFans.AddBoundColumn<DataGridViewComboBoxColumn>(headerText, dataPropertyName);
             column.DataSource = Enum.GetValues(enumType).Cast<object>()
                 .Select(v => new { Name = v.ToString(), Value = (int)v }).ToArray();
             column.ValueMember = "Value";
             column.DisplayMember = "Name";
             column.FlatStyle = FlatStyle.Flat;
-            dgvFans.Columns.Add(column);
-        }
-
-        private static void AddTextColumn(DataGridView grid, string dataPropertyName, string headerText)
-        {
-            DataGridViewColumn column = new DataGridViewTextBoxColumn();
-            column.HeaderText = headerText;
-            column.DataPropertyName = dataPropertyName;
-            grid.Columns.Add(column);
         }
 
         private DataSetPrj.Adm1266FanSettingRow SelectedFan
         {
-            get
-            {
-                if (dgvFans.CurrentRow == null || !(dgvFans.CurrentRow.DataBoundItem is DataRowView))
-                {
-                    return null;
-                }
-                return (DataSetPrj.Adm1266FanSettingRow)((DataRowView)dgvFans.CurrentRow.DataBoundItem).Row;
-            }
+            get { return dgvFans.CurrentBoundRow<DataSetPrj.Adm1266FanSettingRow>(); }
         }
 
         private void Bind()

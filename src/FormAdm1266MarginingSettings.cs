@@ -22,54 +22,26 @@ namespace Super_Sequencer_Designer
 
             pnlRailGridTop.BackColor = ClassStatic.MENU_BG_COLOR;
             pnlRampGridTop.BackColor = ClassStatic.MENU_BG_COLOR;
-            pgRail.LineColor = ClassStatic.PROPERTYGRID_LINE_COLOR;
-            pgRamp.LineColor = ClassStatic.PROPERTYGRID_LINE_COLOR;
+            ClassStatic.ApplyUnifiedStyle(pgRail, true);
+            ClassStatic.ApplyUnifiedStyle(pgRamp, true);
 
             dgv.AutoGenerateColumns = false;
             dgv.ColumnHeadersHeight = (int)(40 * ClassStatic.DpiScaler);
             dgv.MultiSelect = false;
 
-            DataGridViewColumn column = new DataGridViewTextBoxColumn();
-            column.ReadOnly = true;
-            column.HeaderText = ClassObjectProperty.SUPPLYRAIL_NAME.DisplayName;
-            column.DataPropertyName = ClassObjectProperty.SUPPLYRAIL_NAME.Name;
-            dgv.Columns.Add(column);
+            dgv.AddBoundColumn<DataGridViewTextBoxColumn>(ClassObjectProperty.SUPPLYRAIL_NAME.DisplayName, ClassObjectProperty.SUPPLYRAIL_NAME.Name).ReadOnly = true;
+            dgv.AddBoundColumn<DataGridViewTextBoxColumn>(ClassObjectProperty.SUPPLYRAIL_MONITOR_PAD.DisplayName, ClassObjectProperty.SUPPLYRAIL_MONITOR_PAD.Name).ReadOnly = true;
 
-            column = new DataGridViewTextBoxColumn();
-            column.ReadOnly = true;
-            column.HeaderText = ClassObjectProperty.SUPPLYRAIL_MONITOR_PAD.DisplayName;
-            column.DataPropertyName = ClassObjectProperty.SUPPLYRAIL_MONITOR_PAD.Name;
-            dgv.Columns.Add(column);
-
-            clmDacPad = new DataGridViewComboBoxColumn();
-            clmDacPad.HeaderText = ClassObjectProperty.SUPPLYRAIL_MARGIN_DAC_PAD.DisplayName;
-            clmDacPad.DataPropertyName = ClassObjectProperty.SUPPLYRAIL_MARGIN_DAC_PAD.Name;
+            clmDacPad = dgv.AddBoundColumn<DataGridViewComboBoxColumn>(ClassObjectProperty.SUPPLYRAIL_MARGIN_DAC_PAD.DisplayName, ClassObjectProperty.SUPPLYRAIL_MARGIN_DAC_PAD.Name);
             clmDacPad.ValueMember = "USERNAME";
             clmDacPad.DisplayMember = "USERNAME";
             clmDacPad.FlatStyle = FlatStyle.Flat;
-            dgv.Columns.Add(clmDacPad);
 
-            // A margin DAC chosen in the table shows its settings at once.
-            dgv.CurrentCellDirtyStateChanged += (s, e) =>
-            {
-                if (dgv.IsCurrentCellDirty)
-                {
-                    dgv.CommitEdit(DataGridViewDataErrorContexts.Commit);
-                }
-            };
+            // A margin DAC chosen in the table shows its settings at once (the text columns are
+            // read-only).
+            dgv.CommitNonTextEdits();
             dgv.CellValueChanged += (s, e) => { BindRailPropertyGrid(); };
             dgv.SelectionChanged += (s, e) => { BindRailPropertyGrid(); };
-
-            pgRail.PropertyValueChanged += (s, e) =>
-            {
-                pgRail.Refresh();
-                pgRail.ExpandAllGridItems();
-            };
-            pgRamp.PropertyValueChanged += (s, e) =>
-            {
-                pgRamp.Refresh();
-                pgRamp.ExpandAllGridItems();
-            };
 
             ClassStatic.DbWrapper.projectOpened += Bind;
             ClassStatic.DbWrapper.projectClosing += Unbind;
@@ -99,13 +71,13 @@ namespace Super_Sequencer_Designer
 
         private void BindRailPropertyGrid()
         {
-            if (dgv.CurrentRow == null || !(dgv.CurrentRow.DataBoundItem is DataRowView))
+            DataSetPrj.SupplyRailRow railRow = dgv.CurrentBoundRow<DataSetPrj.SupplyRailRow>();
+            if (railRow == null)
             {
                 pgRail.SelectedObject = null;
                 return;
             }
 
-            DataSetPrj.SupplyRailRow railRow = (DataSetPrj.SupplyRailRow)((DataRowView)dgv.CurrentRow.DataBoundItem).Row;
             ClassStatic.AddRailsProperties(pgRail, new List<DataSetPrj.SupplyRailRow> { railRow });
             pgRail.ExpandAllGridItems();
         }
@@ -125,13 +97,7 @@ namespace Super_Sequencer_Designer
         /// </summary>
         public static ClassCustom CreateMarginRampProperties(DataSetPrj prj)
         {
-            ClassCustom prop = new ClassCustom();
-            foreach (DataSetPrj.DeviceRow devRow in prj.Device.Where(d => d.isAdm1266Compatible()))
-            {
-                FormAdm1266BlackBoxSettings.AddBitFieldProperties(prop, devRow, devRow.DisplayText,
-                    ClassAdmChip.Adm1266_MarginRampStepBfName, ClassAdmChip.Adm1266_MarginRampIntervalBfName);
-            }
-            return prop;
+            return ClassStatic.CreateAdm1266DeviceProperties(prj, ClassAdmChip.Adm1266_MarginRampStepBfName, ClassAdmChip.Adm1266_MarginRampIntervalBfName);
         }
     }
 }

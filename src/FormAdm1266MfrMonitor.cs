@@ -43,7 +43,7 @@ namespace Super_Sequencer_Designer
             // The bit field name, without its register path, names the row.
             foreach (string bitField in MfrBitFields)
             {
-                dgv.Rows[dgv.Rows.Add(bitField.Substring(bitField.LastIndexOf(':') + 1))].Tag = bitField;
+                dgv.Rows[dgv.Rows.Add(ClassStatic.GetBitFieldShortName(bitField))].Tag = bitField;
             }
             dgv.CellFormatting += dgv_CellFormatting;
 

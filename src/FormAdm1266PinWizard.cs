@@ -46,13 +46,8 @@ namespace Super_Sequencer_Designer
             clmDacPad.FlatStyle = FlatStyle.Flat;
             dgv.Columns.Add(clmDacPad);
 
-            dgv.CurrentCellDirtyStateChanged += (s, e) =>
-            {
-                if (dgv.IsCurrentCellDirty && dgv.CurrentCell is DataGridViewComboBoxCell)
-                {
-                    dgv.CommitEdit(DataGridViewDataErrorContexts.Commit);
-                }
-            };
+            // The choices take effect when picked (the other cells are text).
+            dgv.CommitNonTextEdits();
             dgv.CellValueChanged += dgv_CellValueChanged;
 
             ClassStatic.DbWrapper.projectOpened += LoadPins;
@@ -86,7 +81,7 @@ namespace Super_Sequencer_Designer
             {
                 // The empty choice is the NONE pad.
                 clmEnablePad.DataSource = prj.Pad.Where(p => p.IsPdoPad).Select(p => p.USERNAME).ToArray();
-                clmDacPad.DataSource = prj.Pad.Where(p => p.IsEmptyPad || p.IsDeviceDacPad).Select(p => p.USERNAME).ToArray();
+                clmDacPad.DataSource = FormAdm1266MarginingSettings.GetMarginDacPads(prj).Select(p => p.USERNAME).ToArray();
 
                 foreach (DataSetPrj.PadRow pad in prj.Pad.Where(p => p.IsDeviceSupplyPad))
                 {

@@ -42,22 +42,14 @@ namespace Super_Sequencer_Designer
             dgvSteps.ColumnHeadersHeight = (int)(30.0 * ClassStatic.DpiScaler);
             dgvSteps.AutoGenerateColumns = false;
 
-            DataGridViewColumn column = new DataGridViewTextBoxColumn();
-            column.HeaderText = ClassObjectProperty.Adm1266Step_Name.DisplayName;
-            column.DataPropertyName = ClassObjectProperty.Adm1266Step_Name.Name;
-            column.Name = column.DataPropertyName;
-            column.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-            dgvSteps.Columns.Add(column);
+            dgvSteps.AddBoundColumn<DataGridViewTextBoxColumn>(ClassObjectProperty.Adm1266Step_Name.DisplayName, ClassObjectProperty.Adm1266Step_Name.Name, true)
+                .AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
 
             // A break point is on when its column is not 0, as the debugger reads it.
-            DataGridViewCheckBoxColumn bpColumn = new DataGridViewCheckBoxColumn();
-            bpColumn.HeaderText = ClassObjectProperty.Adm1266Step_BP.DisplayName;
-            bpColumn.DataPropertyName = ClassObjectProperty.Adm1266Step_BP.Name;
-            bpColumn.Name = bpColumn.DataPropertyName;
+            DataGridViewCheckBoxColumn bpColumn = dgvSteps.AddBoundColumn<DataGridViewCheckBoxColumn>(ClassObjectProperty.Adm1266Step_BP.DisplayName, ClassObjectProperty.Adm1266Step_BP.Name, true);
             bpColumn.TrueValue = 1;
             bpColumn.FalseValue = 0;
             bpColumn.Width = 70;
-            dgvSteps.Columns.Add(bpColumn);
 
             dgvSteps.SelectionChanged += (s, e) => { actionView.StepRow = SelectedStepRow; };
             // States with an error of the last compile are shown in red.
@@ -90,7 +82,7 @@ namespace Super_Sequencer_Designer
                     return;
                 }
                 actionView.StepRow = null;
-                FormAdm1266SequenceWizard.RemoveStepRow(stepRow);
+                ClassStatic.DbWrapper.DsPrj.Adm1266Step.RemoveStepRow(stepRow);
             };
 
             lbErrors.SelectedIndexChanged += (s, e) =>
@@ -135,7 +127,7 @@ namespace Super_Sequencer_Designer
 
         private DataSetPrj.Adm1266StepRow SelectedStepRow
         {
-            get { return dgvSteps.CurrentRow == null ? null : StepRowAt(dgvSteps.CurrentRow.Index); }
+            get { return dgvSteps.CurrentBoundRow<DataSetPrj.Adm1266StepRow>(); }
         }
 
         private DataSetPrj.Adm1266StepRow StepRowAt(int rowIndex)
@@ -178,20 +170,9 @@ namespace Super_Sequencer_Designer
         private static DataSetPrj.Adm1266StepRow GetStepRow(object target)
         {
             var ruleRow = target as DataSetPrj.Adm1266RuleRow;
-            while (ruleRow != null && ruleRow.RowState != DataRowState.Detached && ruleRow.Adm1266ActionRow == null)
-            {
-                ruleRow = ruleRow.Adm1266RuleRowParent;
-            }
-            var actionRow = ruleRow != null && ruleRow.RowState != DataRowState.Detached ? ruleRow.Adm1266ActionRow : target as DataSetPrj.Adm1266ActionRow;
-            while (actionRow != null && actionRow.RowState != DataRowState.Detached && actionRow.Adm1266StepRow == null)
-            {
-                actionRow = actionRow.Adm1266ActionRowParent;
-            }
-            if (actionRow != null && actionRow.RowState != DataRowState.Detached)
-            {
-                return actionRow.Adm1266StepRow;
-            }
-            return target as DataSetPrj.Adm1266StepRow;
+            var actionRow = ruleRow != null ? ruleRow.GetOwnerActionRow() : target as DataSetPrj.Adm1266ActionRow;
+            var stepRow = actionRow == null ? null : actionRow.GetOwnerStepRow();
+            return stepRow ?? target as DataSetPrj.Adm1266StepRow;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Super_Sequencer_Designer
             HideOnClose = true;
 
             pnlPropertyGridTop.BackColor = ClassStatic.MENU_BG_COLOR;
-            propertyGrid.LineColor = ClassStatic.PROPERTYGRID_LINE_COLOR;
+            ClassStatic.ApplyUnifiedStyle(propertyGrid, false);
             propertyGrid.SelectedObject = options;
 
             llGenerate.LinkClicked += (s, e) => Generate();
@@ -51,20 +51,6 @@ namespace Super_Sequencer_Designer
             {
                 ClassStatic.ShowException(ex);
             }
-        }
-
-        /// <summary>
-        /// Removes a step; its actions and rules go with it through the relations. A sequence whose
-        /// power-good state it was has none afterwards.
-        /// </summary>
-        public static void RemoveStepRow(DataSetPrj.Adm1266StepRow stepRow)
-        {
-            var seqRow = stepRow.Adm1266SequenceRow;
-            if (seqRow != null && !seqRow.IsPowerGoodStepIdNull() && seqRow.PowerGoodStepId == stepRow.Id)
-            {
-                seqRow.SetPowerGoodStepIdNull();
-            }
-            ((DataSetPrj)stepRow.Table.DataSet).Adm1266Step.RemoveAdm1266StepRow(stepRow);
         }
 
         /// <summary>
@@ -115,6 +101,9 @@ namespace Super_Sequencer_Designer
             private readonly DataSetPrj prj;
             private readonly Adm1266SequenceGenerateOptions options;
             private readonly DataSetPrj.SupplyRailRow[] rails;
+            // The rails with fault states of their own; with a single fault state of each kind,
+            // just null (no rail).
+            private readonly DataSetPrj.SupplyRailRow[] faultRails;
             private readonly List<FaultKind> railFaults = new List<FaultKind>();
             private readonly FaultKind timeout;
             private readonly Dictionary<string, DataSetPrj.Adm1266StepRow> faultSteps = new Dictionary<string, DataSetPrj.Adm1266StepRow>();
@@ -127,10 +116,9 @@ namespace Super_Sequencer_Designer
             {
                 this.prj = prj;
                 this.options = options;
-                rails = prj.SupplyRail
-                    .Where(r => !r.IsSignal && !r.IsEmptyRail && !r.EnablePadIsEmpty && !r.MonitorPadIsEmpty)
-                    .OrderBy(r => r.DISPLAY_ORDER).ThenBy(r => r.ID)
-                    .ToArray();
+                // With no rail an error is raised here, and Generate does nothing.
+                rails = prj.SupplyRail.GetSequencableRails();
+                faultRails = options.FO_NumberOfFaultStates == Adm1266SequenceGenerateOptions.GenerateFaultStates.Single ? new DataSetPrj.SupplyRailRow[] { null } : rails;
 
                 if (options.FO_OvUvResponse == Adm1266SequenceGenerateOptions.OvUvResponse.Same)
                 {
@@ -162,13 +150,12 @@ namespace Super_Sequencer_Designer
             {
                 if (rails.Length == 0)
                 {
-                    AppMessage.Raise(AppMessageType.InstantError, "There is no supply rail with a control pin and a monitor pin to sequence.");      //LNG
                     return false;
                 }
 
                 foreach (var stepRow in seqRow.GetOrderedStepRows())
                 {
-                    RemoveStepRow(stepRow);
+                    prj.Adm1266Step.RemoveStepRow(stepRow);
                 }
 
                 // Every state is made first, so the jumps can name any of them.
@@ -176,16 +163,9 @@ namespace Super_Sequencer_Designer
                 powerGoodStep = AddStep(seqRow, "Power Good");
                 foreach (var kind in FaultKinds)
                 {
-                    if (options.FO_NumberOfFaultStates == Adm1266SequenceGenerateOptions.GenerateFaultStates.Single)
+                    foreach (var rail in faultRails)
                     {
-                        faultSteps[kind.Name] = AddStep(seqRow, kind.Name);
-                    }
-                    else
-                    {
-                        foreach (var rail in rails)
-                        {
-                            faultSteps[kind.Name + " " + rail.NAME] = AddStep(seqRow, kind.Name + " " + rail.NAME);
-                        }
+                        faultSteps[FaultName(kind, rail)] = AddStep(seqRow, FaultName(kind, rail));
                     }
                 }
                 if (FaultKinds.Any(k => k.DisableRails == Adm1266SequenceGenerateOptions.DisableRails.SequenceDown))
@@ -223,7 +203,7 @@ namespace Super_Sequencer_Designer
 
                 foreach (var kind in FaultKinds)
                 {
-                    foreach (var rail in options.FO_NumberOfFaultStates == Adm1266SequenceGenerateOptions.GenerateFaultStates.Single ? new DataSetPrj.SupplyRailRow[] { null } : rails)
+                    foreach (var rail in faultRails)
                     {
                         FillFaultStep(kind, FaultStep(kind, rail));
                     }
@@ -273,9 +253,18 @@ namespace Super_Sequencer_Designer
                 return stepRow.GetGroupActionRows().First(r => r.GroupStatus == (int)type);
             }
 
+            /// <summary>
+            /// The name of the fault state a fault of the kind on the rail leads to: the kind's
+            /// name, followed by the rail's with a fault state for each rail.
+            /// </summary>
+            private string FaultName(FaultKind kind, DataSetPrj.SupplyRailRow rail)
+            {
+                return options.FO_NumberOfFaultStates == Adm1266SequenceGenerateOptions.GenerateFaultStates.Single ? kind.Name : kind.Name + " " + rail.NAME;
+            }
+
             private DataSetPrj.Adm1266StepRow FaultStep(FaultKind kind, DataSetPrj.SupplyRailRow rail)
             {
-                return faultSteps[options.FO_NumberOfFaultStates == Adm1266SequenceGenerateOptions.GenerateFaultStates.Single ? kind.Name : kind.Name + " " + rail.NAME];
+                return faultSteps[FaultName(kind, rail)];
             }
 
             /// <summary>
@@ -289,16 +278,13 @@ namespace Super_Sequencer_Designer
             /// <summary>
             /// Watches each rail for the statuses given with it: one "IF (Monitor)" for each fault
             /// state the statuses lead to, whose branch disables the rails first when that fault
-            /// disables them immediately.
+            /// disables them immediately. A rail is given once.
             /// </summary>
             private void AddFaultMonitors(DataSetPrj.Adm1266ActionRow loop, IEnumerable<KeyValuePair<DataSetPrj.SupplyRailRow, Adm1266SfdRuleStatus>> watched)
             {
                 foreach (var kind in railFaults)
                 {
-                    var kindWatched = watched.Where(w => (w.Value & kind.Status) != 0).ToArray();
-                    var groups = options.FO_NumberOfFaultStates == Adm1266SequenceGenerateOptions.GenerateFaultStates.Single
-                        ? (kindWatched.Any() ? new[] { kindWatched } : new KeyValuePair<DataSetPrj.SupplyRailRow, Adm1266SfdRuleStatus>[0][])
-                        : kindWatched.Select(w => new[] { w }).ToArray();
+                    var groups = watched.Where(w => (w.Value & kind.Status) != 0).GroupBy(w => FaultName(kind, w.Key)).ToArray();
                     foreach (var group in groups)
                     {
                         var ifAction = AddIfMonitor(loop, group.Select(w => Watch(w.Key, w.Value & kind.Status)));
@@ -306,7 +292,7 @@ namespace Super_Sequencer_Designer
                         {
                             AddRailAction(ifAction, false, rails, true);
                         }
-                        AddGoto(ifAction, FaultStep(kind, group[0].Key));
+                        AddGoto(ifAction, faultSteps[group.Key]);
                     }
                 }
             }

@@ -71,12 +71,7 @@ namespace Super_Sequencer_Designer
         /// </summary>
         protected void AddRecordColumn(string headerText, string dataPropertyName)
         {
-            DataGridViewColumn column = new DataGridViewTextBoxColumn();
-            column.ReadOnly = true;
-            column.HeaderText = headerText;
-            column.DataPropertyName = dataPropertyName;
-            column.Name = dataPropertyName;
-            dgvRecords.Columns.Add(column);
+            dgvRecords.AddBoundColumn<DataGridViewTextBoxColumn>(headerText, dataPropertyName, true).ReadOnly = true;
         }
 
         /// <summary>
@@ -85,27 +80,17 @@ namespace Super_Sequencer_Designer
         /// </summary>
         private void RunRecordsJob(Action job, string failure)
         {
-            try
+            ClassStatic.RunWithMessages(failure, () =>
             {
-                AppMessage.Clean();
                 job();
                 ShowPadStatus();
-                AppMessage.ShowMessages();
-            }
-            catch (Exception ex)
-            {
-                ClassStatic.ShowException(new Exception(failure, ex));
-            }
+            });
         }
 
         private void ShowPadStatus()
         {
             m_padStatus.Clear();
-            DataSetPrj.BlackBoxRow bbRow = null;
-            if (dgvRecords.CurrentRow != null && dgvRecords.CurrentRow.DataBoundItem is DataRowView view)
-            {
-                bbRow = view.Row as DataSetPrj.BlackBoxRow;
-            }
+            DataSetPrj.BlackBoxRow bbRow = dgvRecords.CurrentBoundRow<DataSetPrj.BlackBoxRow>();
             if (bbRow == null || !ClassStatic.IsActive(bbRow))
             {
                 return;

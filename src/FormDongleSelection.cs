@@ -57,9 +57,8 @@ namespace Super_Sequencer_Designer
             ClassI2cDongle dongle = lbDongles.SelectedItem as ClassI2cDongle;
             if (result != DialogResult.OK || dongle == null) { return; }
 
-            try
+            ClassStatic.RunWithMessages("Failed to go online.", () =>
             {
-                AppMessage.Clean();
                 ClassDongle.SelectedDongle = dongle;
                 ClassDongle.ReleaseFreeDongles();
                 ClassDongle.IsOnlineMode = true;
@@ -67,12 +66,7 @@ namespace Super_Sequencer_Designer
                 {
                     ClassDongle.IsOnlineMode = false;
                 }
-                AppMessage.ShowMessages();
-            }
-            catch (Exception ex)
-            {
-                ClassStatic.ShowException(new Exception("Failed to go online.", ex));
-            }
+            });
         }
 
         private void UpdateDongles()

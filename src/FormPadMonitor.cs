@@ -131,9 +131,8 @@ namespace Super_Sequencer_Designer
         /// </summary>
         private void btnRead_Click(object sender, EventArgs e)
         {
-            try
+            ClassStatic.RunWithMessages("Failed to read back status", () =>
             {
-                AppMessage.Clean();
                 if (ClassStatic.DbWrapper.IsUpdatingStatus)
                 {
                     ClassStatic.DbWrapper.StopPadStatusUpdate();
@@ -149,12 +148,7 @@ namespace Super_Sequencer_Designer
                         ClassStatic.DbWrapper.ReadPadStatusForOneTime();
                     }
                 }
-                AppMessage.ShowMessages();
-            }
-            catch (Exception ex)
-            {
-                ClassStatic.ShowException(new Exception("Failed to read back status", ex));
-            }
+            });
         }
     }
 }

@@ -19,12 +19,7 @@ namespace Super_Sequencer_Designer
             HideOnClose = true;
 
             pnlPropertyGridTop.BackColor = ClassStatic.MENU_BG_COLOR;
-            propertyGrid.LineColor = ClassStatic.PROPERTYGRID_LINE_COLOR;
-            propertyGrid.PropertyValueChanged += (s, e) =>
-            {
-                propertyGrid.Refresh();
-                propertyGrid.ExpandAllGridItems();
-            };
+            ClassStatic.ApplyUnifiedStyle(propertyGrid, true);
 
             railView.RailView = RaldarenRailControl.RaldarenRailView.SetupView;
             railView.EnableContextMenu = true;

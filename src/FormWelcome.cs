@@ -22,18 +22,18 @@ namespace Super_Sequencer_Designer
 
             llNewProject.LinkClicked += (s, e) =>
             {
-                RunProjectJob("Failed to create project.", () => ClassStatic.DbWrapper.CreateProject(false, ClassStatic.GenerateDebugData));
+                ClassStatic.RunWithMessages("Failed to create project.", () => ClassStatic.DbWrapper.CreateProject(false, ClassStatic.GenerateDebugData));
             };
             llOpenProject.LinkClicked += (s, e) =>
             {
-                RunProjectJob("Failed to open project.", () => ClassStatic.DbWrapper.OpenProject());
+                ClassStatic.RunWithMessages("Failed to open project.", () => ClassStatic.DbWrapper.OpenProject());
             };
             // Reading a project back needs devices, so the link is only enabled online. The
             // devices may hold several projects; CreateProject then asks which one to open.
             llOpenFromDevices.Enabled = ClassDongle.IsOnlineMode;
             llOpenFromDevices.LinkClicked += (s, e) =>
             {
-                RunProjectJob("Failed to open project from device(s).", () => ClassStatic.DbWrapper.CreateProject(true, ClassStatic.GenerateDebugData, true));
+                ClassStatic.RunWithMessages("Failed to open project from device(s).", () => ClassStatic.DbWrapper.CreateProject(true, ClassStatic.GenerateDebugData, true));
             };
             ClassDongle.OnlineModeChanged += (isOnline) => { llOpenFromDevices.Enabled = isOnline; };
 
@@ -61,23 +61,9 @@ namespace Super_Sequencer_Designer
                 link.LinkArea = new LinkArea(0, System.IO.Path.GetFileName(file).Length);
                 link.LinkClicked += (s, e) =>
                 {
-                    RunProjectJob("Failed to open project.", () => ClassStatic.DbWrapper.OpenProject(file));
+                    ClassStatic.RunWithMessages("Failed to open project.", () => ClassStatic.DbWrapper.OpenProject(file));
                 };
                 flpRecentFiles.Controls.Add(link);
-            }
-        }
-
-        private void RunProjectJob(string failure, Action job)
-        {
-            try
-            {
-                AppMessage.Clean();
-                job();
-                AppMessage.ShowMessages();
-            }
-            catch (Exception ex)
-            {
-                ClassStatic.ShowException(new Exception(failure, ex));
             }
         }
     }

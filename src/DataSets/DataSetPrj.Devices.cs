@@ -54,6 +54,23 @@ namespace Super_Sequencer_Designer
             return value;
         }
 
+        /// <summary>
+        /// The value of a bit field from its slices, lowest bits first in the order of its
+        /// register references; readSlice gives a slice (register reference, slice width).
+        /// </summary>
+        private static long ReadBitFieldValue(DataSetDev.BitFieldRow bitField, Func<DataSetDev.BitFieldRefRow, int, long> readSlice)
+        {
+            long value = 0;
+            int shift = 0;
+            foreach (DataSetDev.BitFieldRefRow refRow in bitField.GetBitFieldRefRows())
+            {
+                int sliceWidth = int.Parse(refRow.SliceWidth);
+                value |= readSlice(refRow, sliceWidth) << shift;
+                shift += sliceWidth;
+            }
+            return ToBitFieldValue(bitField, value);
+        }
+
         public partial class DeviceRow
         {
             private DataSetDev m_dataSetDevice;
@@ -229,15 +246,31 @@ namespace Super_Sequencer_Designer
             }
 
             /// <summary>
-            /// The fault and warning status of every supply pad; GetFaultStatus and
-            /// GetWarningStatus return them.
+            /// The fault and warning status of every supply pad, when online; GetFaultStatus and
+            /// GetWarningStatus return them. Each register behind those status bit fields is read
+            /// once.
             /// </summary>
             public void Read1266SupplyStatusFromHardware()
             {
-                foreach (PadRow padRow in GetPadRows().Where(p => p.IsDeviceSupplyPad))
+                if (!ClassDongle.IsOnlineMode) { return; }
+                DataSetPrj ds = (DataSetPrj)Table.DataSet;
+                ClassObjectProperty[] statusProperties = { ClassObjectProperty.SUPPLYRAIL_VOUT_UV_FAULT_STATUS, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_FAULT_STATUS, ClassObjectProperty.SUPPLYRAIL_VOUT_UV_WARN_STATUS, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_WARN_STATUS };
+                HashSet<RegisterRow> readRegRows = new HashSet<RegisterRow>();
+                foreach (PadRow padRow in GetPadRows().Where(p => p.IsDeviceSupplyPad && p.DevicePadRow != null))
                 {
-                    padRow.GetFaultStatus(true, true, true);
-                    padRow.GetWarningStatus(true, true, true);
+                    foreach (ClassObjectProperty property in statusProperties)
+                    {
+                        BitFieldSettingRow bfSettingRow;
+                        if (!ClassBitField.GetBitFieldSettingRow(padRow, ClassObjectProperty.OBJECTMAP_SUPPLY, property, out bfSettingRow, true)) { continue; }
+                        foreach (DataSetDev.BitFieldRefRow bfRefRow in bfSettingRow.DevBitFieldRow.GetBitFieldRefRows())
+                        {
+                            RegisterRow regRow = ds.Register.FindByDEVICE_IDFULL_NAME(ID, bfRefRow.BitFieldRefsRow.RegisterRow.FullName);
+                            if (readRegRows.Add(regRow))
+                            {
+                                ClassAdmChip.ReadRegRam(regRow);
+                            }
+                        }
+                    }
                 }
             }
 
@@ -464,13 +497,13 @@ namespace Super_Sequencer_Designer
             }
 
             /// <summary>
-            /// Combines an under and an over voltage status bit: NA when neither is mapped, OK when
-            /// none is set, else UV and/or OV.
+            /// Combines an under and an over voltage status bit of the supply map: NA when neither is
+            /// mapped, OK when none is set, else UV and/or OV.
             /// </summary>
-            private SupplyPadDisplayStatus GetSupplyStatus(string objectMap, ClassObjectProperty uvProperty, ClassObjectProperty ovProperty, bool readFromHardware, bool checkUv, bool checkOv)
+            private SupplyPadDisplayStatus GetSupplyStatus(ClassObjectProperty uvProperty, ClassObjectProperty ovProperty, bool readFromHardware, bool checkUv, bool checkOv)
             {
-                ClassBitField uv = checkUv ? GetStatusBitField(objectMap, uvProperty, readFromHardware) : null;
-                ClassBitField ov = checkOv ? GetStatusBitField(objectMap, ovProperty, readFromHardware) : null;
+                ClassBitField uv = checkUv ? GetStatusBitField(ClassObjectProperty.OBJECTMAP_SUPPLY, uvProperty, readFromHardware) : null;
+                ClassBitField ov = checkOv ? GetStatusBitField(ClassObjectProperty.OBJECTMAP_SUPPLY, ovProperty, readFromHardware) : null;
                 if (uv == null && ov == null) { return SupplyPadDisplayStatus.NA; }
                 SupplyPadDisplayStatus status = 0;
                 if (uv != null && uv.BinaryValue != 0) { status |= SupplyPadDisplayStatus.UV; }
@@ -489,8 +522,8 @@ namespace Super_Sequencer_Designer
             public SupplyPadDisplayStatus GetFaultStatus(bool readFromHardware = false, bool checkUv = true, bool checkOv = true)
             {
                 return IsOnAdm1266
-                    ? GetSupplyStatus(ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.SUPPLYRAIL_VOUT_UV_FAULT_STATUS, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_FAULT_STATUS, readFromHardware, checkUv, checkOv)
-                    : GetSupplyStatus(ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.PAD_UV_FAULT_STATUS, ClassObjectProperty.PAD_OV_FAULT_STATUS, readFromHardware, checkUv, checkOv);
+                    ? GetSupplyStatus(ClassObjectProperty.SUPPLYRAIL_VOUT_UV_FAULT_STATUS, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_FAULT_STATUS, readFromHardware, checkUv, checkOv)
+                    : GetSupplyStatus(ClassObjectProperty.PAD_UV_FAULT_STATUS, ClassObjectProperty.PAD_OV_FAULT_STATUS, readFromHardware, checkUv, checkOv);
             }
 
             /// <summary>
@@ -499,8 +532,8 @@ namespace Super_Sequencer_Designer
             public SupplyPadDisplayStatus GetWarningStatus(bool readFromHardware = false, bool checkUv = true, bool checkOv = true)
             {
                 return IsOnAdm1266
-                    ? GetSupplyStatus(ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.SUPPLYRAIL_VOUT_UV_WARN_STATUS, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_WARN_STATUS, readFromHardware, checkUv, checkOv)
-                    : GetSupplyStatus(ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.PAD_UV_WARNING_STATUS, ClassObjectProperty.PAD_OV_WARNING_STATUS, readFromHardware, checkUv, checkOv);
+                    ? GetSupplyStatus(ClassObjectProperty.SUPPLYRAIL_VOUT_UV_WARN_STATUS, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_WARN_STATUS, readFromHardware, checkUv, checkOv)
+                    : GetSupplyStatus(ClassObjectProperty.PAD_UV_WARNING_STATUS, ClassObjectProperty.PAD_OV_WARNING_STATUS, readFromHardware, checkUv, checkOv);
             }
 
             /// <summary>
@@ -533,7 +566,8 @@ namespace Super_Sequencer_Designer
         public partial class RegisterRow
         {
             /// <summary>
-            /// True while VALUE is being set from the chip. Not saved.
+            /// Set while VALUE is being set from the chip (ClassAdmChip.ReadRegRam,
+            /// UpdateRegisterValue); nothing reads it. Not saved.
             /// </summary>
             public bool IsLoadingValueFromHw { get; set; }
 
@@ -565,20 +599,13 @@ namespace Super_Sequencer_Designer
                         DataSetDev.BitFieldRow bfRow = bfRefRow.BitFieldRow;
                         BitFieldSettingRow bfSettingRow = bfRow == null ? null : ds.BitFieldSetting[DEVICE_ID, bfRow.FullName];
                         if (bfSettingRow == null) { continue; }
-                        long value = 0;
-                        int shift = 0;
-                        foreach (DataSetDev.BitFieldRefRow sliceRow in bfRow.GetBitFieldRefRows())
+                        string newValue = ReadBitFieldValue(bfRow, (sliceRow, sliceWidth) =>
                         {
-                            int sliceWidth = int.Parse(sliceRow.SliceWidth);
                             RegisterRow sliceRegRow = ds.Register.FindByDEVICE_IDFULL_NAME(DEVICE_ID, sliceRow.BitFieldRefsRow.RegisterRow.FullName);
-                            if (sliceRegRow != null)
-                            {
-                                long regValue = long.Parse(sliceRegRow.VALUE, NumberStyles.HexNumber);
-                                value |= ((regValue >> int.Parse(sliceRow.RegOffset)) & ((1L << sliceWidth) - 1)) << shift;
-                            }
-                            shift += sliceWidth;
-                        }
-                        string newValue = ToBitFieldValue(bfRow, value).ToString();
+                            if (sliceRegRow == null) { return 0; }
+                            long regValue = long.Parse(sliceRegRow.VALUE, NumberStyles.HexNumber);
+                            return (regValue >> int.Parse(sliceRow.RegOffset)) & ((1L << sliceWidth) - 1);
+                        }).ToString();
                         if (bfSettingRow.VALUE != newValue)
                         {
                             bfSettingRow.VALUE = newValue;
@@ -660,8 +687,8 @@ namespace Super_Sequencer_Designer
             /// <summary>
             /// Writes VALUE into the slices of the register rows it occupies (RegOffset and
             /// SliceWidth of each of its register references, lowest bits first); the other bits
-            /// of those registers are kept. isLoadingValueFromHw marks the register change as not
-            /// coming from the user.
+            /// of those registers are kept. isLoadingValueFromHw is what the register rows'
+            /// IsLoadingValueFromHw holds during the change.
             /// </summary>
             public void UpdateRegisterValue(bool isLoadingValueFromHw)
             {
@@ -684,14 +711,8 @@ namespace Super_Sequencer_Designer
                         if (regRow.VALUE != newValue)
                         {
                             regRow.IsLoadingValueFromHw = isLoadingValueFromHw;
-                            try
-                            {
-                                regRow.VALUE = newValue;
-                            }
-                            finally
-                            {
-                                regRow.IsLoadingValueFromHw = false;
-                            }
+                            regRow.VALUE = newValue;
+                            regRow.IsLoadingValueFromHw = false;
                         }
                     }
                     shift += sliceWidth;
@@ -731,9 +752,7 @@ namespace Super_Sequencer_Designer
             /// </summary>
             public SupplyRailRow NewRailRow()
             {
-                SupplyRailRow row = NewSupplyRailRow();
-                row.IsSignal = false;
-                return row;
+                return NewSupplyRailRow();
             }
 
             /// <summary>
@@ -744,6 +763,24 @@ namespace Super_Sequencer_Designer
                 SupplyRailRow row = NewSupplyRailRow();
                 row.IsSignal = true;
                 return row;
+            }
+
+            /// <summary>
+            /// The supply rails (not the signals) that have a control pin and a monitor pin, in
+            /// their display order, which the sequence generators power up. With none an error is
+            /// raised.
+            /// </summary>
+            public SupplyRailRow[] GetSequencableRails()
+            {
+                SupplyRailRow[] rails = this
+                    .Where(r => !r.IsSignal && !r.IsEmptyRail && !r.EnablePadIsEmpty && !r.MonitorPadIsEmpty)
+                    .OrderBy(r => r.DISPLAY_ORDER).ThenBy(r => r.ID)
+                    .ToArray();
+                if (rails.Length == 0)
+                {
+                    AppMessage.Raise(AppMessageType.InstantError, "There is no supply rail with a control pin and a monitor pin to sequence.");      //LNG
+                }
+                return rails;
             }
         }
 
@@ -792,9 +829,9 @@ namespace Super_Sequencer_Designer
             /// Adds an ADM1260 sequence state (name may be null) with a monitor condition for each
             /// device input or supply pad and an output setting for each device output pad, as
             /// AddDevice gives a new pad one per state. The predefined states do not write the
-            /// black box.
+            /// black box. Returns the new state.
             /// </summary>
-            public void addState(string name)
+            public VirtualStateRow addState(string name)
             {
                 DataSetPrj ds = (DataSetPrj)DataSet;
                 VirtualStateRow vsRow = NewVirtualStateRow();
@@ -821,6 +858,57 @@ namespace Super_Sequencer_Designer
                         ds.OutputSettings.AddOutputSettingsRow(outStsRow);
                     }
                 }
+                return vsRow;
+            }
+
+            /// <summary>
+            /// Removes a state; its monitor conditions, outputs and exits go with it through the
+            /// relations. Exits of other states that led to it lead nowhere afterwards.
+            /// </summary>
+            public void RemoveStateRow(VirtualStateRow stateRow)
+            {
+                RenameExits(stateRow.IsNAMENull() ? null : stateRow.NAME, string.Empty);
+                RemoveVirtualStateRow(stateRow);
+            }
+
+            /// <summary>
+            /// Sets the exit of stateRow in an exit table (SequenceExit, TimeOutExit or
+            /// MonitorExit), adding its row on first use.
+            /// </summary>
+            public void SetExit(DataTable exitTable, VirtualStateRow stateRow, string exitStateName)
+            {
+                DataRow exitRow = stateRow.GetExitRow(exitTable);
+                if (exitRow == null)
+                {
+                    exitRow = exitTable.NewRow();
+                    exitRow["VS_ID"] = stateRow.ID;
+                    exitRow["EXIT_VS_NAME"] = exitStateName;
+                    exitTable.Rows.Add(exitRow);
+                }
+                else
+                {
+                    exitRow["EXIT_VS_NAME"] = exitStateName;
+                }
+            }
+
+            /// <summary>
+            /// Exits name their state: the exits of the three exit tables that lead to oldName
+            /// lead to newName afterwards. Nothing for a null oldName.
+            /// </summary>
+            public void RenameExits(string oldName, string newName)
+            {
+                if (oldName == null)
+                {
+                    return;
+                }
+                DataSetPrj ds = (DataSetPrj)DataSet;
+                foreach (DataTable exitTable in new DataTable[] { ds.SequenceExit, ds.TimeOutExit, ds.MonitorExit })
+                {
+                    foreach (DataRow exitRow in exitTable.Rows.Cast<DataRow>().Where(r => r["EXIT_VS_NAME"] as string == oldName).ToArray())
+                    {
+                        exitRow["EXIT_VS_NAME"] = newName;
+                    }
+                }
             }
         }
 
@@ -832,6 +920,23 @@ namespace Super_Sequencer_Designer
             public bool IsAdm1260PredefinedState
             {
                 get { return !IsNAMENull() && NAME == ClassAdmChip.Adm1260_SystemFault; }
+            }
+
+            /// <summary>
+            /// The state's row in an exit table (SequenceExit, TimeOutExit or MonitorExit), or null.
+            /// </summary>
+            public DataRow GetExitRow(DataTable exitTable)
+            {
+                return exitTable.Rows.Cast<DataRow>().FirstOrDefault(r => r["VS_ID"] is int && (int)r["VS_ID"] == ID);
+            }
+
+            /// <summary>
+            /// The name of the state an exit table leads to from this state, empty for none.
+            /// </summary>
+            public string GetExitName(DataTable exitTable)
+            {
+                DataRow exitRow = GetExitRow(exitTable);
+                return exitRow == null || exitRow["EXIT_VS_NAME"] is DBNull ? string.Empty : (string)exitRow["EXIT_VS_NAME"];
             }
         }
 
@@ -879,7 +984,7 @@ namespace Super_Sequencer_Designer
                 {
                     bbRow.TimeStamp = DateTime.Now;
                 }
-                SetRecord(bbRow, record);
+                SetRecord(bbRow, record, DecodeRecord(devRow, record));
             }
 
             /// <summary>
@@ -906,7 +1011,7 @@ namespace Super_Sequencer_Designer
                 BlackBoxRow bbRow = GetOrAddRow(devRow, id);
                 bbRow.PowerUpCounter = (int)(GetDeviceField(fields, ClassObjectProperty.BlackBox_PowerUpCount) ?? 0);
                 bbRow.TimeStamp = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(GetDeviceField(fields, ClassObjectProperty.BlackBox_TimeStamp) ?? 0);
-                SetRecord(bbRow, record);
+                SetRecord(bbRow, record, fields);
             }
 
             private BlackBoxRow GetOrAddRow(DeviceRow devRow, int recordId)
@@ -951,25 +1056,17 @@ namespace Super_Sequencer_Designer
                 }
                 foreach (DataSetDev.UIViewMapRow map in maps)
                 {
-                    long value = 0;
-                    int shift = 0;
-                    foreach (DataSetDev.BitFieldRefRow refRow in map.BitFieldRow.GetBitFieldRefRows())
-                    {
-                        int sliceWidth = int.Parse(refRow.SliceWidth);
-                        value |= ReadBits(record, registerStart[refRow.BitFieldRefsRow.RegisterRow] + int.Parse(refRow.RegOffset), sliceWidth) << shift;
-                        shift += sliceWidth;
-                    }
-                    fields.Add(map, ToBitFieldValue(map.BitFieldRow, value));
+                    fields.Add(map, ReadBitFieldValue(map.BitFieldRow, (refRow, sliceWidth) => ReadBits(record, registerStart[refRow.BitFieldRefsRow.RegisterRow] + int.Parse(refRow.RegOffset), sliceWidth)));
                 }
                 return fields;
             }
 
             /// <summary>
             /// Keeps the raw record and its status (an erased record, all 0xFF, is NA)
-            /// and makes its pad status rows from the pad fields of the record. A status no field
-            /// tells stays NA.
+            /// and makes its pad status rows from the pad fields of the record (fields, as
+            /// DecodeRecord gives them). A status no field tells stays NA.
             /// </summary>
-            private void SetRecord(BlackBoxRow bbRow, byte[] record)
+            private void SetRecord(BlackBoxRow bbRow, byte[] record, Dictionary<DataSetDev.UIViewMapRow, long> fields)
             {
                 DataSetPrj ds = (DataSetPrj)DataSet;
                 bbRow.RawData = (byte[])record.Clone();
@@ -978,7 +1075,7 @@ namespace Super_Sequencer_Designer
                 {
                     ds.BlackBoxPadStatus.RemoveBlackBoxPadStatusRow(oldRow);
                 }
-                foreach (IGrouping<string, KeyValuePair<DataSetDev.UIViewMapRow, long>> padFields in DecodeRecord(bbRow.DeviceRow, record).Where(f => f.Key.PadMap != string.Empty).GroupBy(f => f.Key.PadMap))
+                foreach (IGrouping<string, KeyValuePair<DataSetDev.UIViewMapRow, long>> padFields in fields.Where(f => f.Key.PadMap != string.Empty).GroupBy(f => f.Key.PadMap))
                 {
                     PadRow padRow = bbRow.DeviceRow.GetPadRow(padFields.Key);
                     if (padRow == null) { continue; }

@@ -34,7 +34,6 @@ namespace Super_Sequencer_Designer
             {
                 Adm1266SequenceRow row = NewAdm1266SequenceRow();
                 row.Name = "Sequence";
-                row.IsUserSelected = false;
                 return row;
             }
 
@@ -95,6 +94,20 @@ namespace Super_Sequencer_Designer
                     actionTable.AddAdm1266ActionRow(groupRow);
                 }
                 return stepRow;
+            }
+
+            /// <summary>
+            /// Removes a step; its actions and rules go with it through the relations. A sequence
+            /// whose power-good state it was has none afterwards.
+            /// </summary>
+            public void RemoveStepRow(Adm1266StepRow stepRow)
+            {
+                Adm1266SequenceRow seqRow = stepRow.Adm1266SequenceRow;
+                if (seqRow != null && !seqRow.IsPowerGoodStepIdNull() && seqRow.PowerGoodStepId == stepRow.Id)
+                {
+                    seqRow.SetPowerGoodStepIdNull();
+                }
+                RemoveAdm1266StepRow(stepRow);
             }
         }
 
@@ -320,16 +333,17 @@ namespace Super_Sequencer_Designer
 
             /// <summary>
             /// Only top-level actions (the groups) are linked to a step; the others are found
-            /// through their parents.
+            /// through their parents. Null when the chain ends without a step or reaches a row in
+            /// no table (one the compiler made).
             /// </summary>
-            private Adm1266StepRow GetOwnerStepRow()
+            public Adm1266StepRow GetOwnerStepRow()
             {
                 Adm1266ActionRow actionRow = this;
-                while (actionRow.Adm1266StepRow == null)
+                while (actionRow != null && actionRow.RowState != DataRowState.Detached && actionRow.Adm1266StepRow == null)
                 {
                     actionRow = actionRow.Adm1266ActionRowParent;
                 }
-                return actionRow.Adm1266StepRow;
+                return actionRow != null && actionRow.RowState != DataRowState.Detached ? actionRow.Adm1266StepRow : null;
             }
         }
 
@@ -367,6 +381,20 @@ namespace Super_Sequencer_Designer
             // saved with the project.
             public int SyncId { get; set; }
             public uint CompileData { get; set; }
+
+            /// <summary>
+            /// The action that holds the rule: its own, or that of the top rule above it. Null when
+            /// the chain ends without one or reaches a row in no table (one the compiler made).
+            /// </summary>
+            public Adm1266ActionRow GetOwnerActionRow()
+            {
+                Adm1266RuleRow ruleRow = this;
+                while (ruleRow != null && ruleRow.RowState != DataRowState.Detached && ruleRow.Adm1266ActionRow == null)
+                {
+                    ruleRow = ruleRow.Adm1266RuleRowParent;
+                }
+                return ruleRow != null && ruleRow.RowState != DataRowState.Detached ? ruleRow.Adm1266ActionRow : null;
+            }
 
             /// <summary>
             /// The sub-rules, in the order they were added.
