@@ -11,9 +11,10 @@ namespace Super_Sequencer_Designer.Tests
     /// with an ADM1266 at 0x40 and an ADM1260 at 0x34, an SDP board with an ADM1260 at 0x35 and an
     /// SDP board with another daughter board.
     /// </summary>
-    [Collection("Simulated bus")]
-    public class AdapterTests
+    public class AdapterTests : IDisposable
     {
+        public void Dispose() => TestDevices.CloseProject();
+
         // Two scans in a row: the second must keep the open Aardvark (reported in use) and the
         // chips it found.
         [Fact]
@@ -117,18 +118,18 @@ namespace Super_Sequencer_Designer.Tests
 
                 byte[] sequence;
                 ClassAdmChip.Read1266SequenceFromFlash(0x40, out sequence);
-                Assert.Equal(Row(data[1], 3, data[1][0, 0] | (data[1][0, 1] << 8) | (data[1][0, 2] << 16)), sequence);
+                Assert.Equal(TestDevices.Bytes(data[1], 0, 3, data[1][0, 0] | (data[1][0, 1] << 8) | (data[1][0, 2] << 16)), sequence);
                 byte[] config;
                 DataSetPrj.DeviceRow[] devices;
                 string name;
                 ClassAdmChip.Read1266SysConfigFromFlash(out config, out devices, out name);
                 int configLength = data[3][0, 0] | (data[3][0, 1] << 8);
-                Assert.Equal(Row(data[3], ClassAdmChip.Adm1266_CommonConfigSize, configLength - ClassAdmChip.Adm1266_CommonConfigSize - 1), config);
+                Assert.Equal(TestDevices.Bytes(data[3], 0, ClassAdmChip.Adm1266_CommonConfigSize, configLength - ClassAdmChip.Adm1266_CommonConfigSize - 1), config);
                 Assert.Equal(new[] { dev }, devices);
                 Assert.Equal("board", name);
                 byte[] userData;
                 ClassAdmChip.Read1266UserDataFromFlash(0x40, out userData);
-                Assert.Equal(Row(data[2], 2, (data[2][0, 0] | (data[2][0, 1] << 8)) - 3), userData);
+                Assert.Equal(TestDevices.Bytes(data[2], 0, 2, (data[2][0, 0] | (data[2][0, 1] << 8)) - 3), userData);
                 dev.MFR_ID = string.Empty;
                 ClassAdmChip.Read1266ManufactureInfoFromFlash(new[] { dev });
                 Assert.Equal("Test maker", dev.MFR_ID);
@@ -136,19 +137,7 @@ namespace Super_Sequencer_Designer.Tests
             finally
             {
                 ClassDongle.SelectedDongle = null;
-                TestDevices.CloseProject();
             }
-        }
-
-        // length bytes of row 0 of a compiled section, from start.
-        private static byte[] Row(byte[,] section, int start, int length)
-        {
-            var bytes = new byte[length];
-            for (int i = 0; i < length; i++)
-            {
-                bytes[i] = section[0, start + i];
-            }
-            return bytes;
         }
 
         private static DataSetPrj.RegisterRow AddRegister(DataSetPrj prj, DataSetPrj.DeviceRow dev, string name, int address, string value)
@@ -168,23 +157,10 @@ namespace Super_Sequencer_Designer.Tests
             return ClassDongle.i2cDevices.Single(d => d.address == address);
         }
 
-        // Scans the example bus over the whole ADM126x address range; the shared settings row is
-        // put back as it was.
+        // Scans the example bus over the whole ADM126x address range.
         private static void Scan()
         {
-            Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS",
-                Path.Combine(Path.GetDirectoryName(typeof(AdapterTests).Assembly.Location), "data", "bus-example.txt"));
-            var row = ClassStatic.DbWrapper.DsAppSettings.AppSettings.First();
-            object[] before = row.ItemArray;
-            try
-            {
-                row.SetScanAddresses(ClassAdmChip.Adm126xAddressRange.Select(b => (int)b));
-                ClassDongle.RefreshI2cDongles();
-            }
-            finally
-            {
-                row.ItemArray = before;
-            }
+            TestDevices.ScanBus("bus-example.txt", ClassAdmChip.Adm126xAddressRange.Select(b => (int)b).ToArray());
         }
     }
 }

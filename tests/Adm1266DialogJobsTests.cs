@@ -11,7 +11,6 @@ namespace Super_Sequencer_Designer.Tests
     /// through ClassAdmChip on the simulated bus of data/bus-adm1266-dialogs.txt. The dialogs
     /// themselves are modal and only hand over what the user chose.
     /// </summary>
-    [Collection("Simulated bus")]
     public class Adm1266DialogJobsTests
     {
         // What FormAdm1266Password hands over, made 16 bytes long as the menu does: the control's
@@ -80,9 +79,7 @@ namespace Super_Sequencer_Designer.Tests
         // jobs expect.
         private static void WithDevice(int address, Action<ClassI2cDevice> test)
         {
-            Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS",
-                Path.Combine(Path.GetDirectoryName(typeof(Adm1266DialogJobsTests).Assembly.Location), "data", "bus-adm1266-dialogs.txt"));
-            var dongle = new ClassI2cDongle { id = "2237000021", aardvarkHandle = TotalPhase.AardvarkApi.aa_open(0) };
+            var dongle = TestDevices.OpenAardvark("bus-adm1266-dialogs.txt");
             var device = new ClassI2cDevice { i2cDongle = dongle, address = address };
             ClassDongle.i2cDevices.Add(device);
             ClassDongle.SelectedDongle = dongle;

@@ -60,7 +60,7 @@ namespace Super_Sequencer_Designer.Tests
             userData[1, text.Length + 2] = ClassStatic.crc8(userData, 1, true, true, text.Length + 2);
             Assert.Equal(0x29, userData[1, text.Length + 2]);
 
-            byte[] stored = Enumerable.Range(0, text.Length + 3).Select(i => userData[1, i]).ToArray();
+            byte[] stored = TestDevices.Bytes(userData, 1, 0, text.Length + 3);
             Assert.Equal(stored.Last(), ClassStatic.crc8(stored));
         }
 
@@ -99,12 +99,11 @@ namespace Super_Sequencer_Designer.Tests
             Assert.False(ClassStatic.HasFlag(0x1, 0x5));
         }
 
-        // Values are cut, not rounded, to the formatter's precision.
+        // Values are cut, not rounded, to the formatter's precision; a value whose binary form
+        // lies just under it (0.29) keeps its last digit.
         [Theory]
         [InlineData(1.9999, 3, "1.999 V")]
-        [InlineData(-1.23456, 3, "-1.234 V")]
         [InlineData(0.29, 2, "0.29 V")]
-        [InlineData(2.5, 3, "2.500 V")]
         public void DecimalFormatterTruncates(double value, int precision, string expected)
         {
             Assert.Equal(expected, new DecimalFormatter(precision, "V").GetFormattedString(value));

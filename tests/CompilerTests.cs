@@ -14,45 +14,9 @@ namespace Super_Sequencer_Designer.Tests
     /// GroupActionDesigner places them. What the chip would hold is read back with the program's
     /// recover code, as Open Project From Device does.
     /// </summary>
-    [Collection("Simulated bus")]
-    public class CompilerTests
+    public class CompilerTests : IDisposable
     {
-        private static DataSetPrj NewProject(string name, DataSetDev dsDev, params byte[] addresses)
-        {
-            var wrapper = ClassStatic.DbWrapper;
-            TestDevices.NewProject();
-            foreach (byte address in addresses)
-            {
-                wrapper.AddDevice(dsDev, address);
-            }
-            // A saved project: the hex files go beside it.
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            wrapper.DsPrj.Project[0].ProjectFile = Path.Combine(folder, name + ".ssp");
-            File.WriteAllText(wrapper.DsPrj.Project[0].ProjectFile, string.Empty);
-            return wrapper.DsPrj;
-        }
-
-        private static DataSetPrj.PadRow Pad(DataSetPrj prj, string userName)
-        {
-            return prj.Pad.FindByUSERNAME(userName);
-        }
-
-        private static DataSetPrj.SupplyRailRow AddRail(DataSetPrj prj, string name, string enablePad, string monitorPad, bool polarity)
-        {
-            var rail = prj.SupplyRail.NewRailRow();
-            rail.NAME = name;
-            rail.PadRowByENABLE_PAD = Pad(prj, enablePad);
-            rail.PadRowByMONITOR_PAD = Pad(prj, monitorPad);
-            rail.Polarity = polarity;
-            prj.SupplyRail.AddSupplyRailRow(rail);
-            return rail;
-        }
-
-        private static DataSetPrj.Adm1266ActionRow Group(DataSetPrj.Adm1266StepRow step, Adm1266ActionGroupType type)
-        {
-            return step.GetGroupActionRows().Single(g => g.GroupStatus == (int)type);
-        }
+        public void Dispose() => TestDevices.CloseProject();
 
         private static DataSetPrj.Adm1266ActionRow AddAction(DataSetPrj prj, DataSetPrj.Adm1266ActionRow parent, Adm1266ActionUIType type)
         {
@@ -94,59 +58,6 @@ namespace Super_Sequencer_Designer.Tests
             return rule;
         }
 
-        private static string Describe(DataSetPrj.Adm1266ActionRow action)
-        {
-            switch (action.ActionUIType)
-            {
-                case Adm1266ActionUIType.SetSinglePdioGpio:
-                    return "Set " + action.PadRow.USERNAME + "=" + action.Output;
-                case Adm1266ActionUIType.SetVar:
-                    return "Var " + action.PadRow.USERNAME + " " + action.VarOperator + " " + action.VarOperand;
-                case Adm1266ActionUIType.Goto:
-                    return "Goto " + action.SeqStepRow.Name;
-                case Adm1266ActionUIType.EnableBlackBox:
-                    return "BlackBox";
-                case Adm1266ActionUIType.SetTimer:
-                    return "SetTimer " + action.PadRow.USERNAME + "=" + action.TimerValue;
-                case Adm1266ActionUIType.StartTimer:
-                    return "StartTimer " + action.PadRow.USERNAME;
-            }
-            Assert.True(action.IsRuleAction, action.ActionUIType.ToString());
-            var subActions = action.GetOrderedActionRows();
-            string text = "If " + Describe(action.GetRuleRow()) + " Then(" + string.Join(", ", subActions.Where(a => a.ValidIsBelongToIf).Select(Describe)) + ")";
-            var elseActions = subActions.Where(a => !a.ValidIsBelongToIf).ToArray();
-            return elseActions.Any() ? text + " Else(" + string.Join(", ", elseActions.Select(Describe)) + ")" : text;
-        }
-
-        private static string Describe(DataSetPrj.Adm1266RuleRow rule)
-        {
-            string subRules = string.Join(", ", rule.GetOrderedRuleRows().Select(Describe));
-            switch (rule.RuleUIType)
-            {
-                case Adm1266RuleUIType.Logic:
-                    return (rule.LogicFlag == 0 ? "And(" : "Or(") + subRules + ")";
-                case Adm1266RuleUIType.Monitor:
-                    return "Any(" + subRules + ")";
-                case Adm1266RuleUIType.ForTimer:
-                    return "For" + rule.TimeoutValue + "(" + subRules + ")";
-                case Adm1266RuleUIType.Rail:
-                    return rule.SupplyRailRow.NAME + "=" + (Adm1266SfdRuleStatus)rule.SfdStatus;
-                case Adm1266RuleUIType.GpioPdio:
-                    return rule.PadRow.USERNAME + "=" + (Adm1266DigitalPadStatus)rule.DigitalStatus;
-                case Adm1266RuleUIType.Sync:
-                    return "Sync" + rule.SyncId;
-            }
-            return rule.RuleUIType.ToString();
-        }
-
-        private static string[] DescribeSequence(DataSetPrj prj)
-        {
-            return prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows()
-                .Select(s => s.Name + ": " + string.Join(" | ", s.GetGroupActionRows()
-                    .Select(g => (Adm1266ActionGroupType)g.GroupStatus + "[" + string.Join(", ", g.GetOrderedActionRows().Select(Describe)) + "]")))
-                .ToArray();
-        }
-
         private static string DescribeLogic(DataSetPrj.Adm1266LogicRow logic)
         {
             string target = logic.SupplyRailRow != null ? logic.SupplyRailRow.NAME : logic.PadRow != null ? logic.PadRow.USERNAME : string.Empty;
@@ -159,11 +70,7 @@ namespace Super_Sequencer_Designer.Tests
         private static byte[] SequenceInFlash(byte[,] sequenceData, int devIndex)
         {
             int length = sequenceData[devIndex, 0] | (sequenceData[devIndex, 1] << 8) | (sequenceData[devIndex, 2] << 16);
-            var bytes = new byte[length];
-            for (int i = 0; i < length; i++)
-            {
-                bytes[i] = sequenceData[devIndex, i + 3];
-            }
+            var bytes = TestDevices.Bytes(sequenceData, devIndex, 3, length);
             // Read1266SequenceFromFlash reads as many bytes as the header counts and checks the CRC.
             int counted = 8 + bytes[0] * 8 + (bytes[2] | bytes[3] << 8) * 6 + ((bytes[4] | bytes[5] << 8) + (bytes[6] | bytes[7] << 8)) * 4;
             Assert.Equal(counted + 1, length);
@@ -177,130 +84,120 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void Adm1266ProjectCompilesToHexFilesAndRecoversToTheSameDesign()
         {
-            var prj = NewProject("board", TestDevices.Adm1266, 0x40);
-            try
-            {
-                var dev = prj.Device[0];
-                var r1 = AddRail(prj, "R1", "PDIO1@40", "VP1@40", true);
-                var r2 = AddRail(prj, "R2", "GPIO3@40", "VH2@40", false);
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40);
+            string folder = TestDevices.SaveInTempFolder();
+            var dev = prj.Device[0];
+            var r1 = TestDevices.AddRail(prj, "R1", "PDIO1@40", "VP1@40", polarity: true);
+            var r2 = TestDevices.AddRail(prj, "R2", "GPIO3@40", "VH2@40", polarity: false);
 
-                var seq = prj.Adm1266Sequence.UserSelectedSeq;
-                var step1 = seq.GetOrderedStepRows().Single();
-                var step2 = prj.Adm1266Step.AddStepRow(seq);
+            var seq = prj.Adm1266Sequence.UserSelectedSeq;
+            var step1 = seq.GetOrderedStepRows().Single();
+            var step2 = prj.Adm1266Step.AddStepRow(seq);
 
-                AddMultiple(prj, Group(step1, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.EnableMultipleRail, Adm1266ActionUIType.EnableSingleRail,
-                    a => a.SupplyRailRow = r1, a => a.SupplyRailRow = r2);
-                // "IF ((...) AND (...)) ELSE ...", with a Set Var added to the ELSE branch.
-                var ifElse = AddAction(prj, Group(step1, Adm1266ActionGroupType.Loop), Adm1266ActionUIType.IfElse);
-                var logicRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Logic, ifElse);
-                logicRule.LogicFlag = 0;
-                prj.Adm1266Rule.AddAdm1266RuleRow(logicRule);
-                var railRule = AddRule(prj, logicRule, Adm1266RuleUIType.Rail);
-                railRule.SupplyRailRow = r1;
-                railRule.SfdStatus = (int)Adm1266SfdRuleStatus.Nv;
-                var pinRule = AddRule(prj, logicRule, Adm1266RuleUIType.GpioPdio);
-                pinRule.PadRow = Pad(prj, "GPIO2@40");
-                pinRule.DigitalStatus = (int)Adm1266DigitalPadStatus.High;
-                AddGoto(prj, ifElse, true, step2);
-                AddGoto(prj, ifElse, false, step1);
-                var setVar = prj.Adm1266Action.NewActionRow(Adm1266ActionUIType.SetVar, ifElse);
-                setVar.IsBelongToIf = false;
-                setVar.PadRow = Pad(prj, "Var1@40");
-                setVar.VarOperand = 3;
-                prj.Adm1266Action.AddAdm1266ActionRow(setVar);
-                var setTimer = AddAction(prj, Group(step1, Adm1266ActionGroupType.Exit), Adm1266ActionUIType.SetTimer);
-                setTimer.PadRow = Pad(prj, "Timer@40");
-                setTimer.TimerValue = 50;
+            AddMultiple(prj, TestDevices.Group(step1, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.EnableMultipleRail, Adm1266ActionUIType.EnableSingleRail,
+                a => a.SupplyRailRow = r1, a => a.SupplyRailRow = r2);
+            // "IF ((...) AND (...)) ELSE ...", with a Set Var added to the ELSE branch.
+            var ifElse = AddAction(prj, TestDevices.Group(step1, Adm1266ActionGroupType.Loop), Adm1266ActionUIType.IfElse);
+            var logicRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Logic, ifElse);
+            logicRule.LogicFlag = 0;
+            prj.Adm1266Rule.AddAdm1266RuleRow(logicRule);
+            var railRule = AddRule(prj, logicRule, Adm1266RuleUIType.Rail);
+            railRule.SupplyRailRow = r1;
+            railRule.SfdStatus = (int)Adm1266SfdRuleStatus.Nv;
+            var pinRule = AddRule(prj, logicRule, Adm1266RuleUIType.GpioPdio);
+            pinRule.PadRow = TestDevices.Pad(prj, "GPIO2@40");
+            pinRule.DigitalStatus = (int)Adm1266DigitalPadStatus.High;
+            AddGoto(prj, ifElse, true, step2);
+            AddGoto(prj, ifElse, false, step1);
+            var setVar = prj.Adm1266Action.NewActionRow(Adm1266ActionUIType.SetVar, ifElse);
+            setVar.IsBelongToIf = false;
+            setVar.PadRow = TestDevices.Pad(prj, "Var1@40");
+            setVar.VarOperand = 3;
+            prj.Adm1266Action.AddAdm1266ActionRow(setVar);
+            var setTimer = AddAction(prj, TestDevices.Group(step1, Adm1266ActionGroupType.Exit), Adm1266ActionUIType.SetTimer);
+            setTimer.PadRow = TestDevices.Pad(prj, "Timer@40");
+            setTimer.TimerValue = 50;
 
-                AddAction(prj, Group(step2, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.EnableBlackBox);
-                AddAction(prj, Group(step2, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.StartTimer).PadRow = Pad(prj, "Timer@40");
-                // "IF (A OR B OR ...) ...", its Goto pointed at the first step.
-                var ifMonitor = AddAction(prj, Group(step2, Adm1266ActionGroupType.Loop), Adm1266ActionUIType.IfMonitor);
-                var monitorRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Monitor, ifMonitor);
-                prj.Adm1266Rule.AddAdm1266RuleRow(monitorRule);
-                var uvRule = AddRule(prj, monitorRule, Adm1266RuleUIType.Rail);
-                uvRule.SupplyRailRow = r2;
-                uvRule.SfdStatus = (int)Adm1266SfdRuleStatus.Uv;
-                var lowRule = AddRule(prj, monitorRule, Adm1266RuleUIType.GpioPdio);
-                lowRule.PadRow = Pad(prj, "PDIO4@40");
-                lowRule.DigitalStatus = (int)Adm1266DigitalPadStatus.Low;
-                AddGoto(prj, ifMonitor, true, step1);
-                // "IF (A AND B AND ...) FOR ... MS ...": the timer rule, its logic rule, the Goto.
-                var ifFor = AddAction(prj, Group(step2, Adm1266ActionGroupType.Loop), Adm1266ActionUIType.IfForTimer);
-                var timeRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.ForTimer, ifFor);
-                timeRule.TimeoutValue = 20;
-                prj.Adm1266Rule.AddAdm1266RuleRow(timeRule);
-                var forLogicRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Logic, timeRule: timeRule);
-                prj.Adm1266Rule.AddAdm1266RuleRow(forLogicRule);
-                var okRule = AddRule(prj, forLogicRule, Adm1266RuleUIType.Rail);
-                okRule.SupplyRailRow = r1;
-                okRule.SfdStatus = (int)Adm1266SfdRuleStatus.Nv;
-                AddGoto(prj, ifFor, true, step1);
-                AddMultiple(prj, Group(step2, Adm1266ActionGroupType.Exit), Adm1266ActionUIType.DisableMultipleRail, Adm1266ActionUIType.DisableSingleRail,
-                    a => a.SupplyRailRow = r1);
+            AddAction(prj, TestDevices.Group(step2, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.EnableBlackBox);
+            AddAction(prj, TestDevices.Group(step2, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.StartTimer).PadRow = TestDevices.Pad(prj, "Timer@40");
+            // "IF (A OR B OR ...) ...", its Goto pointed at the first step.
+            var ifMonitor = AddAction(prj, TestDevices.Group(step2, Adm1266ActionGroupType.Loop), Adm1266ActionUIType.IfMonitor);
+            var monitorRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Monitor, ifMonitor);
+            prj.Adm1266Rule.AddAdm1266RuleRow(monitorRule);
+            var uvRule = AddRule(prj, monitorRule, Adm1266RuleUIType.Rail);
+            uvRule.SupplyRailRow = r2;
+            uvRule.SfdStatus = (int)Adm1266SfdRuleStatus.Uv;
+            var lowRule = AddRule(prj, monitorRule, Adm1266RuleUIType.GpioPdio);
+            lowRule.PadRow = TestDevices.Pad(prj, "PDIO4@40");
+            lowRule.DigitalStatus = (int)Adm1266DigitalPadStatus.Low;
+            AddGoto(prj, ifMonitor, true, step1);
+            // "IF (A AND B AND ...) FOR ... MS ...": the timer rule, its logic rule, the Goto.
+            var ifFor = AddAction(prj, TestDevices.Group(step2, Adm1266ActionGroupType.Loop), Adm1266ActionUIType.IfForTimer);
+            var timeRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.ForTimer, ifFor);
+            timeRule.TimeoutValue = 20;
+            prj.Adm1266Rule.AddAdm1266RuleRow(timeRule);
+            var forLogicRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Logic, timeRule: timeRule);
+            prj.Adm1266Rule.AddAdm1266RuleRow(forLogicRule);
+            var okRule = AddRule(prj, forLogicRule, Adm1266RuleUIType.Rail);
+            okRule.SupplyRailRow = r1;
+            okRule.SfdStatus = (int)Adm1266SfdRuleStatus.Nv;
+            AddGoto(prj, ifFor, true, step1);
+            AddMultiple(prj, TestDevices.Group(step2, Adm1266ActionGroupType.Exit), Adm1266ActionUIType.DisableMultipleRail, Adm1266ActionUIType.DisableSingleRail,
+                a => a.SupplyRailRow = r1);
 
-                // PDIO5 = PDIO6 high AND R1 OK
-                var output = prj.Adm1266Logic.NewAdm1266LogicRow();
-                output.LogicType = Adm1266LogicType.PdioGpioOutput;
-                output.PadRow = Pad(prj, "PDIO5@40");
-                prj.Adm1266Logic.AddAdm1266LogicRow(output);
-                var gate = prj.Adm1266Logic.NewAdm1266LogicRow();
-                gate.LogicType = Adm1266LogicType.AndGate;
-                gate.Adm1266LogicRowParent = output;
-                prj.Adm1266Logic.AddAdm1266LogicRow(gate);
-                var pinInput = prj.Adm1266Logic.NewAdm1266LogicRow();
-                pinInput.LogicType = Adm1266LogicType.PdioGpioInput;
-                pinInput.PadRow = Pad(prj, "PDIO6@40");
-                pinInput.PdioStatus = 1;
-                pinInput.Adm1266LogicRowParent = gate;
-                prj.Adm1266Logic.AddAdm1266LogicRow(pinInput);
-                var railInput = prj.Adm1266Logic.NewAdm1266LogicRow();
-                railInput.LogicType = Adm1266LogicType.RailInput;
-                railInput.SupplyRailRow = r1;
-                railInput.RailStatus = (int)Adm1266LogicSfdStatus.Nv;
-                railInput.Adm1266LogicRowParent = gate;
-                prj.Adm1266Logic.AddAdm1266LogicRow(railInput);
-                prj.Adm1266Logic.UpdateOrder();
-                string logicDesign = DescribeLogic(output);
+            // PDIO5 = PDIO6 high AND R1 OK
+            var output = prj.Adm1266Logic.NewAdm1266LogicRow();
+            output.LogicType = Adm1266LogicType.PdioGpioOutput;
+            output.PadRow = TestDevices.Pad(prj, "PDIO5@40");
+            prj.Adm1266Logic.AddAdm1266LogicRow(output);
+            var gate = prj.Adm1266Logic.NewAdm1266LogicRow();
+            gate.LogicType = Adm1266LogicType.AndGate;
+            gate.Adm1266LogicRowParent = output;
+            prj.Adm1266Logic.AddAdm1266LogicRow(gate);
+            var pinInput = prj.Adm1266Logic.NewAdm1266LogicRow();
+            pinInput.LogicType = Adm1266LogicType.PdioGpioInput;
+            pinInput.PadRow = TestDevices.Pad(prj, "PDIO6@40");
+            pinInput.PdioStatus = 1;
+            pinInput.Adm1266LogicRowParent = gate;
+            prj.Adm1266Logic.AddAdm1266LogicRow(pinInput);
+            var railInput = prj.Adm1266Logic.NewAdm1266LogicRow();
+            railInput.LogicType = Adm1266LogicType.RailInput;
+            railInput.SupplyRailRow = r1;
+            railInput.RailStatus = (int)Adm1266LogicSfdStatus.Nv;
+            railInput.Adm1266LogicRowParent = gate;
+            prj.Adm1266Logic.AddAdm1266LogicRow(railInput);
+            prj.Adm1266Logic.UpdateOrder();
+            string logicDesign = DescribeLogic(output);
 
-                List<byte[,]> data;
-                Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.ForAllDevices, false, true));
+            List<byte[,]> data;
+            Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.ForAllDevices, false, true));
 
-                string hexFile = Path.Combine(Path.GetDirectoryName(prj.Project[0].ProjectFile), "board.files", "board-device@40.hex");
-                Assert.True(File.Exists(hexFile));
-                Assert.Contains(":00000001FF", File.ReadAllLines(hexFile));
-                Assert.True(dev.IsFirstToken);
+            string hexFile = Path.Combine(folder, "board.files", "board-device@40.hex");
+            Assert.True(File.Exists(hexFile));
+            Assert.Contains(":00000001FF", File.ReadAllLines(hexFile));
+            Assert.True(dev.IsFirstToken);
 
-                string[] stepNames = seq.GetOrderedStepRows().Select(s => s.Name).ToArray();
-                ClassCompiler.RecoverAdm1266Sequence(new Dictionary<DataSetPrj.DeviceRow, byte[]> { { dev, SequenceInFlash(data[1], 0) } }, stepNames, false);
+            string[] stepNames = seq.GetOrderedStepRows().Select(s => s.Name).ToArray();
+            ClassCompiler.RecoverAdm1266Sequence(new Dictionary<DataSetPrj.DeviceRow, byte[]> { { dev, SequenceInFlash(data[1], 0) } }, stepNames, false);
 
-                Assert.Equal(new[]
-                    {
-                        "State 1: Enter[Set PDIO1@40=1, Set GPIO3@40=0] | Loop[If And(R1=Nv, GPIO2@40=High) Then(Goto State 2) Else(Goto State 1, Var Var1@40 0 3)] | Exit[SetTimer Timer@40=50]",
-                        "State 2: Enter[BlackBox, StartTimer Timer@40] | Loop[If Any(R2=Uv, PDIO4@40=Low) Then(Goto State 1), If For20(And(R1=Nv)) Then(Goto State 1)] | Exit[Set PDIO1@40=0]",
-                    },
-                    DescribeSequence(prj));
-
-                // The logic row: 2 length bytes counting themselves and the CRC, the logic, the CRC.
-                byte[,] logicData = data[4];
-                int logicLength = logicData[0, 0] | (logicData[0, 1] << 8);
-                Assert.Equal(ClassStatic.crc8(logicData, 0, true, true, logicLength - 1), logicData[0, logicLength - 1]);
-                var logic = new byte[logicLength - 3];
-                for (int i = 0; i < logic.Length; i++)
+            Assert.Equal(new[]
                 {
-                    logic[i] = logicData[0, i + 2];
-                }
-                foreach (var row in prj.Adm1266Logic.Where(r => r.Adm1266LogicRowParent == null).ToArray())
-                {
-                    prj.Adm1266Logic.RemoveAdm1266LogicRow(row);
-                }
-                ClassCompiler.RecoverAdm1266Logic(dev, logic);
-                Assert.Equal(logicDesign, DescribeLogic(prj.Adm1266Logic.Single(r => r.Adm1266LogicRowParent == null)));
-            }
-            finally
+                    "State 1: Enter[Set PDIO1@40=1, Set GPIO3@40=0] | Loop[If And(R1=Nv, GPIO2@40=High) Then(Goto State 2) Else(Goto State 1, Var Var1@40 0 3)] | Exit[SetTimer Timer@40=50]",
+                    "State 2: Enter[BlackBox, StartTimer Timer@40] | Loop[If Any(R2=Uv, PDIO4@40=Low) Then(Goto State 1), If For20(And(R1=Nv)) Then(Goto State 1)] | Exit[Set PDIO1@40=0]",
+                },
+                prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().Select(TestDevices.Describe).ToArray());
+
+            // The logic row: 2 length bytes counting themselves and the CRC, the logic, the CRC.
+            byte[,] logicData = data[4];
+            int logicLength = logicData[0, 0] | (logicData[0, 1] << 8);
+            Assert.Equal(ClassStatic.crc8(logicData, 0, true, true, logicLength - 1), logicData[0, logicLength - 1]);
+            var logic = TestDevices.Bytes(logicData, 0, 2, logicLength - 3);
+            foreach (var row in prj.Adm1266Logic.Where(r => r.Adm1266LogicRowParent == null).ToArray())
             {
-                TestDevices.CloseProject();
+                prj.Adm1266Logic.RemoveAdm1266LogicRow(row);
             }
+            ClassCompiler.RecoverAdm1266Logic(dev, logic);
+            Assert.Equal(logicDesign, DescribeLogic(prj.Adm1266Logic.Single(r => r.Adm1266LogicRowParent == null)));
         }
 
         // Over two devices each device's data holds the actions on its own pins and the rules it
@@ -310,59 +207,53 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void SequenceOverTwoDevicesGivesEachItsOwnPartAndMergesBack()
         {
-            var prj = NewProject("pair", TestDevices.Adm1266, 0x40, 0x41);
-            try
-            {
-                var dev40 = prj.Device[0];
-                var dev41 = prj.Device[1];
-                var seq = prj.Adm1266Sequence.UserSelectedSeq;
-                var step1 = seq.GetOrderedStepRows().Single();
-                var step2 = prj.Adm1266Step.AddStepRow(seq);
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40, 0x41);
+            TestDevices.SaveInTempFolder("pair");
+            var dev40 = prj.Device[0];
+            var dev41 = prj.Device[1];
+            var seq = prj.Adm1266Sequence.UserSelectedSeq;
+            var step1 = seq.GetOrderedStepRows().Single();
+            var step2 = prj.Adm1266Step.AddStepRow(seq);
 
-                AddMultiple(prj, Group(step1, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.SetMultiplePdioGpio, Adm1266ActionUIType.SetSinglePdioGpio,
-                    a => { a.PadRow = Pad(prj, "PDIO1@40"); a.Output = 1; },
-                    a => { a.PadRow = Pad(prj, "PDIO2@41"); a.Output = 1; });
-                var ifAction = AddAction(prj, Group(step1, Adm1266ActionGroupType.Loop), Adm1266ActionUIType.If);
-                var logicRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Logic, ifAction);
-                prj.Adm1266Rule.AddAdm1266RuleRow(logicRule);
-                var pinRule = AddRule(prj, logicRule, Adm1266RuleUIType.GpioPdio);
-                pinRule.PadRow = Pad(prj, "GPIO1@41");
-                pinRule.DigitalStatus = (int)Adm1266DigitalPadStatus.High;
-                AddGoto(prj, ifAction, true, step2);
-                AddMultiple(prj, Group(step2, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.SetMultiplePdioGpio, Adm1266ActionUIType.SetSinglePdioGpio,
-                    a => { a.PadRow = Pad(prj, "PDIO2@41"); a.Output = 0; });
+            AddMultiple(prj, TestDevices.Group(step1, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.SetMultiplePdioGpio, Adm1266ActionUIType.SetSinglePdioGpio,
+                a => { a.PadRow = TestDevices.Pad(prj, "PDIO1@40"); a.Output = 1; },
+                a => { a.PadRow = TestDevices.Pad(prj, "PDIO2@41"); a.Output = 1; });
+            var ifAction = AddAction(prj, TestDevices.Group(step1, Adm1266ActionGroupType.Loop), Adm1266ActionUIType.If);
+            var logicRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Logic, ifAction);
+            prj.Adm1266Rule.AddAdm1266RuleRow(logicRule);
+            var pinRule = AddRule(prj, logicRule, Adm1266RuleUIType.GpioPdio);
+            pinRule.PadRow = TestDevices.Pad(prj, "GPIO1@41");
+            pinRule.DigitalStatus = (int)Adm1266DigitalPadStatus.High;
+            AddGoto(prj, ifAction, true, step2);
+            AddMultiple(prj, TestDevices.Group(step2, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.SetMultiplePdioGpio, Adm1266ActionUIType.SetSinglePdioGpio,
+                a => { a.PadRow = TestDevices.Pad(prj, "PDIO2@41"); a.Output = 0; });
 
-                List<byte[,]> data;
-                Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.NotGenerate, false, true));
-                Assert.True(dev40.IsFirstToken);
-                Assert.False(dev41.IsFirstToken);
+            List<byte[,]> data;
+            Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.NotGenerate, false, true));
+            Assert.True(dev40.IsFirstToken);
+            Assert.False(dev41.IsFirstToken);
 
-                string[] stepNames = seq.GetOrderedStepRows().Select(s => s.Name).ToArray();
-                var flash40 = SequenceInFlash(data[1], 0);
-                var flash41 = SequenceInFlash(data[1], 1);
-                var tree40 = ClassCompiler.RecoverAdm1266SequenceTreeNode(flash40, dev40, stepNames);
-                var tree41 = ClassCompiler.RecoverAdm1266SequenceTreeNode(flash41, dev41, stepNames);
-                Func<TreeNode<System.Data.DataRow>, string[]> pins = tree => tree.GetBfsFlattenNodes(n => n.Value as DataSetPrj.Adm1266ActionRow)
-                    .Where(a => a != null && a.ActionUIType == Adm1266ActionUIType.SetSinglePdioGpio).Select(Describe).ToArray();
-                Assert.Equal(new[] { "Set PDIO1@40=1" }, pins(tree40));
-                Assert.Equal(new[] { "Set PDIO2@41=1", "Set PDIO2@41=0" }, pins(tree41));
-                Assert.DoesNotContain(tree41.GetBfsFlattenNodes(n => n.Value as DataSetPrj.Adm1266ActionRow), a => a != null && a.ActionUIType == Adm1266ActionUIType.Goto);
+            string[] stepNames = seq.GetOrderedStepRows().Select(s => s.Name).ToArray();
+            var flash40 = SequenceInFlash(data[1], 0);
+            var flash41 = SequenceInFlash(data[1], 1);
+            var tree40 = ClassCompiler.RecoverAdm1266SequenceTreeNode(flash40, dev40, stepNames);
+            var tree41 = ClassCompiler.RecoverAdm1266SequenceTreeNode(flash41, dev41, stepNames);
+            Func<TreeNode<System.Data.DataRow>, string[]> pins = tree => tree.GetBfsFlattenNodes(n => n.Value as DataSetPrj.Adm1266ActionRow)
+                .Where(a => a != null && a.ActionUIType == Adm1266ActionUIType.SetSinglePdioGpio).Select(TestDevices.Describe).ToArray();
+            Assert.Equal(new[] { "Set PDIO1@40=1" }, pins(tree40));
+            Assert.Equal(new[] { "Set PDIO2@41=1", "Set PDIO2@41=0" }, pins(tree41));
+            Assert.DoesNotContain(tree41.GetBfsFlattenNodes(n => n.Value as DataSetPrj.Adm1266ActionRow), a => a != null && a.ActionUIType == Adm1266ActionUIType.Goto);
 
-                ClassCompiler.RecoverAdm1266Sequence(new Dictionary<DataSetPrj.DeviceRow, byte[]> { { dev40, flash40 }, { dev41, flash41 } }, stepNames, false);
+            ClassCompiler.RecoverAdm1266Sequence(new Dictionary<DataSetPrj.DeviceRow, byte[]> { { dev40, flash40 }, { dev41, flash41 } }, stepNames, false);
 
-                Assert.Equal(new[]
-                    {
-                        "State 1: Enter[Set PDIO1@40=1, Set PDIO2@41=1] | Loop[If And(Sync0) Then(Goto State 2), If And(GPIO1@41=High) Then()] | Exit[]",
-                        "State 2: Enter[Set PDIO2@41=0] | Loop[] | Exit[]",
-                    },
-                    DescribeSequence(prj));
-                Assert.True(dev40.IsFirstToken);
-                Assert.False(dev41.IsFirstToken);
-            }
-            finally
-            {
-                TestDevices.CloseProject();
-            }
+            Assert.Equal(new[]
+                {
+                    "State 1: Enter[Set PDIO1@40=1, Set PDIO2@41=1] | Loop[If And(Sync0) Then(Goto State 2), If And(GPIO1@41=High) Then()] | Exit[]",
+                    "State 2: Enter[Set PDIO2@41=0] | Loop[] | Exit[]",
+                },
+                prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().Select(TestDevices.Describe).ToArray());
+            Assert.True(dev40.IsFirstToken);
+            Assert.False(dev41.IsFirstToken);
         }
 
         // An Enable Rail whose rail is not chosen: the sequence is not compiled, the error names
@@ -370,14 +261,15 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void SequenceTheValidatorRejectsRaisesItsErrorsAndWritesNoFile()
         {
-            var prj = NewProject("board", TestDevices.Adm1266, 0x40);
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40);
+            string folder = TestDevices.SaveInTempFolder();
             var errors = new List<ClassCompiler.Adm1266SequenceCompileErrorEventArgs>();
             ClassCompiler.Adm1266SequenceCompileErrorHandler onError = (sender, e) => errors.Add(e);
             ClassCompiler.Adm1266SequenceCompileError += onError;
             try
             {
                 var step = prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().Single();
-                var enableRail = AddMultiple(prj, Group(step, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.EnableMultipleRail, Adm1266ActionUIType.EnableSingleRail,
+                var enableRail = AddMultiple(prj, TestDevices.Group(step, Adm1266ActionGroupType.Enter), Adm1266ActionUIType.EnableMultipleRail, Adm1266ActionUIType.EnableSingleRail,
                     a => { });
 
                 List<byte[,]> data;
@@ -387,13 +279,11 @@ namespace Super_Sequencer_Designer.Tests
                 Assert.Equal(enableRail.GetOrderedActionRows().Single(), error.Target);
                 Assert.Equal("Supply rail is not assigned!", error.Message);
                 Assert.Null(data[1]);
-                string folder = Path.GetDirectoryName(prj.Project[0].ProjectFile);
                 Assert.Empty(Directory.GetFiles(folder, "*.hex", SearchOption.AllDirectories));
             }
             finally
             {
                 ClassCompiler.Adm1266SequenceCompileError -= onError;
-                TestDevices.CloseProject();
             }
         }
 
@@ -404,7 +294,8 @@ namespace Super_Sequencer_Designer.Tests
         public void Adm1260ProjectWithStatesCompilesToHexFiles()
         {
             string name = "adm1260-" + Guid.NewGuid().ToString("N");
-            var prj = NewProject(name, TestDevices.Adm1260, 0x4A);
+            var prj = TestDevices.NewProject(TestDevices.Adm1260, 0x4A);
+            string folder = TestDevices.SaveInTempFolder(name);
             List<DataSetPrj.DeviceSequenceDataTable> compiled = null;
             EventHandler onEnd = (sender, e) => compiled = sender as List<DataSetPrj.DeviceSequenceDataTable>;
             ClassCompiler.EndAdm1260SequenceCompile += onEnd;
@@ -440,7 +331,7 @@ namespace Super_Sequencer_Designer.Tests
 
                 // The hex file goes beside the project, named after it (MONO_IOMAP maps its
                 // backslash).
-                Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(prj.Project[0].ProjectFile), name + "-device@4A.hex")));
+                Assert.True(File.Exists(Path.Combine(folder, name + "-device@4A.hex")));
 
                 var table = Assert.Single(compiled);
                 Assert.Equal(new[] { ClassAdmChip.Adm1260_SystemFault, "PowerUp", "On" }, table.Select(r => r.VS_NAME).ToArray());
@@ -462,7 +353,6 @@ namespace Super_Sequencer_Designer.Tests
             finally
             {
                 ClassCompiler.EndAdm1260SequenceCompile -= onEnd;
-                TestDevices.CloseProject();
             }
         }
     }

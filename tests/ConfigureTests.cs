@@ -13,20 +13,15 @@ namespace Super_Sequencer_Designer.Tests
     /// definition, and what the compiler makes of them. The forms themselves hold WinForms
     /// controls and are not built here.
     /// </summary>
-    [Collection("Simulated bus")]
-    public class ConfigureTests
+    public class ConfigureTests : IDisposable
     {
-        private static DataSetPrj.DeviceRow NewProject()
-        {
-            TestDevices.NewProject();
-            return ClassStatic.DbWrapper.AddDevice(TestDevices.Adm1266, 0x40);
-        }
+        public void Dispose() => TestDevices.CloseProject();
 
         [Fact]
         public void FanSettingsCompileToFanDataAndRecoverToTheSameSettings()
         {
-            var dev = NewProject();
-            var prj = ClassStatic.DbWrapper.DsPrj;
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40);
+            var dev = prj.Device[0];
 
             // As the fan table stores them: the enum columns hold the numbers, the pins pad IDs.
             var multiStep = FormAdm1266FanSettings.AddFanSetting(prj, dev.GetPadRow("PDIO1"));
@@ -63,7 +58,7 @@ namespace Super_Sequencer_Designer.Tests
             byte[,] data = ClassCompiler.Generate1266FanSettingsData();
 
             // The device's 16 fan slots of 24 bytes, as they are read back from its flash.
-            var slots = Enumerable.Range(0, 16).Select(f => Enumerable.Range(0, 24).Select(b => data[0, f * 24 + b]).ToArray()).ToList();
+            var slots = Enumerable.Range(0, 16).Select(f => TestDevices.Bytes(data, 0, f * 24, 24)).ToList();
             ClassCompiler.Recover1266FanSettings(new Dictionary<DataSetPrj.DeviceRow, List<byte[]>> { { dev, slots } });
 
             Assert.Equal(entered, Fans(prj));
@@ -72,8 +67,8 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void MarginRampSetInTheFormReachesTheHexFile()
         {
-            NewProject();
-            ClassCustom ramp = FormAdm1266MarginingSettings.CreateMarginRampProperties(ClassStatic.DbWrapper.DsPrj);
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40);
+            ClassCustom ramp = FormAdm1266MarginingSettings.CreateMarginRampProperties(prj);
 
             Property(ramp, "MARGIN_RAMP_STEP").SetValue(ramp, 5);
             Property(ramp, "MARGIN_RAMP_INTERVAL").SetValue(ramp, 3);
@@ -85,8 +80,8 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void DacCodesAddedInTheFormReachTheHexFileForThatDacOnly()
         {
-            var dev = NewProject();
-            var codes = FormAdm1266DacCodeSettings.AddDacCode(ClassStatic.DbWrapper.DsPrj, dev.GetPadRow("DAC2"));
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40);
+            var codes = FormAdm1266DacCodeSettings.AddDacCode(prj, prj.Device[0].GetPadRow("DAC2"));
             codes.Enable = true;
             codes.Range = 2;
             codes.SelectedCodeIndex = 3;
@@ -119,18 +114,14 @@ namespace Super_Sequencer_Designer.Tests
 
         /// <summary>
         /// Generate Hex File for all devices, forced as a forced compile is (no question to save
-        /// first), with the project file in a new temporary folder; the lines of the device's file.
+        /// first), with the project saved in a new temporary folder; the lines of the device's
+        /// file.
         /// </summary>
         private static string[] CompileHexLines()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
+            string folder = TestDevices.SaveInTempFolder();
             try
             {
-                string file = Path.Combine(folder, "board.ssp");
-                File.Create(file).Close();
-                ClassStatic.DbWrapper.DsPrj.Project.First().ProjectFile = file;
-
                 List<byte[,]> data;
                 Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.ForAllDevices, false, true));
                 return File.ReadAllLines(Path.Combine(folder, "board.files", "board-device@40.hex"));

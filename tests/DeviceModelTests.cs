@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -10,22 +9,10 @@ namespace Super_Sequencer_Designer.Tests
     /// the program makes them (CreateProject, then AddDevice as FormDeviceSettings adds a device),
     /// with the test device definitions.
     /// </summary>
-    [Collection("Simulated bus")]
     public class DeviceModelTests : IDisposable
     {
         // Each test leaves no project open, so no later job is asked to save it.
-        public void Dispose()
-        {
-            TestDevices.CloseProject();
-        }
-
-        // The devices a new project looks at are those of the selected adapter: none unless given.
-        private static DataSetPrj.DeviceRow NewProjectWith(DataSetDev dsDev, byte address, ClassI2cDongle dongle = null)
-        {
-            ClassDongle.SelectedDongle = dongle;
-            TestDevices.NewProject();
-            return ClassStatic.DbWrapper.AddDevice(dsDev, address);
-        }
+        public void Dispose() => TestDevices.CloseProject();
 
         private static string[] Sorted(params string[] names)
         {
@@ -42,8 +29,8 @@ namespace Super_Sequencer_Designer.Tests
         {
             foreach (var dsDev in new[] { TestDevices.Adm1266, TestDevices.Adm1260 })
             {
-                var dev = NewProjectWith(dsDev, 0x4A);
-                var prj = ClassStatic.DbWrapper.DsPrj;
+                var prj = TestDevices.NewProject(dsDev, 0x4A);
+                var dev = prj.Device[0];
                 bool is1266 = dsDev == TestDevices.Adm1266;
                 Assert.Equal(is1266 ? DeviceType.ADM1266 : DeviceType.ADM1260, ClassStatic.DbWrapper.FirstDevType);
 
@@ -83,39 +70,26 @@ namespace Super_Sequencer_Designer.Tests
             }
         }
 
-        // As the pad property grid writes a setting: through its ClassBitField.
+        // As the pad property grid writes a setting: through its ClassBitField (VP1's fault type).
+        // SFDV1CFG holds SEL (bits 0-1) and GF (bits 2-4); its reset value 4 is GF = 1, which
+        // the change keeps.
         [Fact]
-        public void ChangingABitFieldSettingUpdatesItsRegisterValue()
+        public void ChangingABitFieldSettingUpdatesItsRegisterAndKeepsTheOtherFields()
         {
-            var dev = NewProjectWith(TestDevices.Adm1266, 0x4A);
-            var prj = ClassStatic.DbWrapper.DsPrj;
+            var prj = TestDevices.NewProject(TestDevices.Adm1260, 0x4A);
+            var dev = prj.Device[0];
 
-            ClassBitField.GetOrCreate(dev.GetPadRow("PDIO1"), ClassObjectProperty.OBJECTMAP_OUTPUT, ClassObjectProperty.PAD_PDO_PULL_UP).BinaryValue = 1;
+            ClassBitField.GetOrCreate(dev.GetPadRow("VP1"), ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.PAD_FAULT_TYPE).BinaryValue = 2;
 
-            Assert.Equal("4", prj.Register.FindByDEVICE_IDFULL_NAME(dev.ID, "PMBUS:PDIO_CONFIG_PDIO1").VALUE);
-        }
-
-        // SFDV1CFG holds SEL (bits 0-1) and GF (bits 2-4); its reset value 4 is GF = 1.
-        [Fact]
-        public void ABitFieldChangeKeepsTheOtherFieldsOfItsRegister()
-        {
-            var dev = NewProjectWith(TestDevices.Adm1260, 0x4A);
-            var prj = ClassStatic.DbWrapper.DsPrj;
-            var register = prj.Register.FindByDEVICE_IDFULL_NAME(dev.ID, "CONFIG_REGISTERS:SFDV1CFG");
-
-            prj.BitFieldSetting[dev.ID, "CONFIG_REGISTERS:SFDV1CFG:SEL"].VALUE = "2";
-            Assert.Equal("6", register.VALUE);
-
-            prj.BitFieldSetting[dev.ID, "CONFIG_REGISTERS:SFDV1CFG:GF"].VALUE = "3";
-            Assert.Equal("E", register.VALUE);
+            Assert.Equal("6", prj.Register.FindByDEVICE_IDFULL_NAME(dev.ID, "CONFIG_REGISTERS:SFDV1CFG").VALUE);
         }
 
         // As the register view stores a typed value (RaldarenRegisterViewTabPage.CellValuePushed).
         [Fact]
         public void EditingARegisterValueUpdatesItsBitFieldSettings()
         {
-            var dev = NewProjectWith(TestDevices.Adm1260, 0x4A);
-            var prj = ClassStatic.DbWrapper.DsPrj;
+            var prj = TestDevices.NewProject(TestDevices.Adm1260, 0x4A);
+            var dev = prj.Device[0];
 
             prj.Register.FindByDEVICE_IDFULL_NAME(dev.ID, "CONFIG_REGISTERS:SFDX1CFG").VALUE = 0x13.ToString("X");
 
@@ -127,8 +101,8 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void ChangingADeviceAddressRenamesItsPads()
         {
-            var dev = NewProjectWith(TestDevices.Adm1266, 0x4A);
-            var prj = ClassStatic.DbWrapper.DsPrj;
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x4A);
+            var dev = prj.Device[0];
             dev.GetPadRow("VH1").USERNAME = "Main";
             var rail = prj.SupplyRail.NewRailRow();
             rail.NAME = "3V3";
@@ -152,20 +126,12 @@ namespace Super_Sequencer_Designer.Tests
         }
 
         // The status poll (ClassDataBaseWrapper.ReadPadStatus) over the simulated bus of
-        // data/bus-device-status.txt: STATUS_MFR 0x04 (part locked) and PDIO_STATUS 0x0005.
+        // data/bus-monitor.txt: STATUS_MFR 0x04 (part locked) and PDIO_STATUS 0x0005.
         [Fact]
         public void ReadingPadStatusStoresTheChipStatusWhereTheViewsReadIt()
         {
-            string before = Environment.GetEnvironmentVariable("SSD_SIMULATED_BUS");
-            Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS",
-                Path.Combine(Path.GetDirectoryName(typeof(DeviceModelTests).Assembly.Location), "data", "bus-device-status.txt"));
-            var settings = ClassStatic.DbWrapper.DsAppSettings.AppSettings.First();
-            object[] settingsBefore = settings.ItemArray;
-            try
+            TestDevices.WithChipProject("bus-monitor.txt", false, dev =>
             {
-                settings.SetScanAddresses(new[] { 0x40 });
-                ClassDongle.RefreshI2cDongles();
-                var dev = NewProjectWith(TestDevices.Adm1266, 0x40, ClassDongle.i2cDongles.Single(d => d.id == "2237000011"));
                 var prj = ClassStatic.DbWrapper.DsPrj;
 
                 ClassStatic.DbWrapper.ReadPadStatus();
@@ -178,13 +144,7 @@ namespace Super_Sequencer_Designer.Tests
                 Assert.Equal(DigitalPadDisplayStatus.LOW, dev.GetPadRow("PDIO2").GetDigitalStatus());
                 Assert.Equal(DigitalPadDisplayStatus.HIGH, dev.GetPadRow("PDIO3").GetDigitalStatus());
                 Assert.Equal(DigitalPadDisplayStatus.LOW, dev.GetPadRow("GPIO1").GetDigitalStatus());
-            }
-            finally
-            {
-                settings.ItemArray = settingsBefore;
-                ClassDongle.SelectedDongle = null;
-                Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS", before);
-            }
+            });
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -7,22 +8,17 @@ namespace Super_Sequencer_Designer.Tests
     /// The device definitions' equations (ClassEquationParser over the AleProjects parser), as
     /// ClassBitField uses them, on a project device of the test definitions.
     /// </summary>
-    [Collection("Simulated bus")]
-    public class EquationParserTests
+    public class EquationParserTests : IDisposable
     {
         private const string MarginRampStep = "PMBUS:MARGIN_RAMP_STEP:MARGIN_RAMP_STEP";
 
-        private static DataSetPrj.DeviceRow NewAdm1266()
-        {
-            TestDevices.NewProject();
-            return ClassStatic.DbWrapper.AddDevice(TestDevices.Adm1266, 0x4A);
-        }
+        public void Dispose() => TestDevices.CloseProject();
 
         // VH1's OV limit: BinaryToEU "x * __VOUT_LSB", EUToBinary "x / __VOUT_LSB".
         [Fact]
         public void BinaryToEuAndEuToBinaryRoundTripAValue()
         {
-            var dev = NewAdm1266();
+            var dev = TestDevices.NewProject(TestDevices.Adm1266, 0x4A).Device[0];
             var bitField = ClassBitField.GetOrCreate(dev.GetPadRow("VH1"), ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_FAULT_LIMIT);
 
             string eu = bitField.GetBitFieldEuValue(12345);
@@ -35,8 +31,8 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void EnabledConditionOverAnotherBitFieldTurnsTheFieldOnAndOff()
         {
-            var dev = NewAdm1266();
-            var prj = ClassStatic.DbWrapper.DsPrj;
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x4A);
+            var dev = prj.Device[0];
             var interval = ClassBitField.GetOrCreate(TestDevices.Adm1266.UIViewMap.First(m => m.ObjectProperty == "MARGIN_RAMP_INTERVAL"), dev);
 
             Assert.True(interval.IsUiViewMapEnable);
@@ -47,7 +43,7 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void SyntaxErrorGivesNoValue()
         {
-            var dev = NewAdm1266();
+            var dev = TestDevices.NewProject(TestDevices.Adm1266, 0x4A).Device[0];
 
             Assert.Null(ClassEquationParser.Evaluate(dev, "(" + MarginRampStep + " + 1"));
             Assert.Null(ClassEquationParser.Evaluate(dev, MarginRampStep + " 2"));
@@ -57,7 +53,7 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void IntegersStayIntegralUntilADoubleJoins()
         {
-            var dev = NewAdm1266();
+            var dev = TestDevices.NewProject(TestDevices.Adm1266, 0x4A).Device[0];
 
             Assert.Equal(3, ClassEquationParser.Evaluate(dev, "7 / 2"));
             Assert.Equal(3.5, ClassEquationParser.Evaluate(dev, "7.0 / 2"));
@@ -68,7 +64,7 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void EnumEuValueListIsIndexed()
         {
-            var dev = NewAdm1266();
+            var dev = TestDevices.NewProject(TestDevices.Adm1266, 0x4A).Device[0];
             ClassStatic.DbWrapper.DsPrj.BitFieldSetting[dev.ID, "PMBUS:PDIO_CONFIG_PDIO1:PULL_UP"].VALUE = "1";
 
             Assert.Equal(2.0, ClassEquationParser.Evaluate(dev, "PMBUS:PDIO_CONFIG_PDIO1:PULL_UP.EUValue[0] * 2"));

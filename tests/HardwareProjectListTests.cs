@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Xunit;
 
@@ -10,15 +9,13 @@ namespace Super_Sequencer_Designer.Tests
     /// Reading which project each ADM1266 holds, from the common system config in its flash
     /// (ClassDataBaseWrapper.Get1266ProjectListFromHardware), over the simulated bus.
     /// </summary>
-    [Collection("Simulated bus")]
     public class HardwareProjectListTests
     {
         // The GUID, the name and the slot are cut out of the config bytes at fixed places.
         [Fact]
         public void ProjectGuidNameAndSlotComeFromTheSystemConfig()
         {
-            Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS", Path.Combine(Path.GetDirectoryName(typeof(HardwareProjectListTests).Assembly.Location), "data", "bus-system-config.txt"));
-            var dongle = new ClassI2cDongle { aardvarkHandle = TotalPhase.AardvarkApi.aa_open(0) };
+            var dongle = TestDevices.OpenAardvark("bus-system-config.txt");
             try
             {
                 var device = new ClassI2cDevice { i2cDongle = dongle, address = 0x40 };

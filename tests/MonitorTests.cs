@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -9,49 +8,16 @@ namespace Super_Sequencer_Designer.Tests
     /// The jobs of the monitor and register panels through the shared ClassDataBaseWrapper and
     /// ClassAdmChip, with an ADM1266 at 0x40 on the simulated bus of data/bus-monitor.txt.
     /// </summary>
-    [Collection("Simulated bus")]
-    public class MonitorTests
+    public class MonitorTests : IDisposable
     {
-        /// <summary>
-        /// Runs the job with the bus file's chip selected and an offline project holding it, then
-        /// puts the bus, the settings and the adapter selection back.
-        /// </summary>
-        private static void WithChipProject(bool online, Action<DataSetPrj.DeviceRow> job)
-        {
-            string before = Environment.GetEnvironmentVariable("SSD_SIMULATED_BUS");
-            Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS",
-                Path.Combine(Path.GetDirectoryName(typeof(MonitorTests).Assembly.Location), "data", "bus-monitor.txt"));
-            var settings = ClassStatic.DbWrapper.DsAppSettings.AppSettings.First();
-            object[] settingsBefore = settings.ItemArray;
-            try
-            {
-                settings.SetScanAddresses(new[] { 0x40 });
-                ClassDongle.RefreshI2cDongles();
-                ClassDongle.SelectedDongle = ClassDongle.i2cDevices.Single(d => d.address == 0x40).i2cDongle;
-                TestDevices.NewProject();
-                var dev = ClassStatic.DbWrapper.AddDevice(TestDevices.Adm1266, 0x40);
-                if (online)
-                {
-                    ClassDongle.IsOnlineMode = true;
-                }
-                job(dev);
-            }
-            finally
-            {
-                // Going offline also clears the adapter selection.
-                ClassDongle.IsOnlineMode = false;
-                settings.ItemArray = settingsBefore;
-                ClassDongle.SelectedDongle = null;
-                Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS", before);
-            }
-        }
+        public void Dispose() => TestDevices.CloseProject();
 
         // The BlackBox panel's Read: every record of the chip into BlackBox, and the pad fields of
         // each record into its BlackBoxPadStatus rows, which the panel's pad status grid shows.
         [Fact]
         public void ReadingBlackboxRecordsFillsTheRecordsAndTheirPadStatus()
         {
-            WithChipProject(true, dev =>
+            TestDevices.WithChipProject("bus-monitor.txt", true, dev =>
             {
                 var prj = ClassStatic.DbWrapper.DsPrj;
 
@@ -84,7 +50,7 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void ReadAllBringsTheChipRegistersIntoTheProject()
         {
-            WithChipProject(false, dev =>
+            TestDevices.WithChipProject("bus-monitor.txt", false, dev =>
             {
                 var prj = ClassStatic.DbWrapper.DsPrj;
 

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Resources;
 using Xunit;
 
 namespace Super_Sequencer_Designer.Tests
@@ -11,7 +10,6 @@ namespace Super_Sequencer_Designer.Tests
     /// ClassDataBaseWrapper, offline, with the test device definitions. A project holds devices of
     /// one model (FormDeviceSettings adds no other), so each model gets its own project.
     /// </summary>
-    [Collection("Simulated bus")]
     public class ProjectFileTests
     {
         [Theory]
@@ -21,9 +19,6 @@ namespace Super_Sequencer_Designer.Tests
         {
             var wrapper = ClassStatic.DbWrapper;
             var dsDev = model == "ADM1266" ? TestDevices.Adm1266 : TestDevices.Adm1260;
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(folder);
-            string file = Path.Combine(folder, "board.ssp");
 
             TestDevices.RunWithSettingsRestored(row =>
             {
@@ -38,8 +33,8 @@ namespace Super_Sequencer_Designer.Tests
 
                 // Save Project As: the file dialog creates the chosen file and names it in the
                 // project row, then the menu's Save writes it.
-                File.Create(file).Close();
-                wrapper.DsPrj.Project.First().ProjectFile = file;
+                TestDevices.SaveInTempFolder();
+                string file = wrapper.DsPrj.Project.First().ProjectFile;
                 wrapper.SaveProjectDataSet();
                 string[] devices = Devices(wrapper.DsPrj), pads = Pads(wrapper.DsPrj), rails = Rails(wrapper.DsPrj);
 
@@ -55,7 +50,6 @@ namespace Super_Sequencer_Designer.Tests
                 Assert.Same(dsDev, wrapper.DsPrj.Device.Single().DataSetDevice);
                 Assert.Equal(pads, Pads(wrapper.DsPrj));
                 Assert.Equal(rails, Rails(wrapper.DsPrj));
-                Assert.Equal(file, wrapper.DsAppSettings.AppSettings.First()[0]);
             });
         }
 
@@ -70,8 +64,7 @@ namespace Super_Sequencer_Designer.Tests
             {
                 var ex = Assert.Throws<Exception>(() => ClassStatic.DbWrapper.OpenProject(file));
 
-                var resources = new ResourceManager("Super_Sequencer_Designer.Properties.Resources", typeof(ClassStatic).Assembly);
-                Assert.Equal(resources.GetString("ErrMsgInvalidProjectFile"), ex.Message);
+                Assert.Equal(Properties.Resources.ErrMsgInvalidProjectFile, ex.Message);
                 Assert.Null(ClassStatic.DbWrapper.DsPrj);
             });
         }

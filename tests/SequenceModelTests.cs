@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -9,17 +10,9 @@ namespace Super_Sequencer_Designer.Tests
     /// make the rows with the same table calls its entries make, and place them as
     /// GroupActionDesigner does, by setting the group as parent.
     /// </summary>
-    public class SequenceModelTests
+    public class SequenceModelTests : IDisposable
     {
-        private static DataSetPrj NewProject()
-        {
-            return TestDevices.NewProject();
-        }
-
-        private static DataSetPrj.Adm1266ActionRow Group(DataSetPrj.Adm1266StepRow step, Adm1266ActionGroupType type)
-        {
-            return step.GetGroupActionRows().Single(g => g.GroupStatus == (int)type);
-        }
+        public void Dispose() => TestDevices.CloseProject();
 
         // "Enable Rail": the master, then its first detail.
         private static DataSetPrj.Adm1266ActionRow AddEnableRail(DataSetPrj prj)
@@ -79,24 +72,17 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void NewProjectSelectsAMainSequenceWithItsFirstStep()
         {
-            var prj = NewProject();
-            try
-            {
-                var seq = prj.Adm1266Sequence.UserSelectedSeq;
+            var prj = TestDevices.NewProject();
+            var seq = prj.Adm1266Sequence.UserSelectedSeq;
 
-                Assert.NotNull(seq);
-                Assert.True(seq.IsUserSequence && seq.IsMainSequence);
-                Assert.False(prj.Adm1266Sequence.Single(s => s != seq).IsUserSequence);
-                var step = seq.GetOrderedStepRows().Single();
-                Assert.NotEqual(string.Empty, step.Name);
-                Assert.Equal(new[] { Adm1266ActionGroupType.Enter, Adm1266ActionGroupType.Loop, Adm1266ActionGroupType.Exit },
-                    step.GetGroupActionRows().Select(g => (Adm1266ActionGroupType)g.GroupStatus).ToArray());
-                Assert.All(step.GetGroupActionRows(), g => Assert.Equal(Adm1266ActionUIType.Group, g.ActionUIType));
-            }
-            finally
-            {
-                TestDevices.CloseProject();
-            }
+            Assert.NotNull(seq);
+            Assert.True(seq.IsUserSequence && seq.IsMainSequence);
+            Assert.False(prj.Adm1266Sequence.Single(s => s != seq).IsUserSequence);
+            var step = seq.GetOrderedStepRows().Single();
+            Assert.NotEqual(string.Empty, step.Name);
+            Assert.Equal(new[] { Adm1266ActionGroupType.Enter, Adm1266ActionGroupType.Loop, Adm1266ActionGroupType.Exit },
+                step.GetGroupActionRows().Select(g => (Adm1266ActionGroupType)g.GroupStatus).ToArray());
+            Assert.All(step.GetGroupActionRows(), g => Assert.Equal(Adm1266ActionUIType.Group, g.ActionUIType));
         }
 
         // Rows added from the menus come back in the order they were added, each under its
@@ -104,41 +90,34 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void ActionsAndRulesAddedFromTheMenusComeBackInOrder()
         {
-            var prj = NewProject();
-            try
-            {
-                var step = prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().First();
-                var enter = Group(step, Adm1266ActionGroupType.Enter);
-                var loop = Group(step, Adm1266ActionGroupType.Loop);
+            var prj = TestDevices.NewProject();
+            var step = prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().First();
+            var enter = TestDevices.Group(step, Adm1266ActionGroupType.Enter);
+            var loop = TestDevices.Group(step, Adm1266ActionGroupType.Loop);
 
-                var rail = AddEnableRail(prj);
-                rail.Adm1266ActionRowParent = enter;
-                var ifFor = AddIfOkFor(prj);
-                ifFor.Adm1266ActionRowParent = loop;
-                var ifElse = AddIfOrElse(prj);
-                ifElse.Adm1266ActionRowParent = loop;
+            var rail = AddEnableRail(prj);
+            rail.Adm1266ActionRowParent = enter;
+            var ifFor = AddIfOkFor(prj);
+            ifFor.Adm1266ActionRowParent = loop;
+            var ifElse = AddIfOrElse(prj);
+            ifElse.Adm1266ActionRowParent = loop;
 
-                Assert.Equal(new[] { ifFor, ifElse }, loop.GetOrderedActionRows());
-                Assert.Equal(Adm1266ActionUIType.EnableSingleRail, rail.GetOrderedActionRows().Single().ActionUIType);
-                var timeRule = ifFor.GetRuleRow();
-                Assert.Equal(Adm1266RuleUIType.ForTimer, timeRule.RuleUIType);
-                Assert.Equal(Adm1266RuleUIType.Logic, timeRule.GetOrderedRuleRows().Single().RuleUIType);
-                Assert.Equal(new[] { true, false }, ifElse.GetOrderedActionRows().Select(a => a.ValidIsBelongToIf));
-                Assert.True(ifFor.CheckSubActionExits(Adm1266ActionUIType.Goto, true));
-                Assert.False(ifFor.CheckSubActionExits(Adm1266ActionUIType.Goto, false));
-                Assert.Equal(new[]
-                    {
-                        Adm1266ActionUIType.Group, Adm1266ActionUIType.EnableMultipleRail, Adm1266ActionUIType.EnableSingleRail,
-                        Adm1266ActionUIType.Group, Adm1266ActionUIType.IfForTimer, Adm1266ActionUIType.Goto,
-                        Adm1266ActionUIType.IfElse, Adm1266ActionUIType.Goto, Adm1266ActionUIType.Goto,
-                        Adm1266ActionUIType.Group
-                    },
-                    step.GetAllActions().Select(a => a.ActionUIType).ToArray());
-            }
-            finally
-            {
-                TestDevices.CloseProject();
-            }
+            Assert.Equal(new[] { ifFor, ifElse }, loop.GetOrderedActionRows());
+            Assert.Equal(Adm1266ActionUIType.EnableSingleRail, rail.GetOrderedActionRows().Single().ActionUIType);
+            var timeRule = ifFor.GetRuleRow();
+            Assert.Equal(Adm1266RuleUIType.ForTimer, timeRule.RuleUIType);
+            Assert.Equal(Adm1266RuleUIType.Logic, timeRule.GetOrderedRuleRows().Single().RuleUIType);
+            Assert.Equal(new[] { true, false }, ifElse.GetOrderedActionRows().Select(a => a.ValidIsBelongToIf));
+            Assert.True(ifFor.CheckSubActionExits(Adm1266ActionUIType.Goto, true));
+            Assert.False(ifFor.CheckSubActionExits(Adm1266ActionUIType.Goto, false));
+            Assert.Equal(new[]
+                {
+                    Adm1266ActionUIType.Group, Adm1266ActionUIType.EnableMultipleRail, Adm1266ActionUIType.EnableSingleRail,
+                    Adm1266ActionUIType.Group, Adm1266ActionUIType.IfForTimer, Adm1266ActionUIType.Goto,
+                    Adm1266ActionUIType.IfElse, Adm1266ActionUIType.Goto, Adm1266ActionUIType.Goto,
+                    Adm1266ActionUIType.Group
+                },
+                step.GetAllActions().Select(a => a.ActionUIType).ToArray());
         }
 
         // Paste (GroupActionDesigner.PasteExecuted): the copy brings its own rule and branches,
@@ -146,29 +125,22 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void PastedIfActionIsADeepCopyPlacedLast()
         {
-            var prj = NewProject();
-            try
-            {
-                var loop = Group(prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().First(), Adm1266ActionGroupType.Loop);
-                var original = AddIfOrElse(prj);
-                original.Adm1266ActionRowParent = loop;
-                var other = AddIfOkFor(prj);
-                other.Adm1266ActionRowParent = loop;
+            var prj = TestDevices.NewProject();
+            var loop = TestDevices.Group(prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().First(), Adm1266ActionGroupType.Loop);
+            var original = AddIfOrElse(prj);
+            original.Adm1266ActionRowParent = loop;
+            var other = AddIfOkFor(prj);
+            other.Adm1266ActionRowParent = loop;
 
-                var copy = original.Copy();
-                copy.Adm1266ActionRowParent = loop;
+            var copy = original.Copy();
+            copy.Adm1266ActionRowParent = loop;
 
-                Assert.Equal(new[] { original, other, copy }, loop.GetOrderedActionRows());
-                Assert.NotSame(original.GetRuleRow(), copy.GetRuleRow());
-                Assert.Equal(1u, copy.GetRuleRow().LogicFlag);
-                Assert.Equal(new[] { true, false }, copy.GetOrderedActionRows().Select(a => a.ValidIsBelongToIf));
-                Assert.Equal(2, original.GetOrderedActionRows().Length);
-                Assert.Empty(original.GetOrderedActionRows().Intersect(copy.GetOrderedActionRows()));
-            }
-            finally
-            {
-                TestDevices.CloseProject();
-            }
+            Assert.Equal(new[] { original, other, copy }, loop.GetOrderedActionRows());
+            Assert.NotSame(original.GetRuleRow(), copy.GetRuleRow());
+            Assert.Equal(1u, copy.GetRuleRow().LogicFlag);
+            Assert.Equal(new[] { true, false }, copy.GetOrderedActionRows().Select(a => a.ValidIsBelongToIf));
+            Assert.Equal(2, original.GetOrderedActionRows().Length);
+            Assert.Empty(original.GetOrderedActionRows().Intersect(copy.GetOrderedActionRows()));
         }
 
         // The report's Goto numbers (ClassCompiler.11.cs:435) must match the sequence graph's edge
@@ -176,28 +148,21 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void GotoNumbersFollowTheGraphGroupingByTarget()
         {
-            var prj = NewProject();
-            try
-            {
-                var seq = prj.Adm1266Sequence.UserSelectedSeq;
-                var first = seq.GetOrderedStepRows().First();
-                var second = prj.Adm1266Step.AddStepRow(seq);
-                var enter = Group(first, Adm1266ActionGroupType.Enter);
+            var prj = TestDevices.NewProject();
+            var seq = prj.Adm1266Sequence.UserSelectedSeq;
+            var first = seq.GetOrderedStepRows().First();
+            var second = prj.Adm1266Step.AddStepRow(seq);
+            var enter = TestDevices.Group(first, Adm1266ActionGroupType.Enter);
 
-                var toSecond = AddGoto(prj, enter, second);
-                var toFirst = AddGoto(prj, enter, first);
-                var toSecondAgain = AddGoto(prj, enter, second);
+            var toSecond = AddGoto(prj, enter, second);
+            var toFirst = AddGoto(prj, enter, first);
+            var toSecondAgain = AddGoto(prj, enter, second);
 
-                Assert.Equal(new[] { first, second }, seq.GetOrderedStepRows());
-                Assert.Same(second, toSecond.SeqStepRow);
-                Assert.Equal(0, toSecond.GetGotoActionIndex());
-                Assert.Equal(1, toSecondAgain.GetGotoActionIndex());
-                Assert.Equal(2, toFirst.GetGotoActionIndex());
-            }
-            finally
-            {
-                TestDevices.CloseProject();
-            }
+            Assert.Equal(new[] { first, second }, seq.GetOrderedStepRows());
+            Assert.Same(second, toSecond.SeqStepRow);
+            Assert.Equal(0, toSecond.GetGotoActionIndex());
+            Assert.Equal(1, toSecondAgain.GetGotoActionIndex());
+            Assert.Equal(2, toFirst.GetGotoActionIndex());
         }
 
         // A logic tree made as RaldarenLogicView.AddLogic makes it: an output whose inputs are an
@@ -205,39 +170,32 @@ namespace Super_Sequencer_Designer.Tests
         [Fact]
         public void LogicTreeReportsItsRootDepthAndBreadth()
         {
-            var prj = NewProject();
-            try
+            var prj = TestDevices.NewProject();
+            DataSetPrj.Adm1266LogicRow Add(Adm1266LogicType type, DataSetPrj.Adm1266LogicRow parent)
             {
-                DataSetPrj.Adm1266LogicRow Add(Adm1266LogicType type, DataSetPrj.Adm1266LogicRow parent)
-                {
-                    var row = prj.Adm1266Logic.NewAdm1266LogicRow();
-                    row.Type = (int)type;
-                    if (parent != null) { row.Adm1266LogicRowParent = parent; }
-                    prj.Adm1266Logic.AddAdm1266LogicRow(row);
-                    return row;
-                }
-                var output = Add(Adm1266LogicType.PdioGpioOutput, null);
-                var gate = Add(Adm1266LogicType.AndGate, output);
-                var pin = Add(Adm1266LogicType.PdioGpioInput, gate);
-                var varInput = Add(Adm1266LogicType.VarInput, gate);
-                var rail = Add(Adm1266LogicType.RailInput, output);
-                // Rows made this way keep Order 0 until UpdateOrder numbers them.
-                prj.Adm1266Logic.UpdateOrder();
+                var row = prj.Adm1266Logic.NewAdm1266LogicRow();
+                row.Type = (int)type;
+                if (parent != null) { row.Adm1266LogicRowParent = parent; }
+                prj.Adm1266Logic.AddAdm1266LogicRow(row);
+                return row;
+            }
+            var output = Add(Adm1266LogicType.PdioGpioOutput, null);
+            var gate = Add(Adm1266LogicType.AndGate, output);
+            var pin = Add(Adm1266LogicType.PdioGpioInput, gate);
+            var varInput = Add(Adm1266LogicType.VarInput, gate);
+            var rail = Add(Adm1266LogicType.RailInput, output);
+            // Rows made this way keep Order 0 until UpdateOrder numbers them.
+            prj.Adm1266Logic.UpdateOrder();
 
-                Assert.Same(output, varInput.GetLogicRoot());
-                Assert.Equal(3, varInput.GetDepth());
-                Assert.Equal(3, output.GetSubTreeDepth());
-                Assert.Equal(3, output.GetSubTreeBreadth());
-                Assert.Equal(2, gate.GetSubTreeBreadth());
-                Assert.Equal(new[] { gate, rail }, output.GetOrderedLogicRow());
-                Assert.Equal(new[] { pin, varInput }, gate.GetOrderedLogicRow());
-                Assert.Equal(5, prj.Adm1266Logic.Select(r => r.Order).Where(o => o != 0).Distinct().Count());
-                Assert.True(output.IsOutput && gate.IsGate && rail.IsInput && !gate.IsInput);
-            }
-            finally
-            {
-                TestDevices.CloseProject();
-            }
+            Assert.Same(output, varInput.GetLogicRoot());
+            Assert.Equal(3, varInput.GetDepth());
+            Assert.Equal(3, output.GetSubTreeDepth());
+            Assert.Equal(3, output.GetSubTreeBreadth());
+            Assert.Equal(2, gate.GetSubTreeBreadth());
+            Assert.Equal(new[] { gate, rail }, output.GetOrderedLogicRow());
+            Assert.Equal(new[] { pin, varInput }, gate.GetOrderedLogicRow());
+            Assert.Equal(5, prj.Adm1266Logic.Select(r => r.Order).Where(o => o != 0).Distinct().Count());
+            Assert.True(output.IsOutput && gate.IsGate && rail.IsInput && !gate.IsInput);
         }
     }
 }
