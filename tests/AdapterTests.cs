@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -91,52 +90,54 @@ namespace Super_Sequencer_Designer.Tests
             }
         }
 
-        // A compiled project programmed with the calls ProgramDevices makes (it can't run itself
-        // without the main window), then read back as Open Project From Device reads it.
+        // Project > New online from two ADM1266, then Program Device(s) before any save: the menu
+        // compiles the project and UnlockAndProgramDevices hands the data to ProgramDevices. Each
+        // chip then holds its own sequence, its place in the stored system configuration and its
+        // user data and manufacturer information.
         [Fact]
-        public void ProgrammedAdm1266ProjectIsStoredOnTheChipAndReadsBack()
+        public void NewUnsavedProjectIsProgrammedIntoBothChips()
         {
-            Scan();
-            var wrapper = ClassStatic.DbWrapper;
-            // Created offline: the adapter also holds an ADM1260, which a new project refuses.
-            TestDevices.NewProject();
+            TestDevices.Load();
+            TestDevices.ScanBus("bus-two-adm1266.txt", 0x40, 0x41);
             ClassDongle.SelectedDongle = Device(0x40).i2cDongle;
+            ClassDongle.IsOnlineMode = true;
             try
             {
-                var prj = wrapper.DsPrj;
-                prj.Project[0].ProjectFile = Path.Combine(Path.GetTempPath(), "board.ssp");
-                var dev = wrapper.AddDevice(TestDevices.Adm1266, 0x40);
-                dev.MFR_ID = "Test maker";
-                dev.USER_DATA = "board 7";
-                List<byte[,]> data;
-                Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.NotGenerate, false, true));
+                TestDevices.WithMainWindow(() =>
+                {
+                    var wrapper = ClassStatic.DbWrapper;
+                    wrapper.CreateProject(false, ClassStatic.GenerateDebugData);
+                    var devs = wrapper.DsPrj.Device.ToArray();
+                    devs[1].MFR_ID = "Test maker";
+                    devs[1].USER_DATA = "board 7";
+                    List<byte[,]> data;
+                    Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.NotGenerate, false, false));
 
-                ClassAdmChip.Set1266TimeStamp(dev, DateTime.UtcNow);
-                ClassAdmChip.PauseSequence(prj, true, false);
-                Assert.True(ClassAdmChip.Program1266(0, 0x40, data));
-                ClassAdmChip.RestartSequence(prj, false, false);
+                    Assert.True(wrapper.ProgramDevices(data, true, false, false));
 
-                byte[] sequence;
-                ClassAdmChip.Read1266SequenceFromFlash(0x40, out sequence);
-                Assert.Equal(TestDevices.Bytes(data[1], 0, 3, data[1][0, 0] | (data[1][0, 1] << 8) | (data[1][0, 2] << 16)), sequence);
-                byte[] config;
-                DataSetPrj.DeviceRow[] devices;
-                string name;
-                ClassAdmChip.Read1266SysConfigFromFlash(out config, out devices, out name);
-                int configLength = data[3][0, 0] | (data[3][0, 1] << 8);
-                Assert.Equal(TestDevices.Bytes(data[3], 0, ClassAdmChip.Adm1266_CommonConfigSize, configLength - ClassAdmChip.Adm1266_CommonConfigSize - 1), config);
-                Assert.Equal(new[] { dev }, devices);
-                Assert.Equal("board", name);
-                byte[] userData;
-                ClassAdmChip.Read1266UserDataFromFlash(0x40, out userData);
-                Assert.Equal(TestDevices.Bytes(data[2], 0, 2, (data[2][0, 0] | (data[2][0, 1] << 8)) - 3), userData);
-                dev.MFR_ID = string.Empty;
-                ClassAdmChip.Read1266ManufactureInfoFromFlash(new[] { dev });
-                Assert.Equal("Test maker", dev.MFR_ID);
+                    Assert.Equal(new byte[] { 0x40, 0x41 }, devs.Select(d => d.I2C_ADDRESS));
+                    for (int i = 0; i < devs.Length; i++)
+                    {
+                        byte[] sequence;
+                        ClassAdmChip.Read1266SequenceFromFlash(devs[i].I2C_ADDRESS, out sequence);
+                        Assert.Equal(TestDevices.Bytes(data[1], i, 3, data[1][i, 0] | (data[1][i, 1] << 8) | (data[1][i, 2] << 16)), sequence);
+                    }
+                    byte[] config;
+                    DataSetPrj.DeviceRow[] ordered;
+                    string name;
+                    ClassAdmChip.Read1266SysConfigFromFlash(out config, out ordered, out name);
+                    Assert.Equal(devs, ordered);
+                    byte[] userData;
+                    ClassAdmChip.Read1266UserDataFromFlash(0x41, out userData);
+                    Assert.Equal(TestDevices.Bytes(data[2], 1, 2, (data[2][1, 0] | (data[2][1, 1] << 8)) - 3), userData);
+                    devs[1].MFR_ID = string.Empty;
+                    ClassAdmChip.Read1266ManufactureInfoFromFlash(devs);
+                    Assert.Equal("Test maker", devs[1].MFR_ID);
+                });
             }
             finally
             {
-                ClassDongle.SelectedDongle = null;
+                ClassDongle.IsOnlineMode = false;
             }
         }
 

@@ -24,6 +24,7 @@ namespace Super_Sequencer_Designer.Tests
             {
                 wrapper.CreateProject(false, ClassStatic.GenerateDebugData);
                 var dev = wrapper.AddDevice(dsDev, address);
+                wrapper.AddDevice(dsDev, (byte)(address + 1));
                 var rail = wrapper.DsPrj.SupplyRail.NewRailRow();
                 rail.NAME = "VCORE";
                 rail.PadRowByMONITOR_PAD = dev.GetPadRows().First(p => p.IsDeviceSupplyPad);
@@ -31,11 +32,13 @@ namespace Super_Sequencer_Designer.Tests
                 rail.DISPLAY_ORDER = 1;
                 wrapper.DsPrj.SupplyRail.AddSupplyRailRow(rail);
 
-                // Save Project As: the file dialog creates the chosen file and names it in the
-                // project row, then the menu's Save writes it.
-                TestDevices.SaveInTempFolder();
-                string file = wrapper.DsPrj.Project.First().ProjectFile;
-                wrapper.SaveProjectDataSet();
+                // Save on a new project: the file dialog asks for the file, which is then written.
+                string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".ssp");
+                using (TestDevices.AnswerSaveDialog(file))
+                {
+                    wrapper.SaveProjectDataSet();
+                }
+                Assert.False(wrapper.ProjectChangedAfterLastSave);
                 string[] devices = Devices(wrapper.DsPrj), pads = Pads(wrapper.DsPrj), rails = Rails(wrapper.DsPrj);
 
                 // Nothing is left to save, so closing asks nothing.
@@ -47,7 +50,7 @@ namespace Super_Sequencer_Designer.Tests
                 Assert.Equal(file, wrapper.DsPrj.Project.First().ProjectFile);
                 Assert.False(wrapper.ProjectChangedAfterLastSave);
                 Assert.Equal(devices, Devices(wrapper.DsPrj));
-                Assert.Same(dsDev, wrapper.DsPrj.Device.Single().DataSetDevice);
+                Assert.All(wrapper.DsPrj.Device, d => Assert.Same(dsDev, d.DataSetDevice));
                 Assert.Equal(pads, Pads(wrapper.DsPrj));
                 Assert.Equal(rails, Rails(wrapper.DsPrj));
             });

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
 using Xunit;
 
 // The tests share ClassStatic.DbWrapper, its project and the simulated bus: run them one at a time.
@@ -84,6 +87,31 @@ namespace Super_Sequencer_Designer.Tests
             File.WriteAllText(file, string.Empty);
             ClassStatic.DbWrapper.DsPrj.Project[0].ProjectFile = file;
             return folder;
+        }
+
+        /// <summary>
+        /// Answers the next dialog that the program shows as a user would: a file dialog by typing
+        /// the file name into Mono's dialog and clicking Save, any other (an error box) by closing
+        /// it, so that a test fails instead of waiting. Disposing stops waiting for one.
+        /// </summary>
+        public static IDisposable AnswerSaveDialog(string fileName)
+        {
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Modal);
+                if (dialog == null) { return; }
+                timer.Stop();
+                if (dialog.GetType().DeclaringType != typeof(CommonDialog))
+                {
+                    dialog.DialogResult = DialogResult.Cancel;
+                    return;
+                }
+                dialog.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileName;
+                dialog.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+            };
+            timer.Start();
+            return timer;
         }
 
         /// <summary>
@@ -178,6 +206,29 @@ namespace Super_Sequencer_Designer.Tests
                 }
                 ClassDongle.SelectedDongle = null;
                 Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS", before);
+            }
+        }
+
+        /// <summary>
+        /// Runs the job with a main window, as jobs that disable it and show their progress in it
+        /// need (ProgramDevices, an online CreateProject). FormMain's constructor can't run under
+        /// Mono (its panels host WPF views), so the window gets only the Form constructor and
+        /// FormMain's InitializeComponent: its status strip and progress bar.
+        /// </summary>
+        public static void WithMainWindow(Action job)
+        {
+            var window = (FormMain)FormatterServices.GetUninitializedObject(typeof(FormMain));
+            typeof(Form).GetConstructor(Type.EmptyTypes).Invoke(window, null);
+            typeof(FormMain).GetMethod("InitializeComponent", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, null);
+            ClassStatic.MainWindow = window;
+            try
+            {
+                job();
+            }
+            finally
+            {
+                ClassStatic.MainWindow = null;
+                window.Dispose();
             }
         }
 
