@@ -55,10 +55,10 @@ namespace Super_Sequencer_Designer
                 foreach (int num in excludedRegs)
                 {
                     int address = num;
-                    // ADDRESS is parsed as decimal text, and the same register may match several
-                    // rows, each pushed separately.
-                    foreach (DataSetPrj.RegisterRow row in prj.Register.Where(
-                         delegate (DataSetPrj.RegisterRow item) { return Int32.Parse(item.ADDRESS) == address; }))
+                    // ADDRESS is parsed as decimal text; the device's rows of the command and of its
+                    // pages or instances (the command in the high byte) are each pushed separately.
+                    foreach (DataSetPrj.RegisterRow row in prj.Device[devIndex].GetRegisterRows().Where(
+                         delegate (DataSetPrj.RegisterRow item) { return Int32.Parse(item.ADDRESS) == address || Int32.Parse(item.ADDRESS) >> 8 == address; }))
                     {
                         // The hex value is split little-endian into WIDTH/8 bytes; a WIDTH of 16
                         // with value "1234" gives 34,12.
@@ -75,18 +75,16 @@ namespace Super_Sequencer_Designer
 
                 // ICB location
                 List<DataSetPrj.PadRow> padRows = new List<DataSetPrj.PadRow>();
-                // A pad index not found adds a null, so list positions keep their fixed meaning;
-                // nulls are skipped below.
-                for (int i = 1; i <= 4; i++) // 4 referenced VP
+                // A pad of the device not found adds a null, so list positions keep their fixed
+                // meaning; nulls are skipped below.
+                for (int i = 1; i <= 4; i++) // 4 VH
                 {
-                    DataSetPrj.PadRow padRow = prj.Pad.FirstOrDefault(
-                        delegate (DataSetPrj.PadRow item) { return (item.PAD_TYPE == "Feedback" || item.PAD_TYPE == "Margin") && item.PAD_INDEX == i;});
+                    DataSetPrj.PadRow padRow = prj.Device[devIndex].GetPadRow("VH" + i);
                     padRows.Add(padRow);
                 }
-                for (int i = 1; i <= 13; i++) // 13 gpio
+                for (int i = 1; i <= 13; i++) // 13 VP
                 {
-                    DataSetPrj.PadRow padRow = prj.Pad.FirstOrDefault(
-                        delegate (DataSetPrj.PadRow item) { return item.PAD_TYPE == "GPIO" && item.PAD_INDEX == i; });
+                    DataSetPrj.PadRow padRow = prj.Device[devIndex].GetPadRow("VP" + i);
                     padRows.Add(padRow);
                 }
                 for (int i = 0; i < padRows.Count(); ++i)
@@ -172,8 +170,8 @@ namespace Super_Sequencer_Designer
                             icbInfo[2 + 3 * j + 2] = (byte)(Bits);
                         }
                         // Setting code is 0xE500 plus the pad's position in the list: 0 to 3 are
-                        // the referenced VP pads, 4 to 16 the GPIOs. A missing pad leaves a gap
-                        // instead of shifting later codes.
+                        // VH1 to VH4, 4 to 16 VP1 to VP13. A missing pad leaves a gap instead of
+                        // shifting later codes.
                         int index = 0xE500 + i;
                         PushTo1266PmbusSettingsTree(rootNode, (UInt16)index, icbInfo);
                     }
@@ -247,17 +245,14 @@ namespace Super_Sequencer_Designer
                         dataList.Add(fanDataPack);
                     }
                 }
-                foreach(DataSetPrj.PadRow dacPadRow in prj.Pad.Where(
-                    delegate(DataSetPrj.PadRow item) {return item.PAD_TYPE == "Margin"; })
+                foreach(DataSetPrj.PadRow dacPadRow in prj.Device[devIndex].GetPadRows().Where(
+                    delegate(DataSetPrj.PadRow item) {return item.GetAdm1266DacCodeRows().Length > 0; })
                     )
                 {
                     byte dacIndex = dacPadRow.GetDacIndex();
                     byte[] dacData = new byte[1 + 1 + 16];
                     dacData[0] = dacIndex;
-                    DataSetPrj.Adm1266DacCodeRow adm1266DacCodeRow = prj.Adm1266DacCode.FirstOrDefault(
-                        delegate(DataSetPrj.Adm1266DacCodeRow item) { return item.DAC_NUM == dacIndex; });
-                    // Without a stored code row the margin pad still sends its DAC index followed
-                    // by 17 zero bytes.
+                    DataSetPrj.Adm1266DacCodeRow adm1266DacCodeRow = dacPadRow.GetAdm1266DacCodeRows().FirstOrDefault();
                     if (adm1266DacCodeRow != null)
                     {
                         byte Code0 = 0;

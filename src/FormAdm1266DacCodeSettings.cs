@@ -14,11 +14,6 @@ namespace Super_Sequencer_Designer
     /// </summary>
     public partial class FormAdm1266DacCodeSettings : DockContent
     {
-        /// <summary>
-        /// The pad type of a margin DAC; the hex file carries DAC codes for the pads of this type.
-        /// </summary>
-        public const string MarginPadType = "Margin";
-
         public FormAdm1266DacCodeSettings()
         {
             InitializeComponent();
@@ -139,8 +134,9 @@ namespace Super_Sequencer_Designer
         }
 
         /// <summary>
-        /// Gives the DAC pad its codes, all 0 and disabled with code 1 selected, and makes it a
-        /// margin DAC. The row carries the pad's DAC number, by which the hex file finds it.
+        /// Gives the DAC pad its codes, all 0 and disabled with code 1 selected; the hex file
+        /// carries the codes of the device's DAC pads that have them. The row carries the pad's
+        /// DAC number, by which the table is sorted.
         /// </summary>
         public static DataSetPrj.Adm1266DacCodeRow AddDacCode(DataSetPrj prj, DataSetPrj.PadRow dacPad)
         {
@@ -148,17 +144,15 @@ namespace Super_Sequencer_Designer
             row.PadRow = dacPad;
             row.DAC_NUM = dacPad.GetDacIndex();
             row.SelectedCodeIndex = 1;
-            dacPad.PAD_TYPE = MarginPadType;
             prj.Adm1266DacCode.AddAdm1266DacCodeRow(row);
             return row;
         }
 
         /// <summary>
-        /// Drops the DAC pad's codes; the pad is no longer a margin DAC.
+        /// Drops the DAC pad's codes.
         /// </summary>
         public static void RemoveDacCode(DataSetPrj.Adm1266DacCodeRow row)
         {
-            row.PadRow.PAD_TYPE = string.Empty;
             row.Delete();
         }
     }

@@ -8,10 +8,10 @@ using Xunit;
 namespace Super_Sequencer_Designer.Tests
 {
     /// <summary>
-    /// The Hardware Configure panels' settings (fans, closed- and open-loop margining) as the
-    /// forms store them, in an ADM1266 project of the shared wrapper made offline with the test
-    /// definition, and what the compiler makes of them. The forms themselves hold WinForms
-    /// controls and are not built here.
+    /// The Hardware Configure panels' settings (fans, closed- and open-loop margining) and the pin
+    /// and pad settings as the forms store them, in ADM1266 projects of the shared wrapper made
+    /// offline with the test definition, and what the compiler makes of them. The forms
+    /// themselves hold WinForms controls and are not built here.
     /// </summary>
     public class ConfigureTests : IDisposable
     {
@@ -74,28 +74,81 @@ namespace Super_Sequencer_Designer.Tests
             Property(ramp, "MARGIN_RAMP_INTERVAL").SetValue(ramp, 3);
 
             // VOUT_MARGIN_RAMP_STEP (0xDB): two bytes, the step then the interval.
-            Assert.Contains(":0200DB0005031B", CompileHexLines());
+            Assert.Contains(":0200DB0005031B", CompileHexFiles()["40"]);
         }
 
+        // DAC1 of each of two devices given its codes: each device's file carries its own codes,
+        // for that DAC only.
         [Fact]
-        public void DacCodesAddedInTheFormReachTheHexFileForThatDacOnly()
+        public void DacCodesAddedInTheFormReachTheHexFileOfTheirDeviceForThatDacOnly()
         {
-            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40);
-            var codes = FormAdm1266DacCodeSettings.AddDacCode(prj, prj.Device[0].GetPadRow("DAC2"));
-            codes.Enable = true;
-            codes.Range = 2;
-            codes.SelectedCodeIndex = 3;
-            byte[] values = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
-            for (int i = 0; i < 16; i++)
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40, 0x41);
+            foreach (var dev in prj.Device)
             {
-                codes["Code" + (i + 1)] = values[i];
+                var codes = FormAdm1266DacCodeSettings.AddDacCode(prj, dev.GetPadRow("DAC1"));
+                codes.Enable = true;
+                codes.Range = 2;
+                codes.SelectedCodeIndex = 3;
+                for (int i = 1; i <= 16; i++)
+                {
+                    codes["Code" + i] = (byte)(i + (dev.I2C_ADDRESS - 0x40) * 0x10);
+                }
             }
 
-            string[] dacRecords = CompileHexLines().Where(l => l.StartsWith(":1300EB00")).ToArray();
+            var hex = CompileHexFiles();
 
-            // DAC_CODE_CONFIG (0xEB): length 18, DAC index 1, config 0x25 (enabled, range 2,
+            // DAC_CODE_CONFIG (0xEB): length 18, DAC index 0, config 0x25 (enabled, range 2,
             // code 3), the 16 codes and the checksum.
-            Assert.Equal(new[] { ":1300EB00120125" + "0102030405060708090A0B0C0D0E0F10" + "42" }, dacRecords);
+            Assert.Equal(new[] { ":1300EB00120025" + "0102030405060708090A0B0C0D0E0F10" + "43" }, hex["40"].Where(l => l.StartsWith(":1300EB00")).ToArray());
+            Assert.Equal(new[] { ":1300EB00120025" + "1112131415161718191A1B1C1D1E1F20" + "43" }, hex["41"].Where(l => l.StartsWith(":1300EB00")).ToArray());
+        }
+
+        // A VH1 over-voltage limit of 0x40 (paged command 0x40, page 0) and a PDIO1 pull-up of
+        // 0x41 (PDIO_CONFIG 0xD4, instance 1) set in the pin settings reach their own device's
+        // file only.
+        [Fact]
+        public void PinSettingsReachTheHexFileOfTheirDeviceOnly()
+        {
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40, 0x41);
+            prj.BitFieldSetting[prj.Device[0].ID, "PMBUS:VOUT_OV_FAULT_LIMIT_VH1:VOUT_OV_FAULT_LIMIT"].VALUE = 0x1234.ToString();
+            prj.BitFieldSetting[prj.Device[1].ID, "PMBUS:PDIO_CONFIG_PDIO1:PULL_UP"].VALUE = "1";
+
+            var hex = CompileHexFiles();
+
+            string ovLimit = ":02004000341278";
+            Assert.Equal(new[] { ":0100000000FF" }, PagesOf(hex["40"], ovLimit));
+            Assert.Empty(PagesOf(hex["41"], ovLimit));
+            // The 16 PDIO configurations in one block: 33 bytes follow, 0, then 2 bytes each.
+            string pullUp = ":2200D4002100" + "0000" + "0400" + string.Concat(Enumerable.Repeat("0000", 14)) + "E5";
+            Assert.Contains(pullUp, hex["41"]);
+            Assert.DoesNotContain(pullUp, hex["40"]);
+        }
+
+        // External resistors of VH1@40 and VP2@41 go in their own device's resistor record
+        // (VOUT_RESISTORS 0xE5 under page 0 for VH1, page 5 for VP2): 16 bytes follow, 0, then
+        // top and bottom resistor as mantissa and exponent (10000 and 12000 at exponent 0), and
+        // zero (exponent -16) for the three rail resistors.
+        [Fact]
+        public void ExternalResistorsReachTheHexFileOfTheirDeviceAndPad()
+        {
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40, 0x41);
+            foreach (var pad in new[] { TestDevices.Pad(prj, "VH1@40"), TestDevices.Pad(prj, "VP2@41") })
+            {
+                pad.EXT_RTOP = 10000;
+                pad.EXT_RBOT = 12000;
+            }
+
+            var hex = CompileHexFiles();
+
+            string resistors = ":1100E5001000" + "102700" + "E02E00" + "0000F00000F00000F0" + "E5";
+            Assert.Equal(new[] { ":0100000000FF" }, PagesOf(hex["40"], resistors));
+            Assert.Equal(new[] { ":0100000005FA" }, PagesOf(hex["41"], resistors));
+        }
+
+        // The page record (":01000000pp..") above each occurrence of the record in a file.
+        private static string[] PagesOf(string[] lines, string record)
+        {
+            return lines.Select((l, i) => l == record ? lines.Take(i).Last(p => p.StartsWith(":01000000")) : null).Where(p => p != null).ToArray();
         }
 
         private static PropertyDescriptor Property(ClassCustom properties, string displayName)
@@ -114,17 +167,18 @@ namespace Super_Sequencer_Designer.Tests
 
         /// <summary>
         /// Generate Hex File for all devices, forced as a forced compile is (no question to save
-        /// first), with the project saved in a new temporary folder; the lines of the device's
-        /// file.
+        /// first), with the project saved in a new temporary folder; the lines of each device's
+        /// file, by its address ("40").
         /// </summary>
-        private static string[] CompileHexLines()
+        private static Dictionary<string, string[]> CompileHexFiles()
         {
             string folder = TestDevices.SaveInTempFolder();
             try
             {
                 List<byte[,]> data;
                 Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.ForAllDevices, false, true));
-                return File.ReadAllLines(Path.Combine(folder, "board.files", "board-device@40.hex"));
+                return ClassStatic.DbWrapper.DsPrj.Device.ToDictionary(d => d.I2C_ADDRESS.ToString("X2"),
+                    d => File.ReadAllLines(Path.Combine(folder, "board.files", "board-device@" + d.I2C_ADDRESS.ToString("X2") + ".hex")));
             }
             finally
             {
