@@ -125,6 +125,12 @@ namespace Super_Sequencer_Designer
         #region Adm1266 Sequence
 
         /// <summary>
+        /// The device's compile tree TrimAdm1266CompileTree is trimming, where
+        /// Adm1266ActionRow.GetParentRuleOnActionTreeNodeOnRuleActionLevel finds an action's rule.
+        /// </summary>
+        internal static TreeNode<DataRow> Adm1266TrimmedTree;
+
+        /// <summary>
         /// Compiles the sequence into each project device's sequence data, in the format
         /// RecoverAdm1266SequenceTreeNode reads back:
         /// an 8-byte header (sequence count, sub-sequence count, then the step, action and rule
@@ -167,7 +173,7 @@ namespace Super_Sequencer_Designer
                 foreach (DataSetPrj.DeviceRow devRow in ClassStatic.DbWrapper.DsPrj.Device)
                 {
                     // Each device trims its own copy; the rows stay shared.
-                    var deviceTree = (TreeNode<DataRow>)compileTree.Clone();
+                    var deviceTree = Adm1266TrimmedTree = (TreeNode<DataRow>)compileTree.Clone();
                     TrimAdm1266CompileTree(deviceTree, devRow, tokenDevRow);
                     devsData.Add(devRow, GetAdm1266SequenceData(deviceTree, devRow == tokenDevRow));
 

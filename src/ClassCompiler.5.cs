@@ -35,7 +35,7 @@ namespace Super_Sequencer_Designer
 
 				// The siblings kept are sync rule actions whose first rule child has a SyncId that
 				// also appears inside the timer.
-				var timerRuleParentChildren = timerRuleParent.Parent.Children.Where(n => ((Adm1266RuleRow)(n.Value as Adm1266ActionRow).GetParentRuleOnActionTreeNodeOnRuleActionLevel().Value).RuleUIType == Adm1266RuleUIType.Sync
+				var timerRuleParentChildren = timerRuleParent.Parent.Children.Where(n => ((Adm1266RuleRow)(n.Value as Adm1266ActionRow).GetParentRuleOnActionTreeNodeOnRuleActionLevel()?.Value)?.RuleUIType == Adm1266RuleUIType.Sync
 																												 && ((syncIds.Contains((n.Children.First(c => c.Value is Adm1266RuleRow).Value as Adm1266RuleRow).SyncId)))).ToList();
 				#endregion
 

@@ -256,6 +256,50 @@ namespace Super_Sequencer_Designer.Tests
             Assert.False(dev41.IsFirstToken);
         }
 
+        // "IF (GPIO1@40 AND GPIO1@41) FOR 20 ms", beside a Goto in the same group: each device
+        // reads its own pin in an IF that sets a sync point, and the token device's IF ... FOR
+        // waits on both sync points.
+        [Fact]
+        public void IfForOverTwoDevicesCompilesIntoEachDevicesPartOfTheSyncedRule()
+        {
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40, 0x41);
+            TestDevices.SaveInTempFolder("pair");
+            var step = prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().Single();
+            var loop = TestDevices.Group(step, Adm1266ActionGroupType.Loop);
+            AddAction(prj, loop, Adm1266ActionUIType.Goto).SeqStepId = step.Id;
+            var ifFor = AddAction(prj, loop, Adm1266ActionUIType.IfForTimer);
+            var timeRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.ForTimer, ifFor);
+            timeRule.TimeoutValue = 20;
+            prj.Adm1266Rule.AddAdm1266RuleRow(timeRule);
+            var andRule = prj.Adm1266Rule.NewRuleRow(Adm1266RuleUIType.Logic, timeRule: timeRule);
+            prj.Adm1266Rule.AddAdm1266RuleRow(andRule);
+            foreach (string pin in new[] { "GPIO1@40", "GPIO1@41" })
+            {
+                var pinRule = AddRule(prj, andRule, Adm1266RuleUIType.GpioPdio);
+                pinRule.PadRow = TestDevices.Pad(prj, pin);
+                pinRule.DigitalStatus = (int)Adm1266DigitalPadStatus.High;
+            }
+            AddGoto(prj, ifFor, true, step);
+
+            List<byte[,]> data;
+            Assert.True(ClassCompiler.CompileProject(out data, GenerateHexFiles.ForAllDevices, false, true));
+
+            // Each device's rule actions (Rule, rule index, branches, 0x20 | the sync point it
+            // sets) and its rules (Logic, Gpio, the timer of IF ... FOR, Sync ...), 4 bytes each
+            // after the header, the sequence and the steps.
+            Func<int, string> part = dev =>
+            {
+                var flash = SequenceInFlash(data[1], dev);
+                int actions = flash[4] | flash[5] << 8;
+                var entries = Enumerable.Range(0, actions + (flash[6] | flash[7] << 8)).Select(i => BitConverter.ToString(flash, 8 + flash[0] * 8 + (flash[2] | flash[3] << 8) * 6 + i * 4, 4));
+                return string.Join(" ", entries.Where((e, i) => i >= actions || e.StartsWith("04")));
+            };
+            // 0x40 reads GPIO1@40 into sync point 0 and times its IF ... FOR on sync points 0 and
+            // 1; 0x41 reads GPIO1@41 into sync point 1.
+            Assert.Equal("04-00-06-20 04-02-06-40 07-00-01-01 0B-00-01-00 03-03-43-50 07-00-02-04 09-00-00-00 09-01-00-00", part(0));
+            Assert.Equal("04-00-04-21 07-00-01-01 0B-00-01-00", part(1));
+        }
+
         // An Enable Rail whose rail is not chosen: the sequence is not compiled, the error names
         // the action, and no hex file is written.
         [Fact]

@@ -105,6 +105,20 @@ namespace Super_Sequencer_Designer.Tests
             AssertSequenceCompiles();
         }
 
+        // Rails on two devices: the sequence generated with the default options compiles.
+        [Fact]
+        public void Adm1266SequenceGeneratedForRailsOnTwoDevicesCompiles()
+        {
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40, 0x41);
+            TestDevices.SaveInTempFolder();
+            TestDevices.AddRail(prj, "A", "PDIO1@40", "VP1@40", order: 1);
+            TestDevices.AddRail(prj, "B", "PDIO1@41", "VP1@41", order: 2);
+
+            Assert.True(FormAdm1266SequenceWizard.GenerateSequence(prj.Adm1266Sequence.UserSelectedSeq, new Adm1266SequenceGenerateOptions()));
+
+            AssertSequenceCompiles();
+        }
+
         // Two rails: the generated states power them up in order and compile; the ADM1260
         // sequence panel keeps the compiled tables until the project is closed.
         [Fact]

@@ -292,11 +292,12 @@ namespace Super_Sequencer_Designer
             }
 
             /// <summary>
-            /// A tree node holding the rule of this IF action (null for an action with no rule).
+            /// The node of this action's rule in the compile tree being trimmed
+            /// (ClassCompiler.Adm1266TrimmedTree); null for an action with no rule.
             /// </summary>
             public TreeNode<DataRow> GetParentRuleOnActionTreeNodeOnRuleActionLevel()
             {
-                return new TreeNode<DataRow>(GetRuleRow());
+                return ClassCompiler.Adm1266TrimmedTree.GetBfsFlattenNodes(n => n).First(n => n.Value == this).Children.FirstOrDefault(c => c.Value is Adm1266RuleRow);
             }
 
             /// <summary>
