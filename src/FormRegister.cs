@@ -60,14 +60,19 @@ namespace Super_Sequencer_Designer
         }
 
         /// <summary>
-        /// The register grids are in virtual mode, so a changed value (typed in the view or read
-        /// from the chip) is shown only once its rows are redrawn.
+        /// Values edited online go to the device at once; values just read from it do not go
+        /// back. The register grids are in virtual mode, so a changed value (typed in the view or
+        /// read from the chip) is shown only once its rows are redrawn.
         /// </summary>
         private void Register_RegisterRowChanged(object sender, DataSetPrj.RegisterRowChangeEvent e)
         {
             if (e.Action != DataRowAction.Change)
             {
                 return;
+            }
+            if (ClassDongle.IsOnlineMode && !e.Row.IsLoadingValueFromHw)
+            {
+                ClassAdmChip.WriteRegRam(e.Row);
             }
             TabPage page = tabDevices.TabPages.Cast<TabPage>().FirstOrDefault(p => p.Tag == e.Row.DeviceRow);
             DataSetDev.RegisterRow devRegRow = e.Row.DevRegisterRow;

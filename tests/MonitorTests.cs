@@ -1,12 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Super_Sequencer_Designer.Tests
 {
     /// <summary>
     /// The jobs of the monitor and register panels through the shared ClassDataBaseWrapper and
-    /// ClassAdmChip, with an ADM1266 at 0x40 on the simulated bus of data/bus-monitor.txt.
+    /// ClassAdmChip, with an ADM1266 at 0x40 on the simulated bus of data/bus-monitor.txt (the
+    /// register view online: two ADM1266 on data/bus-two-adm1266.txt).
     /// </summary>
     public class MonitorTests : IDisposable
     {
@@ -60,6 +63,59 @@ namespace Super_Sequencer_Designer.Tests
                 Assert.Equal("4", prj.Register.FindByDEVICE_IDFULL_NAME(dev.ID, "PMBUS:PDIO_CONFIG_PDIO1").VALUE);
                 Assert.Equal("1", prj.BitFieldSetting[dev.ID, "PMBUS:PDIO_CONFIG_PDIO1:PULL_UP"].VALUE);
             });
+        }
+
+        // The register view online with two ADM1266 (data/bus-two-adm1266.txt): a value typed for
+        // a register of 0x40 is written to that chip only. Its Read All loads PDIO_CONFIG_PDIO1
+        // from the chip and writes nothing back: a block written to that indexed command would be
+        // what a plain read of it returns.
+        [Fact]
+        public void RegisterValueTypedOnlineIsWrittenToItsChipAndValuesReadAreNotWrittenBack()
+        {
+            using (var view = new FormRegister())
+            {
+                TestDevices.ScanBus("bus-two-adm1266.txt", 0x40, 0x41);
+                ClassDongle.SelectedDongle = Chip(0x40).i2cDongle;
+                var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40, 0x41);
+                ClassDongle.IsOnlineMode = true;
+                try
+                {
+                    view.Show();
+                    var page40 = Controls(view).OfType<RaldarenRegisterViewTabPage>().First();
+                    Controls(page40).OfType<RaldarenRegisterDataGridView>().Single().Rows.Cast<DataGridViewRow>()
+                        .First(r => ((DataSetDev.RegisterRow)r.Cells[0].Tag).FullName == "PMBUS:VOUT_OV_FAULT_LIMIT_VH1")
+                        .Cells[RaldarenRegisterViewTabPage.ColumnHexName].Value = "1234";
+
+                    Assert.Equal(new byte[] { 0x34, 0x12 }, Read(0x40, 0x4000, 2));
+                    Assert.Equal(new byte[2], Read(0x41, 0x4000, 2));
+
+                    Controls(page40).OfType<Button>().Single(b => b.Text == "Read All").PerformClick();
+
+                    Assert.Equal("4", prj.Register.FindByDEVICE_IDFULL_NAME(prj.Device[0].ID, "PMBUS:PDIO_CONFIG_PDIO1").VALUE);
+                    Assert.Equal(new byte[4], Read(0x40, 0xD4, 4));
+                }
+                finally
+                {
+                    ClassDongle.IsOnlineMode = false;
+                }
+            }
+        }
+
+        private static ClassI2cDevice Chip(int address)
+        {
+            return ClassDongle.i2cDevices.Single(d => d.address == address);
+        }
+
+        private static byte[] Read(int address, ushort command, int length)
+        {
+            byte[] data;
+            Assert.True(Chip(address).PmbusRead(command, length, out data));
+            return data;
+        }
+
+        private static IEnumerable<Control> Controls(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
         }
     }
 }
