@@ -269,9 +269,10 @@ namespace Super_Sequencer_Designer
         {
             if (!this.ValueOptions.Any() && !this.DevUiViewMapRow.IsEUToBinaryNull() && !string.IsNullOrEmpty(this.DevUiViewMapRow.EUToBinary))
             {
-                var euValue = bitFieldActualValue.ToString();
-                // The input gets a ".0" suffix when it has no decimal point, so 3 becomes "3.0".
-                // The same rule applies as for BinaryToEu.
+                // The input is written in fixed point with a '.' (0.00001 as "0.00001", not
+                // "1E-05"), and a plain integer gets a ".0" suffix, so 3 becomes "3.0". The same
+                // rule applies as for BinaryToEu.
+                var euValue = bitFieldActualValue.ToString("0.###############", System.Globalization.CultureInfo.InvariantCulture);
                 if (!euValue.Contains('.')) euValue += ".0";
 
                 var evaluableStr = this.DevUiViewMapRow.EUToBinary.Replace(this.PrjBitFieldSettingRow.BITFIELD_FULLNAME, euValue);

@@ -50,7 +50,7 @@ namespace Super_Sequencer_Designer
                 // A two-wire fan has no tach pad, so its tach nibble is 0.
                 var tachPdioGpioIndex = (byte)((fanSetting.FanTypeTyped != Adm1266FanType.TwoWire) ? tachPad.GetPdioGpioIndex() : 0);
                 // 0 means internal; any other source is stored as 1, and recovery reads any
-                // nonzero value as external.
+                // nonzero value as FwdRev.
                 var temperatureSensorSource = (byte)((fanSetting.TemperatureSensorSourceTyped == Adm1266FanTemperatureSensorSource.Internal) ? 0 : 1);
                 var data = new byte[24];
 

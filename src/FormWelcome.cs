@@ -28,14 +28,17 @@ namespace Super_Sequencer_Designer
             {
                 ClassStatic.RunWithMessages("Failed to open project.", () => ClassStatic.DbWrapper.OpenProject());
             };
-            // Reading a project back needs devices, so the link is only enabled online. The
-            // devices may hold several projects; CreateProject then asks which one to open.
-            llOpenFromDevices.Enabled = ClassDongle.IsOnlineMode;
+            // Reading a project back needs ADM1266 devices (ADM1260 settings are read back from
+            // New Project), so the link is only enabled online with them. The devices may hold
+            // several projects; CreateProject then asks which one to open.
+            ClassDongle.OnlineModeChangedHandler enableOpenFromDevices = (isOnline) => llOpenFromDevices.Enabled = isOnline
+                && ClassDongle.GetSelectedAdmDevices().Any(d => ClassAdmChip.isAdm1266Compatible(d.GetAdmChipInfoFromHw().DeviceType));
+            enableOpenFromDevices(ClassDongle.IsOnlineMode);
             llOpenFromDevices.LinkClicked += (s, e) =>
             {
                 ClassStatic.RunWithMessages("Failed to open project from device(s).", () => ClassStatic.DbWrapper.CreateProject(true, ClassStatic.GenerateDebugData, true));
             };
-            ClassDongle.OnlineModeChanged += (isOnline) => { llOpenFromDevices.Enabled = isOnline; };
+            ClassDongle.OnlineModeChanged += enableOpenFromDevices;
 
             ClassStatic.DbWrapper.projectRecentFilesChanged += UpdateRecentFiles;
             UpdateRecentFiles();

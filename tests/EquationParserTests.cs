@@ -27,6 +27,17 @@ namespace Super_Sequencer_Designer.Tests
             Assert.Equal(12345, bitField.GetBitFieldBinaryValue(eu));
         }
 
+        // A value typed into the pin settings is substituted into EUToBinary as the parser reads
+        // it: 0.00001, not "1E-05". 0.00001 / 0.000244140625 = 0.04096, rounded down.
+        [Fact]
+        public void EuToBinaryOfASmallValueGivesWhatTheExpressionComputes()
+        {
+            var dev = TestDevices.NewProject(TestDevices.Adm1266, 0x4A).Device[0];
+            var bitField = ClassBitField.GetOrCreate(dev.GetPadRow("VH1"), ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_FAULT_LIMIT);
+
+            Assert.Equal(0, bitField.GetBitFieldBinaryValue("0.00001"));
+        }
+
         // The ramp interval's Enabled is "PMBUS:MARGIN_RAMP_STEP:MARGIN_RAMP_STEP != 0".
         [Fact]
         public void EnabledConditionOverAnotherBitFieldTurnsTheFieldOnAndOff()
