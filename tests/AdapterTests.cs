@@ -36,19 +36,19 @@ namespace Super_Sequencer_Designer.Tests
         {
             Scan();
 
-            var adm1266 = Device(0x40).GetAdmChipInfoFromHw(true);
+            var adm1266 = TestDevices.Chip(0x40).GetAdmChipInfoFromHw(true);
             Assert.Equal(DeviceType.ADM1266, adm1266.DeviceType);
             Assert.Equal(new byte[] { 1, 14, 3 }, adm1266.Adm1266FWRev);
             Assert.True(adm1266.IsSupported);
             Assert.Equal("Address 0x40, Device ADM1266 1A, Firmware v1.14.3.A", adm1266.ToString());
 
-            var adm1260 = Device(0x34).GetAdmChipInfoFromHw(true);
+            var adm1260 = TestDevices.Chip(0x34).GetAdmChipInfoFromHw(true);
             Assert.Equal(DeviceType.ADM1260, adm1260.DeviceType);
             Assert.Equal("Rev.C", adm1260.Adm1260HwRev);
             Assert.True(adm1260.IsSupported);
             // Detecting a Rev.C sets bit 0 of its register 0x90.
             byte[] reg90;
-            Device(0x34).SmbusRead(0x90, 1, out reg90);
+            TestDevices.Chip(0x34).SmbusRead(0x90, 1, out reg90);
             Assert.Equal(1, reg90[0] & 0x01);
         }
 
@@ -68,7 +68,7 @@ namespace Super_Sequencer_Designer.Tests
             var page1 = AddRegister(prj, dev, "PMBUS:VOUT_OV_FAULT_LIMIT_VH2", 0x4001, "5678");
             var pdio1 = AddRegister(prj, dev, "PMBUS:PDIO_CONFIG_PDIO1", 0xD481, "ABC");
 
-            ClassDongle.SelectedDongle = Device(0x40).i2cDongle;
+            ClassDongle.SelectedDongle = TestDevices.Chip(0x40).i2cDongle;
             try
             {
                 Assert.Equal(0x1234u, ClassAdmChip.WriteRegRam(page0));
@@ -99,7 +99,7 @@ namespace Super_Sequencer_Designer.Tests
         {
             TestDevices.Load();
             TestDevices.ScanBus("bus-two-adm1266.txt", 0x40, 0x41);
-            ClassDongle.SelectedDongle = Device(0x40).i2cDongle;
+            ClassDongle.SelectedDongle = TestDevices.Chip(0x40).i2cDongle;
             ClassDongle.IsOnlineMode = true;
             try
             {
@@ -151,11 +151,6 @@ namespace Super_Sequencer_Designer.Tests
             row.VALUE = value;
             prj.Register.AddRegisterRow(row);
             return row;
-        }
-
-        private static ClassI2cDevice Device(int address)
-        {
-            return ClassDongle.i2cDevices.Single(d => d.address == address);
         }
 
         // Scans the example bus over the whole ADM126x address range.

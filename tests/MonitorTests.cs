@@ -75,7 +75,7 @@ namespace Super_Sequencer_Designer.Tests
             using (var view = new FormRegister())
             {
                 TestDevices.ScanBus("bus-two-adm1266.txt", 0x40, 0x41);
-                ClassDongle.SelectedDongle = Chip(0x40).i2cDongle;
+                ClassDongle.SelectedDongle = TestDevices.Chip(0x40).i2cDongle;
                 var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40, 0x41);
                 ClassDongle.IsOnlineMode = true;
                 try
@@ -101,15 +101,10 @@ namespace Super_Sequencer_Designer.Tests
             }
         }
 
-        private static ClassI2cDevice Chip(int address)
-        {
-            return ClassDongle.i2cDevices.Single(d => d.address == address);
-        }
-
         private static byte[] Read(int address, ushort command, int length)
         {
             byte[] data;
-            Assert.True(Chip(address).PmbusRead(command, length, out data));
+            Assert.True(TestDevices.Chip(address).PmbusRead(command, length, out data));
             return data;
         }
 

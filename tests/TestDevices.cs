@@ -179,6 +179,14 @@ namespace Super_Sequencer_Designer.Tests
         }
 
         /// <summary>
+        /// The chip found at the address by the last scan.
+        /// </summary>
+        public static ClassI2cDevice Chip(int address)
+        {
+            return ClassDongle.i2cDevices.Single(d => d.address == address);
+        }
+
+        /// <summary>
         /// Runs the job with the ADM1266 at 0x40 of the bus file found and its adapter selected,
         /// in an offline project holding it (online if asked), then puts the bus variable, the
         /// adapter selection and the online mode back.
@@ -189,7 +197,7 @@ namespace Super_Sequencer_Designer.Tests
             try
             {
                 ScanBus(busFile, 0x40);
-                ClassDongle.SelectedDongle = ClassDongle.i2cDevices.Single(d => d.address == 0x40).i2cDongle;
+                ClassDongle.SelectedDongle = Chip(0x40).i2cDongle;
                 var dev = NewProject(Adm1266, 0x40).Device[0];
                 if (online)
                 {
