@@ -43,6 +43,8 @@ namespace Super_Sequencer_Designer
 
         private bool mutePasswordChangedEvent = false;
 
+        private bool onePasswordOnly = false;
+
         #endregion
 
         #region Constructor
@@ -348,11 +350,12 @@ namespace Super_Sequencer_Designer
 
         public bool OnePasswordOnly
         {
-            // The single-password state is kept only in the label's visibility, with no separate
-            // field behind it.
-            get { return !lbNewPassword.Visible; }
+            // The single-password state is kept in its own field, and the label visibility
+            // follows it.
+            get { return onePasswordOnly; }
             set
             {
+                onePasswordOnly = value;
                 lbNewPassword.Visible = !value;
                 tbNewPassword.Visible = !value;
                 lbConfirmPassword.Visible = !value;
