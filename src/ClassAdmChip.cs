@@ -888,12 +888,13 @@ namespace Super_Sequencer_Designer
                 i2cDevice.SmbusRead(regAddress, length, out regValue);
                 if (regValue != null)
                 {
+                    var shift = 0;
                     foreach (var one in regValue)
                     {
-                        // For ADM1260 reads, the first byte received becomes the most significant.
-                        // For example, bytes 0x12 0x34 give 0x1234.
-                        value = value << 8;
-                        value = value | one;
+                        // For ADM1260 reads, the first byte received is the least significant.
+                        // For example, bytes 0x12 0x34 give 0x3412.
+                        value = value | ((uint)one << shift);
+                        shift += 8;
                     }
                 }
 
