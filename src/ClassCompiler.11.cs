@@ -473,9 +473,9 @@ namespace Super_Sequencer_Designer
 				var pdios = actionRow.GetOrderedActionRows().Select(
 					r => GetDisplayTextHtml(r.PadUserName) + "&nbsp;=&nbsp;" + DesignerBase.OutputMaps[(Adm1266DigitalPadStatus)r.Output])
 					.ToArray();
-				// The text built here is not returned, so this action type falls through to the
-				// empty string at the end.
+				// The pads are listed as name = output pairs, separated by commas.
 				var pdioString = string.Join(", ", pdios);
+				return "<span class=\"action\">SET </span> " + pdioString;
 			}
 			else if (actionRow.ActionUIType == Adm1266ActionUIType.SetMultipleSignal)
 			{
