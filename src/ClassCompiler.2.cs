@@ -746,8 +746,8 @@ namespace Super_Sequencer_Designer
 				ushort chksumReg = ClassStatic.crc16(seqDevIdx, reg, 0, 160);
 				ushort chksumSeq = ClassStatic.crc16(seqDevIdx, seq);
                 // These checksums are computed before user bytes 0-43, 64-127 and 128-255 are
-                // filled in for this device. Any part of the covered ranges written later is not
-                // reflected in the stored values.
+                // filled in for this device. The user checksum is computed again once those
+                // bytes are written.
                 ushort chksumUser = ClassStatic.crc16(seqDevIdx, user, 64, 127);
 
                 // User bytes 0-5 hold the three CRCs in little-endian order. The hex writer later
@@ -802,6 +802,9 @@ namespace Super_Sequencer_Designer
                 {
                     user[seqDevIdx, i] = 0xFF;
                 }
+                chksumUser = ClassStatic.crc16(seqDevIdx, user, 64, 127);
+                user[seqDevIdx, 4] = (byte)(chksumUser & 0x00ff);
+                user[seqDevIdx, 5] = (byte)((chksumUser & 0xff00) >> 8);
             }
 
             if (outputDebugInfo && File.Exists(ClassStatic.DbWrapper.DsPrj.Project.First().ProjectFile))
