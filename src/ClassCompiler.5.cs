@@ -63,7 +63,7 @@ namespace Super_Sequencer_Designer
 				}
 				#endregion
 
-				TreeNode<DataRow> syncActionNodeInTimerSourceDevice = timerRuleParentChildren.FirstOrDefault(n => ((Adm1266RuleRow)n.Children.First(c => c.Value is Adm1266RuleRow).Children.First(c => c.Value is Adm1266ActionRow).Value).GetDevice() == timerSourceDevice);
+				TreeNode<DataRow> syncActionNodeInTimerSourceDevice = timerRuleParentChildren.FirstOrDefault(n => ((Adm1266ActionRow)n.Children.First(c => c.Value is Adm1266RuleRow).Children.First(c => c.Value is Adm1266ActionRow).Value).GetDeviceThatActionIsUsing(tokenDeviceRow) == timerSourceDevice);
 				// When no sibling belongs to the source device, the timer is left untouched.
 				if (syncActionNodeInTimerSourceDevice == null) continue;
 				
