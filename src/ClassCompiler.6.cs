@@ -149,20 +149,6 @@ namespace Super_Sequencer_Designer
         /// </summary>
         public static void RecoverAdm1266Sequence(IDictionary<DataSetPrj.DeviceRow, Byte[]> sequenceData, string[] stepNames, bool generateDebugData)
         {
-            //Clear old data
-            for (int i = 0; i < ClassStatic.DbWrapper.DsPrj.Adm1266Step.Count; )
-            {
-                var stepRow = ClassStatic.DbWrapper.DsPrj.Adm1266Step[i];
-                if (stepRow.Name != string.Empty)
-                {
-                    ClassStatic.DbWrapper.DsPrj.Adm1266Step.RemoveAdm1266StepRow(stepRow);
-                }
-                else
-                {
-                    i++;
-                }
-            }
-
             // step1: read hex data and build TreeNodes
             var treeList = new List<TreeNode<DataRow>>();
             var prjDevList = new List<DataSetPrj.DeviceRow>();
@@ -180,8 +166,20 @@ namespace Super_Sequencer_Designer
                 return;
             }
 
-            // Sequences are cleared only after at least one tree was decoded, unlike steps, which
-            // are already removed above.
+            //Clear old data
+            // Steps and sequences are cleared only after at least one tree was decoded.
+            for (int i = 0; i < ClassStatic.DbWrapper.DsPrj.Adm1266Step.Count; )
+            {
+                var stepRow = ClassStatic.DbWrapper.DsPrj.Adm1266Step[i];
+                if (stepRow.Name != string.Empty)
+                {
+                    ClassStatic.DbWrapper.DsPrj.Adm1266Step.RemoveAdm1266StepRow(stepRow);
+                }
+                else
+                {
+                    i++;
+                }
+            }
             for (int i = 0; i < ClassStatic.DbWrapper.DsPrj.Adm1266Sequence.Count; )
             {
                 var seqRow = ClassStatic.DbWrapper.DsPrj.Adm1266Sequence[i];
@@ -451,15 +449,16 @@ namespace Super_Sequencer_Designer
             }
             else if (actionType == Adm1266ActionType.AllPdio)
             {
-                // Bit n of the 16-bit mask is the level for the n-th PDIO pad in table order. The
-                // pad itself is not assigned to the new row.
+                // Bit n of the 16-bit mask is the level for the n-th PDIO pad of this device in
+                // table order. The pad is assigned to the new row.
                 Int16 outputArray = (Int16)(data[actionOffset + 1] | (data[actionOffset + 2]<<8));
                 int step = 0;
-                foreach (var padRow in prjDs.Pad.Where(p => p.HWNAME.StartsWith("PDIO")) )
+                foreach (var padRow in prjDs.Pad.Where(p => p.HWNAME.StartsWith("PDIO") && p.DeviceRow == prjDevRow) )
                 {
                     var seqRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
                     node.AddChild(seqRow);
                     seqRow.ActionUIType = Adm1266ActionUIType.SetSinglePdioGpio;
+                    seqRow.PadRow = padRow;
                     seqRow.Output = (outputArray& (1<<step))>>step;
                     step++;
                 }
