@@ -144,6 +144,11 @@ namespace Super_Sequencer_Designer
                             }
 
                             DataSetPrj.PadRow railEnablePad = currLogicRow.SupplyRailRow.PadRowByENABLE_PAD;
+                            if (railEnablePad == null || railEnablePad.HWNAME == string.Empty)
+                            {
+                                errMsg = "Logic Error: Signal \"" + currLogicRow.SupplyRailRow.NAME + "\" has no pin assigned!";
+                                return false;
+                            }
                             if (railEnablePad.DeviceRow != rootPad.DeviceRow)
                             {
                                 errMsg = String.Format("Logic Error: Signal \"{0}\" and output \"{1}\" are from different devices!", currLogicRow.SupplyRailRow.NAME, rootDescription);
