@@ -358,15 +358,16 @@ namespace Super_Sequencer_Designer
             var iter1 = enumerable1.GetEnumerator();
             var iter2 = enumerable2.GetEnumerator();
 
-            // The && short-circuits, so when the first enumerator ends the second is not advanced;
-            // the length check below relies on that.
-            while (iter1.MoveNext() && iter2.MoveNext())
+            // Both enumerators are advanced on every pass, and the length check below uses the
+            // last result of each.
+            bool more1, more2;
+            while ((more1 = iter1.MoveNext()) & (more2 = iter2.MoveNext()))
             {
                 if(!SequenceEqual(iter1.Current, iter2.Current))
                     return false;
             }
 
-            if (iter1.MoveNext() || iter2.MoveNext())
+            if (more1 || more2)
                 return false;
 
             return true;
