@@ -929,9 +929,10 @@ namespace Super_Sequencer_Designer
 
             if (indexToBeRemoved.Any())
             {
-                foreach (int idx in indexToBeRemoved)
+                foreach (int idx in indexToBeRemoved.OrderByDescending(i => i))
                 {
                     guids.RemoveAt(idx);
+                    projectNames.RemoveAt(idx);
                     projectDevices.RemoveAt(idx);
                 }
             }
@@ -2660,7 +2661,7 @@ namespace Super_Sequencer_Designer
 
         /// <summary>
         /// Returns Yes when there is nothing to save, so callers go ahead. Otherwise it returns the
-        /// user's answer, after saving on Yes.
+        /// user's answer, after saving on Yes; a Yes whose save did not complete gives Cancel.
         /// </summary>
         private AppMessageResult WarnProjectDataSetChanged()
         {
@@ -2670,6 +2671,7 @@ namespace Super_Sequencer_Designer
                 if (result == AppMessageResult.Yes)
                 {
                     SaveProjectDataSet(false);
+                    if (ProjectChangedAfterLastSave) { return AppMessageResult.Cancel; }
                 }
                 return result;
             }
