@@ -1,6 +1,7 @@
 using System;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace Super_Sequencer_Designer
@@ -70,7 +71,9 @@ namespace Super_Sequencer_Designer
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            if (m_expression != null)
+                return CompiledExpression.GetHashCode();
+            return RuntimeHelpers.GetHashCode(m_value);
         }
 
         public void Compile()
