@@ -36,18 +36,18 @@ namespace Super_Sequencer_Designer
         public override object FromFormattedString(string formattedString)
         {
             // Everything after the leading numeric run is dropped, so "12.5 ms" parses as 12.5.
-            // Double.Parse uses the current culture.
+            // A comma is read as the decimal separator and the number is parsed with the invariant culture.
             int len = formattedString.Length;
             string numericString = string.Empty;
             for (int i = 0; i < len; ++i)
             {
-                if (!((formattedString[i] >= '0' && formattedString[i] <= '9') || formattedString[i] == '.' || formattedString[i] == '-'))
+                if (!((formattedString[i] >= '0' && formattedString[i] <= '9') || formattedString[i] == '.' || formattedString[i] == ',' || formattedString[i] == '-'))
                     break;
-                numericString += formattedString[i];
+                numericString += formattedString[i] == ',' ? '.' : formattedString[i];
             }
             formattedString = numericString;
 
-            return Double.Parse(formattedString);
+            return Double.Parse(formattedString, CultureInfo.InvariantCulture);
         }
 
         public override string GetFormattedString(object value)
