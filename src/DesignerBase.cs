@@ -268,11 +268,17 @@ namespace Super_Sequencer_Designer
             this.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(OnButtonClick));
             this.AddHandler(IsEditingChangedEvent, new RoutedEventHandler(OnIsEditingChanged));
 
-            // Any change to sequence data re-measures and redraws the control.
+            // Any change to sequence data re-measures and redraws the control. The handler holds
+            // the control weakly, so the static event does not keep it alive.
+            var weakThis = new WeakReference<DesignerBase>(this);
             ClassStatic.DbWrapper.SequenceRelatedRowChanged += e =>
             {
-                this.InvalidateMeasure();
-                this.InvalidateVisual();
+                DesignerBase designer;
+                if (weakThis.TryGetTarget(out designer))
+                {
+                    designer.InvalidateMeasure();
+                    designer.InvalidateVisual();
+                }
             };
         }
 
