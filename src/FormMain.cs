@@ -243,14 +243,18 @@ namespace Super_Sequencer_Designer
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            // Everything after this runs on every close attempt, including one cancelled by
-            // CloseProject below, so settings are written each time.
+            // Settings below are written on every close attempt, including one cancelled by
+            // CloseProject, so they are written each time.
             base.OnClosing(e);
-            ClassDongle.StopListen();
 
             if (!ClassStatic.DbWrapper.CloseProject(false))
             {
                 e.Cancel = true;
+            }
+
+            if (!e.Cancel)
+            {
+                ClassDongle.StopListen();
             }
 
             string path = ClassStatic.APP_DATA_PATH + "\\Settings";
@@ -309,9 +313,9 @@ namespace Super_Sequencer_Designer
                         if (!ClassCompiler.CompileProject(out hexList, GenerateHexFiles.ForAllDevices, false, true))
                         {
                             Console.WriteLine(Properties.Resources.ErrMsgFailedToCompileProject);
+                            Environment.Exit(-1);
                         }
-                        // The exit code is 0 whether or not the compile succeeded; only the
-                        // console message differs.
+                        // The exit code is 0 when the compile succeeded and -1 when it failed.
                         Environment.Exit(0);
                         
                     }
@@ -319,11 +323,18 @@ namespace Super_Sequencer_Designer
             }
             catch (System.Exception ex)
             {
-                // Any exception while handling arguments ends the process with 0, even in the
-                // plain open-file case.
+                // In the plain open-file case the error is shown and the application stays open;
+                // in batch mode the process ends with -1.
                 Log.Trace(ex.GetExceptionText());
                 Console.WriteLine(ex.GetExceptionText());
-                Environment.Exit(0);
+                if (Environment.GetCommandLineArgs().Count() == 2)
+                {
+                    AppMessage.Raise(AppMessageType.InstantError, ex.GetExceptionText());
+                }
+                else
+                {
+                    Environment.Exit(-1);
+                }
             }
         }
 
