@@ -744,7 +744,7 @@ namespace Super_Sequencer_Designer
                     }
                 };
                 dlgProgram.ShowDialog();
-                if (ClassStatic.ENABLE_ADM1266_PASSWORD && dlgProgram.DialogResult != DialogResult.OK) return false;
+                if (dlgProgram.DialogResult != DialogResult.OK) return false;
 
                 bool isSeamless = dlgProgram.IsSeamlessSelected;
                 if (ClassStatic.ENABLE_ADM1266_AB_MEMORY)
