@@ -333,7 +333,7 @@ namespace Super_Sequencer_Designer
 
                 // The Insert submenu places the new action at the selected index; other menus
                 // append. With no selection SelectedIndex is -1.
-                if (e.Source == insertMenuItem)
+                if (e.Source == insertMenuItem && actionListBox.SelectedIndex >= 0)
                 {                                        
                     int newIndex = actionListBox.SelectedIndex;
                     int index = ActionRows.IndexOf(ObservableDataRow.GetOrCreate(actionRow));
