@@ -60,8 +60,8 @@ namespace Super_Sequencer_Designer
 
         public override int GetHashCode()
         {
-            // Both delegates must be non-null, or hashing throws.
-            return displayString.GetHashCode() ^ value.GetHashCode();
+            // Either delegate may be null; a missing delegate contributes zero.
+            return (displayString != null ? displayString.GetHashCode() : 0) ^ (value != null ? value.GetHashCode() : 0);
         }
     }
 }
