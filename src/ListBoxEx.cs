@@ -691,7 +691,7 @@ namespace Super_Sequencer_Designer
                     // is.
                     ListBoxEx.ListBoxExItem item = sourceListBox.ContainerFromElement(e.OriginalSource as DependencyObject) as ListBoxEx.ListBoxExItem;
                     int sourceListBoxExItemIndex = sourceListBox.ItemContainerGenerator.IndexFromContainer(sourceItem);
-                    int targetListBoxExItemIndex = sourceListBox.ItemContainerGenerator.IndexFromContainer(item);
+                    int targetListBoxExItemIndex = item != null ? sourceListBox.ItemContainerGenerator.IndexFromContainer(item) : -1;
                     if (item != null && sourceItem != item)
                     {
 
@@ -859,6 +859,7 @@ namespace Super_Sequencer_Designer
                     this.RaiseEvent(new ItemMovingRoutedEventArgs(sourceItemIndex, targetItemIndex));
                 }
                 m_insertionAdorner.Detach();
+                m_insertionAdorner = null;
             }
         }
 
