@@ -198,7 +198,7 @@ namespace Super_Sequencer_Designer
                 // The item goes before the first other item whose order is at least the proposed
                 // value; with none, it goes to the end.
                 T p = this.FirstOrDefault(t => t.Equals(item) == false && (int)fetcher(t)[orderColumn] >= newOrder);
-                if (p != null) des = this.IndexOf(p);
+                if (p != null) { des = this.IndexOf(p); if (des > source) des--; }
                 des = des == -1 ? 0 : des;
                 if (des >= 0)
                 {
