@@ -192,6 +192,9 @@ namespace Super_Sequencer_Designer
             // computed below assume that width.
             canvas.Arrange(new Rect(0, 0, canvas.DesiredSize.Width, canvas.DesiredSize.Height));
 
+            if (ClassStatic.DbWrapper.DsPrj == null)
+                return arrangeBounds;
+
             // Roots are laid out in their Order, so they stack top to bottom.
             var targetLogicRows = ClassStatic.DbWrapper.DsPrj.Adm1266Logic.Where(l => l.Adm1266LogicRowParent == null).OrderBy(r => r.Order);
 
@@ -345,6 +348,9 @@ namespace Super_Sequencer_Designer
         protected override void OnRender(DrawingContext drawingContext)
         {
             base.OnRender(drawingContext);
+
+            if (ClassStatic.DbWrapper.DsPrj == null)
+                return;
 
             Pen pen = new Pen(Brushes.Black, 1);
             Queue<DataSetPrj.Adm1266LogicRow> logicRows = new Queue<DataSetPrj.Adm1266LogicRow>();
@@ -627,7 +633,9 @@ namespace Super_Sequencer_Designer
             // SelectedLogicControls.
             if (e.Action == DataRowAction.Delete)
             {
-                GetLogicControl(e.Row).IsSelected = false;
+                var deletedControl = GetLogicControl(e.Row);
+                if (deletedControl != null)
+                    deletedControl.IsSelected = false;
             }
         }
 
