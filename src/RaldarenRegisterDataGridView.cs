@@ -53,7 +53,7 @@ namespace Super_Sequencer_Designer
         protected override void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
         {
             base.OnCellFormatting(e);
-            if (e.RowIndex == 0)
+            if (e.RowIndex < 1)
             {
                 return;
             }
