@@ -127,7 +127,8 @@ namespace Super_Sequencer_Designer
             };
 
             // Keeps the button in step with the online state after construction.
-            ClassDongle.OnlineModeChanged += isOnline => { btnReadAll.Enabled = isOnline; };
+            ClassDongle.OnlineModeChanged += ClassDongle_OnlineModeChanged;
+            Disposed += (sender, e) => { ClassDongle.OnlineModeChanged -= ClassDongle_OnlineModeChanged; };
 
             ClassStatic.ApplyUnifiedStyle(dgvSearch);
             dgvSearch.ColumnHeadersVisible = false;
@@ -154,7 +155,7 @@ namespace Super_Sequencer_Designer
                     continue;
                 int regRowAddress = int.Parse(regRow.Address);
                 DataSetDev.BitFieldRefsRow refRowsRow = regRow.GetBitFieldRefsRows().FirstOrDefault();
-                DataSetDev.BitFieldRefRow[] refRows = refRowsRow.GetBitFieldRefRows();
+                DataSetDev.BitFieldRefRow[] refRows = refRowsRow?.GetBitFieldRefRows() ?? new DataSetDev.BitFieldRefRow[0];
                 // Register
                 if (!refRows.Any())
                 {
@@ -206,6 +207,11 @@ namespace Super_Sequencer_Designer
             // list.
             dgvSearchBindingSource.DataSource = new DataView(m_dev.DataSetDevice.BitField);
             dgvSearch.DataSource = dgvSearchBindingSource;
+        }
+
+        private void ClassDongle_OnlineModeChanged(bool isOnline)
+        {
+            btnReadAll.Enabled = isOnline;
         }
 
         /// <summary>
@@ -890,8 +896,8 @@ namespace Super_Sequencer_Designer
                 }
 
                 int width = int.Parse((this.OwningRow.Cells[ColumnAddressName].Tag as DataSetDev.RegisterRow).Width);
-                int max = (1 << width) - 1;
-                if ((int)value > max)
+                long max = (1L << width) - 1;
+                if (unchecked((uint)(int)value) > max)
                     return false;
                 return base.SetValue(rowIndex, value);
             }
