@@ -73,7 +73,14 @@ namespace Super_Sequencer_Designer
             ClassStatic.DbWrapper.projectOpened += DbWrapper_projectOpened;
             ClassStatic.DbWrapper.projectClosing += DbWrapper_projectClosing;
 
-            ReloadRails();
+            if (ClassStatic.DbWrapper.DsPrj != null)
+            {
+                HandleProjectOpenedOrClosing(true);
+            }
+            else
+            {
+                ReloadRails();
+            }
         }
 
         ~RaldarenSupplyRailGraphicView()
