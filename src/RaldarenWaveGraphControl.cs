@@ -180,11 +180,11 @@ namespace Super_Sequencer_Designer
 
         /// <summary>
         /// Inverse of GetPositionY for the scale labels, turning a pixel height above the baseline
-        /// back into a value. ZoomScale is not applied here.
+        /// back into a value. ZoomScale is applied here as well.
         /// </summary>
         private int GetScaleHeight(int height)
         {
-            double drawPerStep = (panelWave.Height - GridStepSize) / (double)(Maximum - Minimum);
+            double drawPerStep = ((panelWave.Height - GridStepSize) / (double)(Maximum - Minimum)) * ZoomScale;
             return (int)((height + Minimum * drawPerStep) / drawPerStep);
         }
 
@@ -343,6 +343,7 @@ namespace Super_Sequencer_Designer
                     Bitmap bmp = bmps[i];
                     e.Graphics.DrawImage(bmp, new Point(offset, 0));
                     offset += bmp.Width;
+                    bmp.Dispose();
                 }
             }
         }
@@ -368,11 +369,11 @@ namespace Super_Sequencer_Designer
                     int y2 = (i != 0 ? data[i - 1] : y1);
                     // The +1 on the newer sample and the fill below form a vertical run joining
                     // each sample to the one before it, so steps draw as connected lines. Rows
-                    // above the panel are clamped to 0.
+                    // above the panel are clamped to 0 and rows below it to the last row.
                     y1 = GetPositionY(y1 + 1);
                     y2 = GetPositionY(y2);
-                    y2 = y2 < 0 ? 0 : y2;
-                    y1 = y1 < 0 ? 0 : y1;
+                    y2 = y2 < 0 ? 0 : (y2 >= imageHeight ? imageHeight - 1 : y2);
+                    y1 = y1 < 0 ? 0 : (y1 >= imageHeight ? imageHeight - 1 : y1);
                     
                     // A segment whose two ends are both clamped to row 0 lies entirely above the
                     // visible range and is skipped.
