@@ -52,8 +52,8 @@ namespace Super_Sequencer_Designer
             cbInput.SetValue(Grid.ColumnSpanProperty, 2);
             cbInput.SetValue(Grid.ColumnProperty, 0);
             cbInput.SetValue(ControlExtension.ViewModeProperty, ControlViewMode.Edit);
-            cbInput.DisplayMemberPath = ClassObjectProperty.PAD_USERNAME.Name;
-            cbInput.SelectedValuePath = ClassObjectProperty.PAD_USERNAME.Name;
+            cbInput.DisplayMemberPath = ClassObjectProperty.SUPPLYRAIL_NAME.Name;
+            cbInput.SelectedValuePath = ClassObjectProperty.SUPPLYRAIL_NAME.Name;
 
             tbEqual.SetValue(Grid.RowProperty, 1);
             tbEqual.SetValue(Grid.ColumnProperty, 0);
