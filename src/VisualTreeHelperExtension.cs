@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Media3D;
 
 namespace Super_Sequencer_Designer
 {
@@ -53,16 +54,21 @@ namespace Super_Sequencer_Designer
                 // Compare with raw WPF, we need contentcontrols to behave as "no element"
                 if(dObject is ContentControl)
                 {
-                    // The content is queued as an extra item, and its visual children are also
-                    // read here. A ContentControl's subtree can therefore be reached twice.
+                    // The content is queued as an extra item, and its visual children are read
+                    // when it is dequeued.
                     var dpContent = ((ContentControl)dObject).Content as DependencyObject;
                     if(dpContent != null)
                     {
                         que.Enqueue(dpContent);
-                        // From here on the content's visual children are listed instead of the
-                        // control's template parts. This is how the control acts as "no element".
-                        dObject = dpContent;
+                        // The content's visual children are listed instead of the control's
+                        // template parts. This is how the control acts as "no element".
+                        continue;
                     }
+                }
+
+                if(!(dObject is Visual) && !(dObject is Visual3D))
+                {
+                    continue;
                 }
 
                 var count = VisualTreeHelper.GetChildrenCount(dObject);
