@@ -52,13 +52,13 @@ namespace Super_Sequencer_Designer
         {
             if (!string.IsNullOrEmpty(m_bitField.Unit))//Strip out unit!
             {
-                // Only the leading run of digits, '.' and '-' is kept. For example "3.30 V"
+                // Only the leading run of digits, '.', ',' and '-' is kept. For example "3.30 V"
                 // becomes "3.30", while " 3.3" becomes empty.
                 int len = formattedString.Length;
                 string numericString = string.Empty;
                 for (int i = 0; i < len; ++i)
                 {
-                    if (!((formattedString[i] >= '0' && formattedString[i] <= '9') || formattedString[i] == '.' || formattedString[i] == '-'))
+                    if (!((formattedString[i] >= '0' && formattedString[i] <= '9') || formattedString[i] == '.' || formattedString[i] == ',' || formattedString[i] == '-'))
                         break;
                     numericString += formattedString[i];
                 }

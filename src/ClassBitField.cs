@@ -315,9 +315,9 @@ namespace Super_Sequencer_Designer
                 }
             }
 
-            // A text value that is not an enum label must parse as a double, or a FormatException
-            // is thrown.
-            return this.EuToBinary(double.Parse(euValue));
+            // A text value that is not an enum label must parse as a double, with '.' or ',' as
+            // the decimal separator, or a FormatException is thrown.
+            return this.EuToBinary(double.Parse(euValue.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture));
         }
 
         private static void Device_DeviceRowDeleted(object sender, DataSetPrj.DeviceRowChangeEvent e)

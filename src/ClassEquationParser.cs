@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using AleProjects.AleLexer.AleParser;
@@ -73,7 +74,7 @@ namespace Super_Sequencer_Designer
                             // this is parameter in dev => replace with parameter.defaultValue
                             string paramName = name.Replace(ParameterPrefix, String.Empty);
                             e.Result = Double.Parse(
-                                projDevRow.DataSetDevice.Parameter.First((r) => r.Name == paramName).DefaultValue);
+                                projDevRow.DataSetDevice.Parameter.First((r) => r.Name == paramName).DefaultValue, CultureInfo.InvariantCulture);
                         }
                         else if ((namedArgs != null) && (namedArgs.ContainsKey(e.Name)))
                         {
@@ -109,7 +110,7 @@ namespace Super_Sequencer_Designer
                                     // An EU value name returns a double array from the
                                     // comma-separated EUValue text of the enum entry, not a
                                     // scalar.
-                                    e.Result = euValues.Select((r) => Double.Parse(r)).ToArray();
+                                    e.Result = euValues.Select((r) => Double.Parse(r, CultureInfo.InvariantCulture)).ToArray();
                                 }
                                 else
                                 {
