@@ -200,6 +200,19 @@ namespace Super_Sequencer_Designer.Tests
             Assert.Equal(logicDesign, DescribeLogic(prj.Adm1266Logic.Single(r => r.Adm1266LogicRowParent == null)));
         }
 
+        // A device whose flash holds no sequence (a count of 0) recovers nothing: the project
+        // keeps its sequence and its steps.
+        [Fact]
+        public void RecoveringDevicesWithoutASequenceKeepsTheSteps()
+        {
+            var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40);
+            string[] steps = prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().Select(TestDevices.Describe).ToArray();
+
+            ClassCompiler.RecoverAdm1266Sequence(new Dictionary<DataSetPrj.DeviceRow, byte[]> { { prj.Device[0], new byte[9] } }, new string[0], false);
+
+            Assert.Equal(steps, prj.Adm1266Sequence.UserSelectedSeq.GetOrderedStepRows().Select(TestDevices.Describe).ToArray());
+        }
+
         // Over two devices each device's data holds the actions on its own pins and the rules it
         // reads; the Goto and the holding of the token go to the lowest address used, and the
         // condition on one device is shared with the other as a sync point. Recovering both

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Super_Sequencer_Designer.Tests
@@ -36,6 +38,28 @@ namespace Super_Sequencer_Designer.Tests
             var bitField = ClassBitField.GetOrCreate(dev.GetPadRow("VH1"), ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_FAULT_LIMIT);
 
             Assert.Equal(0, bitField.GetBitFieldBinaryValue("0.00001"));
+        }
+
+        // The pin settings' VH1 OV limit under a culture whose decimal separator is a comma: the
+        // definition's __VOUT_LSB reads as written, and a typed value gives the same code with
+        // either separator (3.3 / 0.000244140625 = 13516.8, rounded up).
+        [Fact]
+        public void ValueTypedUnderACommaCultureGivesItsCode()
+        {
+            var dev = TestDevices.NewProject(TestDevices.Adm1266, 0x4A).Device[0];
+            var formatter = (BitFieldValueFormatter)ClassBitField.GetOrCreate(dev.GetPadRow("VH1"), ClassObjectProperty.OBJECTMAP_SUPPLY, ClassObjectProperty.SUPPLYRAIL_VOUT_OV_FAULT_LIMIT).ValueFormatterExpression.Value;
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("3.013", formatter.GetFormattedString(12345));
+                Assert.Equal(13517, formatter.ConvertFrom(null, null, "3,3"));
+                Assert.Equal(13517, formatter.ConvertFrom(null, null, "3.3"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         // The ramp interval's Enabled is "PMBUS:MARGIN_RAMP_STEP:MARGIN_RAMP_STEP != 0".

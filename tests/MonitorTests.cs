@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -81,15 +82,15 @@ namespace Super_Sequencer_Designer.Tests
                 try
                 {
                     view.Show();
-                    var page40 = Controls(view).OfType<RaldarenRegisterViewTabPage>().First();
-                    Controls(page40).OfType<RaldarenRegisterDataGridView>().Single().Rows.Cast<DataGridViewRow>()
+                    var page40 = TestDevices.Controls(view).OfType<RaldarenRegisterViewTabPage>().First();
+                    TestDevices.Controls(page40).OfType<RaldarenRegisterDataGridView>().Single().Rows.Cast<DataGridViewRow>()
                         .First(r => ((DataSetDev.RegisterRow)r.Cells[0].Tag).FullName == "PMBUS:VOUT_OV_FAULT_LIMIT_VH1")
                         .Cells[RaldarenRegisterViewTabPage.ColumnHexName].Value = "1234";
 
                     Assert.Equal(new byte[] { 0x34, 0x12 }, Read(0x40, 0x4000, 2));
                     Assert.Equal(new byte[2], Read(0x41, 0x4000, 2));
 
-                    Controls(page40).OfType<Button>().Single(b => b.Text == "Read All").PerformClick();
+                    TestDevices.Controls(page40).OfType<Button>().Single(b => b.Text == "Read All").PerformClick();
 
                     Assert.Equal("4", prj.Register.FindByDEVICE_IDFULL_NAME(prj.Device[0].ID, "PMBUS:PDIO_CONFIG_PDIO1").VALUE);
                     Assert.Equal(new byte[4], Read(0x40, 0xD4, 4));
@@ -101,16 +102,30 @@ namespace Super_Sequencer_Designer.Tests
             }
         }
 
+        // The pad monitor's wave graph (0 to 100 here) painting a sample below its Minimum, as a
+        // negative reading gives: the trace is drawn on the bottom row of its wave panel.
+        [Fact]
+        public void WaveSampleBelowTheMinimumIsDrawnOnTheBottomRow()
+        {
+            using (var graph = new RaldarenWaveGraphControl { Size = new Size(150, 110), Minimum = 0, Maximum = 100 })
+            using (var bitmap = new Bitmap(150, 110))
+            {
+                int wave = graph.NewWave(ValueExpression.Create(Color.Red));
+                graph.SetWaveValue(wave, -50);
+                graph.SetWaveValue(wave, -50);
+
+                var panel = graph.Controls.Cast<Control>().Single(c => c.Dock == DockStyle.Fill);
+                panel.DrawToBitmap(bitmap, new Rectangle(Point.Empty, panel.Size));
+
+                Assert.Equal(Color.Red.ToArgb(), bitmap.GetPixel(panel.Width - 1, panel.Height - 1).ToArgb());
+            }
+        }
+
         private static byte[] Read(int address, ushort command, int length)
         {
             byte[] data;
             Assert.True(TestDevices.Chip(address).PmbusRead(command, length, out data));
             return data;
-        }
-
-        private static IEnumerable<Control> Controls(Control control)
-        {
-            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
         }
     }
 }

@@ -72,6 +72,26 @@ namespace Super_Sequencer_Designer.Tests
             });
         }
 
+        // Closing with unsaved changes, answered Yes, whose file dialog is then cancelled: nothing
+        // was saved, so the close is cancelled and the project stays open with its changes.
+        [Fact]
+        public void CloseAnsweredYesWhoseSaveIsCancelledKeepsTheProject()
+        {
+            TestDevices.RunWithSettingsRestored(row =>
+            {
+                var prj = TestDevices.NewProject(TestDevices.Adm1266, 0x40);
+                Assert.True(ClassStatic.DbWrapper.ProjectChangedAfterLastSave);
+
+                using (TestDevices.AnswerDialogs("Yes", "Cancel"))
+                {
+                    Assert.False(ClassStatic.DbWrapper.CloseProject(false));
+                }
+
+                Assert.Same(prj, ClassStatic.DbWrapper.DsPrj);
+                Assert.True(ClassStatic.DbWrapper.ProjectChangedAfterLastSave);
+            });
+        }
+
         private static string[] Devices(DataSetPrj prj)
         {
             return prj.Device.Select(d => d.MODEL + "@" + d.I2C_ADDRESS.ToString("X2") + " " + d.PACKAGE).ToArray();

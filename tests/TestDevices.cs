@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -112,6 +113,33 @@ namespace Super_Sequencer_Designer.Tests
             };
             timer.Start();
             return timer;
+        }
+
+        /// <summary>
+        /// Answers the program's next dialogs in turn as a user would, by clicking the button of
+        /// the given text in each (a message box's "Yes", a file dialog's "Cancel").
+        /// </summary>
+        public static IDisposable AnswerDialogs(params string[] buttons)
+        {
+            var answers = new Queue<string>(buttons);
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                var dialog = Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Modal && f.Visible);
+                if (dialog == null || answers.Count == 0) { return; }
+                string text = answers.Dequeue();
+                Controls(dialog).OfType<Button>().First(b => b.Text.Replace("&", string.Empty) == text).PerformClick();
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>
+        /// A control and all the controls within it.
+        /// </summary>
+        public static IEnumerable<Control> Controls(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
         }
 
         /// <summary>
