@@ -66,9 +66,9 @@ namespace Super_Sequencer_Designer.Tests
             return action;
         }
 
-        // ClassDataBaseWrapper.cs:1550-1570: beside the nameless placeholder, a new project holds a
-        // selected main user sequence with one step, whose Enter, Loop and Exit groups take the
-        // actions.
+        // ClassDataBaseWrapper.CreateProjectDataSet: beside the nameless placeholder, a new
+        // project holds a selected main user sequence with one step, whose Enter, Loop and Exit
+        // groups take the actions.
         [Fact]
         public void NewProjectSelectsAMainSequenceWithItsFirstStep()
         {
@@ -143,7 +143,7 @@ namespace Super_Sequencer_Designer.Tests
             Assert.Empty(original.GetOrderedActionRows().Intersect(copy.GetOrderedActionRows()));
         }
 
-        // The report's Goto numbers (ClassCompiler.11.cs:435) must match the sequence graph's edge
+        // The report's Goto numbers (ClassCompiler.Get1266ActionHtml) must match the sequence graph's edge
         // labels, which count the Gotos of a step grouped by their target step.
         [Fact]
         public void GotoNumbersFollowTheGraphGroupingByTarget()
