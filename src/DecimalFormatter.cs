@@ -35,8 +35,9 @@ namespace Super_Sequencer_Designer
 
         public override object FromFormattedString(string formattedString)
         {
-            // Everything after the leading numeric run is dropped, so "12.5 ms" parses as 12.5.
-            // A comma is read as the decimal separator and the number is parsed with the invariant culture.
+            // Everything after the leading numeric run is dropped, so "12.5 ms" parses as 12.5. A
+            // comma is read as the decimal separator, and the number is parsed with the invariant
+            // culture.
             int len = formattedString.Length;
             string numericString = string.Empty;
             for (int i = 0; i < len; ++i)

@@ -243,8 +243,8 @@ namespace Super_Sequencer_Designer
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            // Settings below are written on every close attempt, including one cancelled by
-            // CloseProject, so they are written each time.
+            // The settings below are written on every close attempt, including one that
+            // CloseProject cancels.
             base.OnClosing(e);
 
             if (!ClassStatic.DbWrapper.CloseProject(false))
