@@ -126,13 +126,13 @@ namespace Super_Sequencer_Designer
                                 return false;
                             }
 
-                            byte value1266padIndex = currLogicRow.PadRow.GetPdioGpioIndex();
+                            byte padIndex = currLogicRow.PadRow.GetPdioGpioIndex();
 
                             // Header bits 0 to 2 hold the type, 2 for PDIO or 3 for GPIO, and bit
                             // 3 is the inverter. The decoder reads the same bits.
-                            int output_bit357 = (currLogicRow.PadRow.IsGpioPad ? 3 : 2) | ((currLogicRow.Inverter ? 1 : 0) << 3);
-                            inputData.Add((byte)output_bit357);
-                            inputData.Add((byte)value1266padIndex);
+                            int inputHeader = (currLogicRow.PadRow.IsGpioPad ? 3 : 2) | ((currLogicRow.Inverter ? 1 : 0) << 3);
+                            inputData.Add((byte)inputHeader);
+                            inputData.Add((byte)padIndex);
                             inputData.Add((byte)currLogicRow.PdioStatus);
                         }
                         else if (currLogicRow.LogicType == Adm1266LogicType.SignalInput)
@@ -156,11 +156,11 @@ namespace Super_Sequencer_Designer
                             }
 
                             //USERNAME = PDIOn or GPIOn
-                            byte value1266padIndex = railEnablePad.GetPdioGpioIndex();
+                            byte padIndex = railEnablePad.GetPdioGpioIndex();
 
-                            int output_bit357 = (railEnablePad.IsGpioPad ? 3 : 2) | ((currLogicRow.Inverter ? 1 : 0) << 3);
-                            inputData.Add((byte)output_bit357);
-                            inputData.Add((byte)value1266padIndex);
+                            int inputHeader = (railEnablePad.IsGpioPad ? 3 : 2) | ((currLogicRow.Inverter ? 1 : 0) << 3);
+                            inputData.Add((byte)inputHeader);
+                            inputData.Add((byte)padIndex);
                             inputData.Add((byte)currLogicRow.PdioStatus);
                         }
                         else if (currLogicRow.LogicType == Adm1266LogicType.RailInput)
@@ -185,10 +185,10 @@ namespace Super_Sequencer_Designer
                             // The hardware Vx index is 1-based, but this field is 0-based. It is
                             // shifted into bits 3 and up of the header, and only bits 0 to 2 carry
                             // the type, 1 for a rail monitor.
-                            byte value1266padIndex = (byte)(railAdcPad.Get1266VxUnifiedIndex() - 1);
+                            byte padIndex = (byte)(railAdcPad.Get1266VxUnifiedIndex() - 1);
 
-                            int output_bit175 = 1 | (value1266padIndex << 3);
-                            inputData.Add((byte)output_bit175);
+                            int inputHeader = 1 | (padIndex << 3);
+                            inputData.Add((byte)inputHeader);
                             inputData.Add((byte)(currLogicRow.Inverter ? 1 : 0));
                             inputData.Add((byte)(currLogicRow.RailStatus));
                         }
@@ -201,14 +201,14 @@ namespace Super_Sequencer_Designer
                             }
 
                             //USERNAME = VarN.
-                            byte value1266padIndex = currLogicRow.PadRow.GetVarIndex();
+                            byte padIndex = currLogicRow.PadRow.GetVarIndex();
 
                             // Type 5 is a Var compare. Bit 3 is the inverter and bits 4 and up
                             // hold the operator. The decoder keeps only two operator bits, so
                             // operator values above 3 do not come back unchanged.
-                            int output_bit357 = 5 | ((currLogicRow.Inverter ? 1 : 0) << 3) | (currLogicRow.Operator << 4);
-                            inputData.Add((byte)output_bit357);//header
-                            inputData.Add((byte)value1266padIndex);// var index
+                            int inputHeader = 5 | ((currLogicRow.Inverter ? 1 : 0) << 3) | (currLogicRow.Operator << 4);
+                            inputData.Add((byte)inputHeader);//header
+                            inputData.Add((byte)padIndex);// var index
                             inputData.Add((byte)currLogicRow.Value);//Compare value
                         }
                         else if (currLogicRow.LogicType == Adm1266LogicType.AndGate || currLogicRow.LogicType == Adm1266LogicType.OrGate)
@@ -222,8 +222,8 @@ namespace Super_Sequencer_Designer
                             }
                             // Type 4 is a gate. Bit 3 is clear for AND and set for OR, and bit 4
                             // is the inverter.
-                            int output_bit357 = 4 | ((currLogicRow.LogicType == Adm1266LogicType.AndGate ? 0 : 1) << 3) | ((currLogicRow.Inverter ? 1 : 0) << 4);
-                            inputData.Add((byte)output_bit357);
+                            int inputHeader = 4 | ((currLogicRow.LogicType == Adm1266LogicType.AndGate ? 0 : 1) << 3) | ((currLogicRow.Inverter ? 1 : 0) << 4);
+                            inputData.Add((byte)inputHeader);
                             inputData.Add((byte)gateInputCnt);
                             // This placeholder is overwritten when the gate's first child is
                             // dequeued. A gate with no children is rejected above, so it never
@@ -244,13 +244,13 @@ namespace Super_Sequencer_Designer
                                 return false;
                             }
 
-                            byte value1266padIndex = currLogicRow.PadRow.GetPdioGpioIndex();
+                            byte padIndex = currLogicRow.PadRow.GetPdioGpioIndex();
 
                             // Output byte layout: bits 0 to 2 hold the type (1 PDIO, 2 GPIO, 3
                             // Var), bits 3 to 6 the pad index, and bit 7 the inverter. Index
                             // values above 15 spill into the inverter bit.
-                            int output_bit70 = (currLogicRow.PadRow.IsGpioPad ? 2 : 1) | (value1266padIndex << 3) | ((currLogicRow.Inverter ? 1 : 0) << 7);
-                            outputData.Add((byte)output_bit70);
+                            int outputByte = (currLogicRow.PadRow.IsGpioPad ? 2 : 1) | (padIndex << 3) | ((currLogicRow.Inverter ? 1 : 0) << 7);
+                            outputData.Add((byte)outputByte);
 
                             // This is the position of the output byte just added. Each output
                             // takes one byte, so with 3 bytes present the index is 2.
@@ -278,10 +278,10 @@ namespace Super_Sequencer_Designer
                                 return false;
                             }
 
-                            byte value1266padIndex = railEnablePad.GetPdioGpioIndex();
+                            byte padIndex = railEnablePad.GetPdioGpioIndex();
 
-                            int output_bit70 = (railEnablePad.IsGpioPad ? 2 : 1) | (value1266padIndex << 3) | ((currLogicRow.Inverter ? 1 : 0) << 7);
-                            outputData.Add((byte)output_bit70);
+                            int outputByte = (railEnablePad.IsGpioPad ? 2 : 1) | (padIndex << 3) | ((currLogicRow.Inverter ? 1 : 0) << 7);
+                            outputData.Add((byte)outputByte);
 
                             byte outputIndex = (byte)(outputData.Count / 1 - 1);
                             byte logicCbIndex = (byte)(inputData.Count / 3);
@@ -299,10 +299,10 @@ namespace Super_Sequencer_Designer
                             }
 
                             //Must be Var0-3 since this property grid only support virtual pad.
-                            byte value1266padIndex = currLogicRow.PadRow.GetVarIndex();
+                            byte padIndex = currLogicRow.PadRow.GetVarIndex();
 
-                            int output_bit70 = 3 | (value1266padIndex << 3) | ((currLogicRow.Inverter ? 1 : 0) << 7);
-                            outputData.Add((byte)output_bit70);
+                            int outputByte = 3 | (padIndex << 3) | ((currLogicRow.Inverter ? 1 : 0) << 7);
+                            outputData.Add((byte)outputByte);
 
                             byte outputIndex = (byte)(outputData.Count / 1 - 1);
                             byte logicCbIndex = (byte)(inputData.Count / 3);
@@ -367,27 +367,27 @@ namespace Super_Sequencer_Designer
             {
                 // Each root's first byte is its output count. The compiler always writes 1, but
                 // more are honoured here as consecutive output bytes.
-                byte outputCnt2 = data[rootDataStartIdx + 3 * rootIdx];
+                byte rootOutputCnt = data[rootDataStartIdx + 3 * rootIdx];
                 byte outputIdx = data[rootDataStartIdx + 3 * rootIdx + 1];
                 byte logicIdx = data[rootDataStartIdx + 3 * rootIdx + 2];
-                for (byte outputIdxOffset = 0; outputIdxOffset < outputCnt2; outputIdxOffset++)
+                for (byte outputIdxOffset = 0; outputIdxOffset < rootOutputCnt; outputIdxOffset++)
                 {
                     #region HEADER
 
                     byte output_data = data[outputDataStartIdx + outputIdx + outputIdxOffset];
                     //Bit 2~0: output type, bit 6~3: pad index, bit 7: inverter
-                    int output_bit70 = output_data & 0x07;
-                    int output_bit53 = (output_data >> 3) & 0x0F;
+                    int outputType = output_data & 0x07;
+                    int outputPadIndex = (output_data >> 3) & 0x0F;
                     bool inverter = (((output_data >> 7) & 0x01) != 0);
 
                     //1 -> PDIOn+1, 2 -> GPIOn+1, 3 -> VARn
                     DataSetPrj.PadRow outputPadRow = null;
-                    if (output_bit70 == 1)
-                        outputPadRow = prjDevRow.GetPadRow("PDIO" + (output_bit53 + 1));
-                    else if (output_bit70 == 2)
-                        outputPadRow = prjDevRow.GetPadRow("GPIO" + (output_bit53 + 1));
-                    else if (output_bit70 == 3)
-                        outputPadRow = prjDevRow.GetPadRow("Var" + (output_bit53));
+                    if (outputType == 1)
+                        outputPadRow = prjDevRow.GetPadRow("PDIO" + (outputPadIndex + 1));
+                    else if (outputType == 2)
+                        outputPadRow = prjDevRow.GetPadRow("GPIO" + (outputPadIndex + 1));
+                    else if (outputType == 3)
+                        outputPadRow = prjDevRow.GetPadRow("Var" + (outputPadIndex));
                     else
                         throw new System.Exception("Unknown logic output type!");
 
@@ -400,7 +400,7 @@ namespace Super_Sequencer_Designer
                     {
                         return r.IsSignal && r.PadRowByENABLE_PAD == outputPadRow;
                     }).FirstOrDefault();
-                    if (output_bit70 == 3)
+                    if (outputType == 3)
                     {
                         rootRow.LogicType = Adm1266LogicType.VarOutput;
                         rootRow.PadRow = outputPadRow;
@@ -517,11 +517,11 @@ namespace Super_Sequencer_Designer
                             adm1266LogicRow.LogicType = (isAnd ? Adm1266LogicType.AndGate : Adm1266LogicType.OrGate);
                             adm1266LogicRow.Inverter = gateInverter;
 
-                            byte inputCnt2 = data[currLogicRowDataStartIdx + 1];
+                            byte gateInputCnt = data[currLogicRowDataStartIdx + 1];
                             byte inputStartIdx = data[currLogicRowDataStartIdx + 2];
                             // Gate inputs are consecutive blocks from the start index, which
                             // matches the compiler's breadth-first layout.
-                            for (byte inputIndex = 0; inputIndex < inputCnt2; inputIndex++)
+                            for (byte inputIndex = 0; inputIndex < gateInputCnt; inputIndex++)
                             {
                                 logicRowInQueue.Enqueue(new System.Collections.Generic.KeyValuePair<DataSetPrj.Adm1266LogicRow, byte>(adm1266LogicRow, (byte)(inputStartIdx + inputIndex)));
                             }
