@@ -455,11 +455,11 @@ namespace Super_Sequencer_Designer
                 int step = 0;
                 foreach (var padRow in prjDs.Pad.Where(p => p.HWNAME.StartsWith("PDIO") && p.DeviceRow == prjDevRow) )
                 {
-                    var seqRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
-                    node.AddChild(seqRow);
-                    seqRow.ActionUIType = Adm1266ActionUIType.SetSinglePdioGpio;
-                    seqRow.PadRow = padRow;
-                    seqRow.Output = (outputArray& (1<<step))>>step;
+                    var newActionRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
+                    node.AddChild(newActionRow);
+                    newActionRow.ActionUIType = Adm1266ActionUIType.SetSinglePdioGpio;
+                    newActionRow.PadRow = padRow;
+                    newActionRow.Output = (outputArray& (1<<step))>>step;
                     step++;
                 }
             }
@@ -470,33 +470,33 @@ namespace Super_Sequencer_Designer
                 int timerAct=data[actionOffset + 1] >> 4;
                 var padRow = prjDevRow.GetPadRow("Timer");
 
-                DataSetPrj.Adm1266ActionRow seqRow = null;
+                DataSetPrj.Adm1266ActionRow newActionRow = null;
                 if (timerAct ==0)
                 {
-                    seqRow = prjDs.Adm1266Action.NewActionRow(Adm1266ActionUIType.StopTimer);
+                    newActionRow = prjDs.Adm1266Action.NewActionRow(Adm1266ActionUIType.StopTimer);
                 }
                 else if(timerAct==1)
                 {
-                    seqRow = prjDs.Adm1266Action.NewActionRow(Adm1266ActionUIType.StartTimer);
+                    newActionRow = prjDs.Adm1266Action.NewActionRow(Adm1266ActionUIType.StartTimer);
                 }
                 else if (timerAct == 2)
                 {
-                    seqRow = prjDs.Adm1266Action.NewActionRow(Adm1266ActionUIType.SetTimer);
+                    newActionRow = prjDs.Adm1266Action.NewActionRow(Adm1266ActionUIType.SetTimer);
                     int u16VerCntFreq = data[actionOffset + 2] | (data[actionOffset + 3] << 8);
                     int freq = u16VerCntFreq & 0xf;
                     // Low 4 bits index the timer scale table; the remaining 12 bits are the count,
                     // so the value is scale times count.
                     int count = u16VerCntFreq >> 4;
 
-                    double newFreq = ClassAdmChip.Adm1266_TimerScales[freq] * count;
-                    seqRow.TimerValue = newFreq;
+                    double timerValue = ClassAdmChip.Adm1266_TimerScales[freq] * count;
+                    newActionRow.TimerValue = timerValue;
                 }
                 else
                 {
                     throw new Exception("Sequence data incorrent!");
                 }
-                seqRow.PadRow = padRow;
-                node.AddChild(seqRow);
+                newActionRow.PadRow = padRow;
+                node.AddChild(newActionRow);
             }
             else if (actionType == Adm1266ActionType.Var)
             {
@@ -505,18 +505,18 @@ namespace Super_Sequencer_Designer
                 byte op = data[actionOffset + 2];
                 byte varOperand = data[actionOffset + 3];
 
-                var seqRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
-                node.AddChild(seqRow);
-                seqRow.ActionUIType = Adm1266ActionUIType.SetVar;
-                seqRow.PadRow = prjDevRow.GetPadRow("Var"+varInd.ToString());
-                seqRow.VarOperator = op;
-                seqRow.VarOperand = varOperand;
+                var newActionRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
+                node.AddChild(newActionRow);
+                newActionRow.ActionUIType = Adm1266ActionUIType.SetVar;
+                newActionRow.PadRow = prjDevRow.GetPadRow("Var"+varInd.ToString());
+                newActionRow.VarOperator = op;
+                newActionRow.VarOperand = varOperand;
             }
             else if (actionType == Adm1266ActionType.EnableBlackBox)
             {
-                var seqRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
-                node.AddChild(seqRow);
-                seqRow.ActionUIType = Adm1266ActionUIType.EnableBlackBox;
+                var newActionRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
+                node.AddChild(newActionRow);
+                newActionRow.ActionUIType = Adm1266ActionUIType.EnableBlackBox;
             }
             else if (actionType == Adm1266ActionType.Jump)
             {
@@ -524,10 +524,10 @@ namespace Super_Sequencer_Designer
                 int seqIndex = data[actionOffset + 2];
                 seqIndex |= data[actionOffset + 3]<<8;
 
-                var seqRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
-                node.AddChild(seqRow);
-                seqRow.ActionUIType = Adm1266ActionUIType.Goto;
-                seqRow.SequenceJumpIndex = seqIndex;
+                var newActionRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
+                node.AddChild(newActionRow);
+                newActionRow.ActionUIType = Adm1266ActionUIType.Goto;
+                newActionRow.SequenceJumpIndex = seqIndex;
             }
             else if (actionType == Adm1266ActionType.Group)
             {
@@ -535,11 +535,11 @@ namespace Super_Sequencer_Designer
                 byte childNum = data[actionOffset + 2];
                 byte offset = data[actionOffset + 3];
 
-                var seqRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
-                var seqNode = node.AddChild(seqRow);
+                var newActionRow = prjDs.Adm1266Action.NewAdm1266ActionRow();
+                var seqNode = node.AddChild(newActionRow);
 
-                seqRow.ActionUIType = Adm1266ActionUIType.Group;
-                seqRow.GroupStatus = (int)statusType;
+                newActionRow.ActionUIType = Adm1266ActionUIType.Group;
+                newActionRow.GroupStatus = (int)statusType;
 
                 for (int i=0;i< childNum;i++)
                 {
@@ -640,7 +640,7 @@ namespace Super_Sequencer_Designer
                 int freq = (u16VerCntFreq >> 6) & 0xf;
                 int count = u16VerCntFreq >> 10;
 
-                double newFreq = ClassAdmChip.Adm1266_TimerScales[freq] * count;
+                double timeoutValue = ClassAdmChip.Adm1266_TimerScales[freq] * count;
 
                 var padRow = prjDevRow.GetPadRow("Timer");
 
@@ -655,7 +655,7 @@ namespace Super_Sequencer_Designer
                     int ruleSfdIndex = data[ruleOffset + 1];
                     AddAdm1266Rule(ruleNode, data, stepFirstRuleOffset, ruleSfdIndex, prjDevRow);
                 }
-                ruleRow.TimeoutValue = newFreq;
+                ruleRow.TimeoutValue = timeoutValue;
             }
             else if (ruleType == Adm1266RuleType.Monitor)
             {
