@@ -27,9 +27,9 @@ namespace Super_Sequencer_Designer
         /// It returns <see langword="null"/> for any error.</returns>
         public static byte[,] Generate1266FanSettingsData()
         {
-            var t = ClassStatic.DbWrapper.DsPrj;
+            var prj = ClassStatic.DbWrapper.DsPrj;
             var fanSettings = new Dictionary<DataSetPrj.DeviceRow, List<byte[]>>();
-            foreach (var fanSetting in t.Adm1266FanSetting)
+            foreach (var fanSetting in prj.Adm1266FanSetting)
             {
                 var pwmPad = fanSetting.PadRowByFK_Pad_Adm1266FanSettingPwm;
                 var tachPad = fanSetting.PadRowByFK_Pad_Adm1266FanSettingTach;
@@ -114,7 +114,7 @@ namespace Super_Sequencer_Designer
                 }
             }
             // Every device gets an entry, even with no fans, so the lookup below always finds one.
-            foreach (var device in t.Device)
+            foreach (var device in prj.Device)
             {
                 List<byte[]> settings1266List;
                 if (!fanSettings.TryGetValue(device, out settings1266List))
@@ -130,12 +130,12 @@ namespace Super_Sequencer_Designer
                 }
             }
             {
-                // Row order follows t.Device, so the first index is the device position in that
+                // Row order follows prj.Device, so the first index is the device position in that
                 // table.
-                var settings = new byte[t.Device.Count, 16 * 24];
-                for (var di = 0; di < t.Device.Count; ++di)
+                var settings = new byte[prj.Device.Count, 16 * 24];
+                for (var di = 0; di < prj.Device.Count; ++di)
                 {
-                    List<byte[]> deviceSettings = fanSettings[t.Device[di]];
+                    List<byte[]> deviceSettings = fanSettings[prj.Device[di]];
                     for (int fi = 0, l = deviceSettings.Count; fi < l; ++fi)
                     {
                         for (var bi = 0; bi < 24; ++bi)
@@ -154,10 +154,10 @@ namespace Super_Sequencer_Designer
         /// <param name="fanSettings">The ADM1266 fan settings</param>
         public static void Recover1266FanSettings(Dictionary<DataSetPrj.DeviceRow, List<byte[]>> fanSettings)
         {
-            var t = ClassStatic.DbWrapper.DsPrj;
+            var prj = ClassStatic.DbWrapper.DsPrj;
             // Child step rows are cleared before their parent fan rows.
-            t.Adm1266FanMultiStepSetting.Clear();
-            t.Adm1266FanSetting.Clear();
+            prj.Adm1266FanMultiStepSetting.Clear();
+            prj.Adm1266FanSetting.Clear();
             foreach (var kvp in fanSettings)
             {
                 var device = kvp.Key;
@@ -177,7 +177,7 @@ namespace Super_Sequencer_Designer
                         pwmFrequency |= (int)fanSettingData[6] << 16;
                         pwmFrequency |= (int)fanSettingData[7] << 24;
 
-                        var fan = t.Adm1266FanSetting.NewFanSettingRow();
+                        var fan = prj.Adm1266FanSetting.NewFanSettingRow();
                         fan.FanTypeTyped = fanType;
                         fan.SpeedModeTyped = speedMode;
                         fan.PadRowByFK_Pad_Adm1266FanSettingPwm = device.GetPadRow("PDIO" + (pwmmPdioGpioIdx + 1));
@@ -187,7 +187,7 @@ namespace Super_Sequencer_Designer
 
                         // Load mode defers constraint checks. This lets step rows reference the
                         // fan row before the fan row is added at the end.
-                        t.Adm1266FanMultiStepSetting.BeginLoadData();
+                        prj.Adm1266FanMultiStepSetting.BeginLoadData();
                         if (speedMode == Adm1266FanSpeedMode.Fixed)
                         {
                             fan.FixedSpeed = fanSettingData[8];
@@ -202,7 +202,7 @@ namespace Super_Sequencer_Designer
                         // MultiStep they keep default values.
                         for (var i = 0; i < 5; ++i)
                         {
-                            var multiStepSetting = t.Adm1266FanMultiStepSetting.NewAdm1266FanMultiStepSettingRow();
+                            var multiStepSetting = prj.Adm1266FanMultiStepSetting.NewAdm1266FanMultiStepSettingRow();
                             multiStepSetting.Adm1266FanSettingRow = fan;
                             if (speedMode == Adm1266FanSpeedMode.MultiStep)
                             {
@@ -213,10 +213,10 @@ namespace Super_Sequencer_Designer
                                 multiStepSetting.Rpm = fanSettingData[14 + i * 2];
                                 multiStepSetting.Rpm |= fanSettingData[14 + i * 2 + 1] << 8;
                             }
-                            t.Adm1266FanMultiStepSetting.AddAdm1266FanMultiStepSettingRow(multiStepSetting);
+                            prj.Adm1266FanMultiStepSetting.AddAdm1266FanMultiStepSettingRow(multiStepSetting);
                         }
-                        t.Adm1266FanSetting.AddAdm1266FanSettingRow(fan);
-                        t.Adm1266FanMultiStepSetting.EndLoadData();
+                        prj.Adm1266FanSetting.AddAdm1266FanSettingRow(fan);
+                        prj.Adm1266FanMultiStepSetting.EndLoadData();
                     }
                 }
             }
