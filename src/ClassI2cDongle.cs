@@ -272,8 +272,8 @@ namespace Super_Sequencer_Designer
                                         
                                         // Non-merged form sends target, a byte count of 1, then
                                         // the page index, and expects a count-prefixed reply.
-                                        byte[] string5 = (piaa >= 0xFE) ? new byte[] { piaa, (byte)(command) } : new byte[] { piaa, 0x01, pgidx, };
-                                        AardvarkApi.aa_i2c_write_read(i2cDongle.aardvarkHandle, (ushort)address, flags, (ushort)string5.Length, string5, ref writeLength, (ushort)(length + 1), anotherReadData, ref r);
+                                        byte[] writeBytes = (piaa >= 0xFE) ? new byte[] { piaa, (byte)(command) } : new byte[] { piaa, 0x01, pgidx, };
+                                        AardvarkApi.aa_i2c_write_read(i2cDongle.aardvarkHandle, (ushort)address, flags, (ushort)writeBytes.Length, writeBytes, ref writeLength, (ushort)(length + 1), anotherReadData, ref r);
                                         if (r != (length + 1)) break;
 
                                         readLength = (ushort)length;
