@@ -42,7 +42,7 @@ namespace Super_Sequencer_Designer
 
         private static string GraphvizExePath()
         {
-            string graphizExePath = string.Empty;
+            string graphvizExePath = string.Empty;
 
             // This scans Graphviz 2.16 to 2.38 under both Program Files roots, with optional .0 to
             // .4 suffixes. It returns an empty string if no dot.exe is found.
@@ -50,7 +50,7 @@ namespace Super_Sequencer_Designer
             {
                 if (File.Exists(@"C:\Program Files\Graphviz2." + i + @"\bin\dot.exe"))
                 {
-                    graphizExePath = @"C:\Program Files\Graphviz2." + i + @"\bin\dot.exe";
+                    graphvizExePath = @"C:\Program Files\Graphviz2." + i + @"\bin\dot.exe";
                     break;
                 }
 
@@ -58,7 +58,7 @@ namespace Super_Sequencer_Designer
                 {
                     if (File.Exists(@"C:\Program Files\Graphviz2." + i + "." + subnum + @"\bin\dot.exe"))
                     {
-                        graphizExePath = @"C:\Program Files\Graphviz2." + i + "." + subnum + @"\bin\dot.exe";
+                        graphvizExePath = @"C:\Program Files\Graphviz2." + i + "." + subnum + @"\bin\dot.exe";
                         // This break only leaves the subnum loop. Later checks in this pass and
                         // higher versions can still overwrite the path.
                         break;
@@ -67,7 +67,7 @@ namespace Super_Sequencer_Designer
 
                 if (File.Exists(@"C:\Program Files (x86)\Graphviz2." + i + @"\bin\dot.exe"))
                 {
-                    graphizExePath = @"C:\Program Files (x86)\Graphviz2." + i + @"\bin\dot.exe";
+                    graphvizExePath = @"C:\Program Files (x86)\Graphviz2." + i + @"\bin\dot.exe";
                     break;
                 }
 
@@ -75,13 +75,13 @@ namespace Super_Sequencer_Designer
                 {
                     if (File.Exists(@"C:\Program Files (x86)\Graphviz2." + i + "." + subnum + @"\bin\dot.exe"))
                     {
-                        graphizExePath = @"C:\Program Files (x86)\Graphviz2." + i + "." + subnum + @"\bin\dot.exe";
+                        graphvizExePath = @"C:\Program Files (x86)\Graphviz2." + i + "." + subnum + @"\bin\dot.exe";
                         break;
                     }
                 }
             }
 
-            return graphizExePath;
+            return graphvizExePath;
         }
 
         #region Adm1260
