@@ -10,12 +10,12 @@ namespace Super_Sequencer_Designer
     /// Carries the selected row indices in ascending order and the target index, already adjusted
     /// as described in OnDragDrop.
     /// </summary>
-    public class RowMovivgEventArgs : EventArgs
+    public class RowMovingEventArgs : EventArgs
     {
         private int[] srcIndexs;
         private int dstIndex;
 
-        public RowMovivgEventArgs(int[] srcIndexs, int dstIndex)
+        public RowMovingEventArgs(int[] srcIndexs, int dstIndex)
         {
             this.srcIndexs = srcIndexs;
             this.dstIndex = dstIndex;
@@ -111,7 +111,7 @@ namespace Super_Sequencer_Designer
                     // A gap below the selection is reduced by one. For example, with rows 1 and 2
                     // selected, dropping at gap 5 passes 4.
                     dropIndex = dropIndex < selected.First() ? dropIndex : dropIndex - 1;
-                    RowMoving.Invoke(this, new RowMovivgEventArgs(selected, dropIndex));
+                    RowMoving.Invoke(this, new RowMovingEventArgs(selected, dropIndex));
                     this.Refresh();
                 }
             }
