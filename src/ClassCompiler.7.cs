@@ -132,7 +132,7 @@ namespace Super_Sequencer_Designer
                             // 3 is the inverter. The decoder reads the same bits.
                             int inputHeader = (currLogicRow.PadRow.IsGpioPad ? 3 : 2) | ((currLogicRow.Inverter ? 1 : 0) << 3);
                             inputData.Add((byte)inputHeader);
-                            inputData.Add((byte)padIndex);
+                            inputData.Add(padIndex);
                             inputData.Add((byte)currLogicRow.PdioStatus);
                         }
                         else if (currLogicRow.LogicType == Adm1266LogicType.SignalInput)
@@ -160,7 +160,7 @@ namespace Super_Sequencer_Designer
 
                             int inputHeader = (railEnablePad.IsGpioPad ? 3 : 2) | ((currLogicRow.Inverter ? 1 : 0) << 3);
                             inputData.Add((byte)inputHeader);
-                            inputData.Add((byte)padIndex);
+                            inputData.Add(padIndex);
                             inputData.Add((byte)currLogicRow.PdioStatus);
                         }
                         else if (currLogicRow.LogicType == Adm1266LogicType.RailInput)
@@ -208,7 +208,7 @@ namespace Super_Sequencer_Designer
                             // operator values above 3 do not come back unchanged.
                             int inputHeader = 5 | ((currLogicRow.Inverter ? 1 : 0) << 3) | (currLogicRow.Operator << 4);
                             inputData.Add((byte)inputHeader);//header
-                            inputData.Add((byte)padIndex);// var index
+                            inputData.Add(padIndex);// var index
                             inputData.Add((byte)currLogicRow.Value);//Compare value
                         }
                         else if (currLogicRow.LogicType == Adm1266LogicType.AndGate || currLogicRow.LogicType == Adm1266LogicType.OrGate)
@@ -507,7 +507,7 @@ namespace Super_Sequencer_Designer
                             adm1266LogicRow.LogicType = Adm1266LogicType.VarInput;
                             adm1266LogicRow.PadRow = prjDevRow.GetPadRow("Var" + varIdx);
                             adm1266LogicRow.Inverter = varInverter;
-                            adm1266LogicRow.Operator = (int)boolCmp;
+                            adm1266LogicRow.Operator = boolCmp;
                             adm1266LogicRow.Value = (int)compareValue;
                         }
                         else if (input_type == 4) //AND_GATE or OR_GATE
@@ -559,7 +559,7 @@ namespace Super_Sequencer_Designer
                 byte crc = ClassStatic.crc8(new byte[] { (byte)header, (byte)(header >> 8) }, true, false, 0);
                 retValue[i, 0] = (byte)(header);
                 retValue[i, 1] = (byte)(header >> 8);
-                retValue[i, 2] = (byte)crc;
+                retValue[i, 2] = crc;
             }
             return retValue;
         }
