@@ -316,10 +316,10 @@ namespace Super_Sequencer_Designer
             // 8*nSeqNum. Bytes 2-3 hold the step count (little-endian) and each step entry is 6
             // bytes, so actions start after them; e.g. 2 sequences and 5 steps put steps at 24 and
             // actions at 54.
-            int actionListOffset = stepListOffset + 6 * (data[2]+(data[3]<<8));
+            int actionListOffset = stepListOffset + ClassAdmChip.Adm1266_StepDescriptorSize * (data[2]+(data[3]<<8));
             // Bytes 4-5 hold the action count; each action entry is 4 bytes, so rules begin right
             // after the action table. Every rule entry is also 4 bytes.
-            int ruleListOffset = actionListOffset + 4 * (data[4] + (data[5] << 8));
+            int ruleListOffset = actionListOffset + ClassAdmChip.Adm1266_ActionDescriptorSize * (data[4] + (data[5] << 8));
             int nPowerupStep = data[6];
             int nPowerdownStep = data[7];
 
@@ -357,7 +357,7 @@ namespace Super_Sequencer_Designer
                 for (int j=1;j< nSeqStepNum; j++)
                 {
                     //add step
-                    int stepOffset = stepListOffset + 6 * j;
+                    int stepOffset = stepListOffset + ClassAdmChip.Adm1266_StepDescriptorSize * j;
                     byte stepinfo = data[stepOffset + 0];
                     bool permanentStep = ((stepinfo >> 2) & 0x1) == 1;
                     int stepActionNum = stepinfo >> 3;
@@ -381,8 +381,8 @@ namespace Super_Sequencer_Designer
                     {
                         // actionIndex and ruleIndex point to the step's first entry; k picks the
                         // k-th action from there.
-                        int actionStepOffset = actionListOffset + 4 * actionIndex;
-                        int ruleStepOffset = ruleListOffset + 4 * ruleIndex;
+                        int actionStepOffset = actionListOffset + ClassAdmChip.Adm1266_ActionDescriptorSize * actionIndex;
+                        int ruleStepOffset = ruleListOffset + ClassAdmChip.Adm1266_RuleDescriptorSize * ruleIndex;
                         AddAdm1266Action(stepNode, data, actionStepOffset, ruleStepOffset, k, prjDevRow);
                     }
                 }
@@ -398,7 +398,7 @@ namespace Super_Sequencer_Designer
         private static void AddAdm1266Action(TreeNode<DataRow> node, byte[] data, int stepFirstActionOffset, int stepFirstRuleOffset, int actionIndex, DataSetPrj.DeviceRow prjDevRow)
         {
             var prjDs = node.Value.Table.DataSet as DataSetPrj;
-            int actionOffset = stepFirstActionOffset + 4 * actionIndex;
+            int actionOffset = stepFirstActionOffset + ClassAdmChip.Adm1266_ActionDescriptorSize * actionIndex;
             Adm1266ActionType actionType = (Adm1266ActionType)data[actionOffset];
             if (actionType == Adm1266ActionType.SinglePdio || actionType == Adm1266ActionType.SingleGpio)
             {
@@ -620,7 +620,7 @@ namespace Super_Sequencer_Designer
         {
 
             var prjDs = node.Value.Table.DataSet as DataSetPrj;
-            int ruleOffset = stepFirstRuleOffset + 4 * ruleIndex;
+            int ruleOffset = stepFirstRuleOffset + ClassAdmChip.Adm1266_RuleDescriptorSize * ruleIndex;
             Adm1266RuleType ruleType = (Adm1266RuleType)(data[ruleOffset]&0xf);
             if (ruleType == Adm1266RuleType.Sfd)
             {
