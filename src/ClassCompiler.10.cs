@@ -231,15 +231,15 @@ namespace Super_Sequencer_Designer
 
                 if (ClassStatic.ENABLE_ADM1266_FAN && fanSection != null)
                 {
-                    for (int i = 0; i < 16; ++i)
+                    for (int i = 0; i < ClassAdmChip.Adm1266_FanCount; ++i)
                     {
-                        byte[] fanDataPack = new byte[1 + 24];
+                        byte[] fanDataPack = new byte[1 + ClassAdmChip.Adm1266_FanConfigDataSize];
                         fanDataPack[0] = (byte)i;
-                        for (int j = 0; j < 24; ++j)
+                        for (int j = 0; j < ClassAdmChip.Adm1266_FanConfigDataSize; ++j)
                         {
                             // Each of the 16 fan entries takes 24 bytes from the device's row, so
                             // the row must hold at least 384 bytes.
-                            fanDataPack[1 + j] = fanSection[devIndex, i * 24 + j];
+                            fanDataPack[1 + j] = fanSection[devIndex, i * ClassAdmChip.Adm1266_FanConfigDataSize + j];
                         }
                         cmdCodeList.Add(Adm1266PmbusCmdCode.FanCfg);
                         dataList.Add(fanDataPack);

@@ -52,7 +52,7 @@ namespace Super_Sequencer_Designer
                 // 0 means internal; any other source is stored as 1, and recovery reads any
                 // nonzero value as FwdRev.
                 var temperatureSensorSource = (byte)((fanSetting.TemperatureSensorSourceTyped == Adm1266FanTemperatureSensorSource.Internal) ? 0 : 1);
-                var data = new byte[24];
+                var data = new byte[ClassAdmChip.Adm1266_FanConfigDataSize];
 
                 // Bit 0 marks the slot as used, and recovery skips slots without it. Bits 1-2 hold
                 // the fan type, bits 3-4 the speed mode, and bit 6 is always set.
@@ -124,23 +124,23 @@ namespace Super_Sequencer_Designer
                 }
                 // Each device is padded to 16 slots. Zeroed slots have bit 0 clear and are ignored
                 // when read back.
-                for (var i = settings1266List.Count; i < 16; ++i)
+                for (var i = settings1266List.Count; i < ClassAdmChip.Adm1266_FanCount; ++i)
                 {
-                    settings1266List.Add(new byte[24]);
+                    settings1266List.Add(new byte[ClassAdmChip.Adm1266_FanConfigDataSize]);
                 }
             }
             {
                 // Row order follows prj.Device, so the first index is the device position in that
                 // table.
-                var settings = new byte[prj.Device.Count, 16 * 24];
+                var settings = new byte[prj.Device.Count, ClassAdmChip.Adm1266_FanCount * ClassAdmChip.Adm1266_FanConfigDataSize];
                 for (var di = 0; di < prj.Device.Count; ++di)
                 {
                     List<byte[]> deviceSettings = fanSettings[prj.Device[di]];
                     for (int fi = 0, l = deviceSettings.Count; fi < l; ++fi)
                     {
-                        for (var bi = 0; bi < 24; ++bi)
+                        for (var bi = 0; bi < ClassAdmChip.Adm1266_FanConfigDataSize; ++bi)
                         {
-                            settings[di, fi * 24 + bi] = deviceSettings[fi][bi];
+                            settings[di, fi * ClassAdmChip.Adm1266_FanConfigDataSize + bi] = deviceSettings[fi][bi];
                         }
                     }
                 }
