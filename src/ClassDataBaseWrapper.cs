@@ -3009,8 +3009,7 @@ namespace Super_Sequencer_Designer
                 // ChangeExtension adds ".htm" to the base name.
                 var htmlPath = Path.ChangeExtension(exportFileName, "htm");
                 File.WriteAllText(htmlPath, result);
-                string msg = "Export finished:\r\r" + htmlPath;
-                AppMessage.Raise(AppMessageType.InstantInfo, msg);
+                AppMessage.Raise(AppMessageType.InstantInfo, "Export finished:\r\r" + htmlPath);
             }
             catch (Exception ex)
             {

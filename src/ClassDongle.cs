@@ -109,8 +109,7 @@ namespace Super_Sequencer_Designer
 
         public static IEnumerable<ClassI2cDevice> GetSelectedAdmDevices()
         {
-            IEnumerable<ClassI2cDevice> devs = i2cDevices.Where((r) => (r.i2cDongle == SelectedDongle));
-            return devs;
+            return i2cDevices.Where((r) => (r.i2cDongle == SelectedDongle));
         }
 
         public static void ReleaseFreeDongles()

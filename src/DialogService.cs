@@ -16,8 +16,7 @@ namespace Super_Sequencer_Designer {
                 ff.UpdateFirmwareList(isBin);
                 // The dialog is modal and owned by the main window; any result other than OK,
                 // including Cancel or closing the window, falls through and returns null.
-                var res = ff.ShowDialog(ClassStatic.MainWindow);
-                if (res == DialogResult.OK)
+                if (ff.ShowDialog(ClassStatic.MainWindow) == DialogResult.OK)
                     return ff.SelectedFirmwarePath;
             }
             return null;

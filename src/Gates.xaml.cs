@@ -38,8 +38,7 @@ namespace Super_Sequencer_Designer
             {
                 // Output is half an inverter width to the right of the outline's right edge, at
                 // mid height. The inverter bubble is centred there.
-                var returnVal = new Point((13.0 + OutlinePath.DesiredSize.Width + RaldarenLogicControl.InverterSize / 2.0), DesiredSize.Height / 2.0);
-                return returnVal;
+                return new Point((13.0 + OutlinePath.DesiredSize.Width + RaldarenLogicControl.InverterSize / 2.0), DesiredSize.Height / 2.0);
             }
         }
 

@@ -63,8 +63,7 @@ namespace Super_Sequencer_Designer
             get
             {
                 // Fixed y of 26 is half of BaseHeight, because a leaf always has breadth 1.
-                var returnVal = new Point(DesiredSize.Width - InverterSize / 2.0, 26);
-                return returnVal;
+                return new Point(DesiredSize.Width - InverterSize / 2.0, 26);
             }
         }
     }

@@ -23,8 +23,7 @@ namespace Super_Sequencer_Designer
             if (!Directory.Exists(directory))
                 Directory.CreateDirectory(directory);
 
-            var filepath = directory + "\\log.txt";
-            logAppenders.Add(new FileLogAppender(filepath));
+            logAppenders.Add(new FileLogAppender(directory + "\\log.txt"));
 
         }
 
