@@ -310,10 +310,10 @@ namespace Super_Sequencer_Designer
 
                 // The limit counts bytes, not characters. The new password is only checked when
                 // all three fields are in use.
-                if (oldP.Length > 16 || (!OnePasswordOnly && ne.Length > 16))
+                if (oldP.Length > ClassAdmChip.Adm1266_PasswordBytes || (!OnePasswordOnly && ne.Length > ClassAdmChip.Adm1266_PasswordBytes))
                 {
                     AppMessage.Raise(AppMessageType.InstantError, string.Format("Password max length in bytes is {0}!",
-                                                                                16));
+                                                                                ClassAdmChip.Adm1266_PasswordBytes));
                     return false;
                 }
 

@@ -986,8 +986,8 @@ namespace Super_Sequencer_Designer
 
                     // Both passwords are fixed at 16 bytes: shorter input is padded with zero
                     // bytes and longer input is truncated.
-                    Array.Resize(ref oldPassword, 16);
-                    Array.Resize(ref newPassword, 16);
+                    Array.Resize(ref oldPassword, ClassAdmChip.Adm1266_PasswordBytes);
+                    Array.Resize(ref newPassword, ClassAdmChip.Adm1266_PasswordBytes);
 
                     var fails = new List<int>();
                     foreach (DataSetPrj.DeviceRow dev in ClassStatic.DbWrapper.DsPrj.Device)
