@@ -746,9 +746,8 @@ namespace Super_Sequencer_Designer
 				ushort chksumReg = ClassStatic.crc16(seqDevIdx, reg, 0, 160);
 				ushort chksumSeq = ClassStatic.crc16(seqDevIdx, seq);
                 // These checksums are computed before user bytes 0-43, 64-127 and 128-255 are
-                // filled in for this device. The user checksum is computed again once those
-                // bytes are written.
-                ushort chksumUser = ClassStatic.crc16(seqDevIdx, user, 64, 127);
+                // filled in for this device. The user checksum is computed once those bytes are
+                // written.
 
                 // User bytes 0-5 hold the three CRCs in little-endian order. The hex writer later
                 // reads bytes 0-3 back for the summary text.
@@ -756,8 +755,6 @@ namespace Super_Sequencer_Designer
                 user[seqDevIdx, 1] = (byte)((chksumReg & 0xff00) >> 8);
                 user[seqDevIdx, 2] = (byte)(chksumSeq & 0x00ff);
                 user[seqDevIdx, 3] = (byte)((chksumSeq & 0xff00) >> 8);
-                user[seqDevIdx, 4] = (byte)(chksumUser & 0x00ff);
-                user[seqDevIdx, 5] = (byte)((chksumUser & 0xff00) >> 8);
                 user[seqDevIdx, 6] = (byte)ds.Device[seqDevIdx].I2C_ADDRESS;
 				user[seqDevIdx, 7] = (byte)ds.Device.Count; // Used for page read
                 DateTime timeStamp = DateTime.Now;
@@ -802,7 +799,7 @@ namespace Super_Sequencer_Designer
                 {
                     user[seqDevIdx, i] = 0xFF;
                 }
-                chksumUser = ClassStatic.crc16(seqDevIdx, user, 64, 127);
+                ushort chksumUser = ClassStatic.crc16(seqDevIdx, user, 64, 127);
                 user[seqDevIdx, 4] = (byte)(chksumUser & 0x00ff);
                 user[seqDevIdx, 5] = (byte)((chksumUser & 0xff00) >> 8);
             }
