@@ -143,8 +143,8 @@ namespace Super_Sequencer_Designer.Tests
             Assert.Empty(original.GetOrderedActionRows().Intersect(copy.GetOrderedActionRows()));
         }
 
-        // The report's Goto numbers (ClassCompiler.Get1266ActionHtml) must match the sequence graph's edge
-        // labels, which count the Gotos of a step grouped by their target step.
+        // The report's Goto numbers (ClassCompiler.Get1266ActionHtml) must match the sequence
+        // graph's edge labels, which count the Gotos of a step grouped by their target step.
         [Fact]
         public void GotoNumbersFollowTheGraphGroupingByTarget()
         {
