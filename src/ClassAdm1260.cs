@@ -85,9 +85,12 @@ namespace Super_Sequencer_Designer
             byte readBackValue = 0;
 
             // Retries until the read-back value is nonzero. A failed write is logged and attempted
-            // again, so the constructor only returns once the chip reports the halt.
+            // again; after three attempts without the halt the constructor throws.
+            var attempts = 0;
             while (readBackValue == 0)
             {
+                if (attempts++ == 3)
+                    throw new Exception(String.Format("Failed to set blackbox halt bit of device@{0:X}!", m_i2cDev.address));
                 // Set blackbox halt and remember former state
                 if (!ClassAdmChip.Set1260RegBit(m_i2cDev, 156, 0, out m_bbHaltBeforeSet, out readBackValue))
                 {

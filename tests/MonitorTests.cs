@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -47,6 +48,30 @@ namespace Super_Sequencer_Designer.Tests
                 // Fields the record does not hold stay NA.
                 Assert.Equal((int)SupplyPadDisplayStatus.NA, status(first, "VH1").WarningStatus);
             });
+        }
+
+        // The BlackBox panel's Read with an ADM1260 that stopped answering after it was found: its
+        // black box can't be halted, and the read fails instead of retrying for ever.
+        [Fact]
+        public void ReadingBlackboxRecordsOfAnAdm1260ThatNoLongerAnswersFails()
+        {
+            TestDevices.ScanBus("bus-example.txt", 0x34);
+            ClassDongle.SelectedDongle = TestDevices.Chip(0x34).i2cDongle;
+            TestDevices.NewProject(TestDevices.Adm1260, 0x34);
+            ClassDongle.IsOnlineMode = true;
+            try
+            {
+                Environment.SetEnvironmentVariable("SSD_SIMULATED_BUS", null);
+                var read = Task.Run(() => ClassStatic.DbWrapper.ReadBlackboxRecords());
+
+                Assert.Equal(0, Task.WaitAny(new Task[] { read }, TimeSpan.FromSeconds(10)));
+                Assert.Equal(string.Format(Properties.Resources.ErrMsgFailedToReadBlackboxFrom, 0x34), read.Exception?.InnerException.Message);
+            }
+            finally
+            {
+                ClassDongle.IsOnlineMode = false;
+                ClassDongle.SelectedDongle = null;
+            }
         }
 
         // The register view's Read All (ClassAdmChip.ReadRegRam of its device): a paged register
