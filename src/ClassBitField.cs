@@ -46,7 +46,7 @@ namespace Super_Sequencer_Designer
                     parameters = new object[] { typeof(RaldarenPropertyListEditor) };
                     this.editorParametersExpression = ValueExpression.Create(parameters);
                 }
-                else if (!this.DevUiViewMapRow.IsBinaryToEUNull())
+                else if (!this.ValueOptions.Any() && !this.DevUiViewMapRow.IsBinaryToEUNull())
                 {
                     // The limits are read through property calls inside the expression, so a
                     // change in Width or format shows up when the expression is evaluated.

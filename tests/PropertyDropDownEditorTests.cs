@@ -45,6 +45,11 @@ namespace Super_Sequencer_Designer.Tests
                 EditorParametersExpression = ValueExpression.Create(editorParameters),
                 ValueFormatterExpression = ValueExpression.Create(formatter),
             };
+            return Edit(descriptor, value, service);
+        }
+
+        static object Edit(PropertyDescriptor descriptor, object value, EditorService service)
+        {
             return new PropertyDropDownEditor().EditValue(new Context(descriptor), service, value);
         }
 
@@ -77,6 +82,32 @@ namespace Super_Sequencer_Designer.Tests
             Assert.Equal(1, selectedAtStart);
             Assert.Equal(3, result);
             Assert.True(service.Closed);
+        }
+
+        // A pin's bit field with named values and a unit conversion (PDIO1's pull-up given one
+        // here), shown in the pin grid a second time: its drop-down is still the list of names.
+        [Fact]
+        public void BitFieldWithNamedValuesAndAConversionKeepsItsListWhenShownAgain()
+        {
+            var pad = TestDevices.NewProject(TestDevices.Adm1266, 0x40).Device[0].GetPadRow("PDIO1");
+            var map = TestDevices.Adm1266.UIViewMap.Single(m => m.BitFieldFullName == "PMBUS:PDIO_CONFIG_PDIO1:PULL_UP");
+            map.BinaryToEU = map.BitFieldFullName;
+            try
+            {
+                ClassStatic.AddPadProperties(new ClassCustom(), pad, null, true);
+                var grid = new ClassCustom();
+                ClassStatic.AddPadProperties(grid, pad, null, true);
+                Control shown = null;
+
+                Edit(grid.Single(p => p.Name == "PDO.PULL_UP"), 1, new EditorService(control => shown = control));
+
+                Assert.IsType<RaldarenPropertyListEditor>(shown);
+            }
+            finally
+            {
+                map.SetBinaryToEUNull();
+                TestDevices.CloseProject();
+            }
         }
 
         // The limits come from EditorParameters as ClassBitField builds them; the value (12) lies
