@@ -862,7 +862,7 @@ namespace Super_Sequencer_Designer
             this.numReadCount.Anchor = AnchorStyles.Left;
             this.numReadCount.Location = new Point(312, 5);
             this.numReadCount.Margin = new Padding(0, 3, 3, 3);
-            this.numReadCount.Maximum = new decimal(new int[] { 128, 0, 0, 0 });
+            this.numReadCount.Maximum = new decimal(new int[] { 63, 0, 0, 0 });
             this.numReadCount.Minimum = new decimal(new int[] { 1, 0, 0, 0 });
             this.numReadCount.Name = "numReadCount";
             this.numReadCount.Size = new Size(47, 21);
